@@ -40,7 +40,7 @@ public class BattleCamera : MonoBehaviour
         }
     }
 
-    public void Shake(float amount, float time, bool vibrateGamepad)
+    public void Shake(float amount, float time, bool vibrateGamepad = false)
     {
         
         Session session = Session.getInstance();

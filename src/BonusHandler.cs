@@ -199,10 +199,10 @@ public class BonusHandler : MonoBehaviour
         {
             // Old weapons are cleared before the new one is attached to the ship.
             bonusOwner.ClearWeapons();
-            Instantiate(weaponPrefab, bonusOwner.gameObject.transform).GetComponent<WeaponRegistrator>().Init(bonusOwner, bonusOwner.GetComponent<Damageable>());
+            Instantiate(weaponPrefab, bonusOwner.gameObject.transform).GetComponent<WeaponRegistrator>().Init(bonusOwner, bonusOwner.GetComponent<Damageable>(), AllyDescriptor.AType.PLAYER);
             // Picked-up weapons heal everyone when GENTLEMAN_SNAKE's unlock status is at least 2.
             // The flag stays set if that condition is false.
-            if (!skipSpecialEquip && Session.getInstance().allyUnlockStatus[(int)AllyDescriptor.AType.GENTLEMAN_SNAKE] >= 2)
+            if (!skipSpecialEquip && (short)Session.getInstance().allyUnlockStatus[(int)AllyDescriptor.AType.GENTLEMAN_SNAKE] >= 2)
             {
                 MasterLevelManager.activeManager.HealAll(1f);
             } else { skipSpecialEquip = false; }

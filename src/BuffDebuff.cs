@@ -12,7 +12,7 @@ public class BuffDebuff
     public bool ended;
     public Dictionary<VALUE_TYPE, object> buffValues;
 
-    public BuffDebuff(TYPE _buffType, string _name, float _time, Dictionary<VALUE_TYPE, object> _buffValues)
+    public BuffDebuff(TYPE _buffType, string _name, float _time, Dictionary<VALUE_TYPE, object> _buffValues = null)
     {
         buffType = _buffType;
         maxtime = _time;

@@ -91,7 +91,7 @@ public class CannonShip : MonoBehaviour
 		activeObj.deathCallbacks.Add(OnTurretDeath);
 	}
 
-	public void Init(float startx, float starty, float targetx, float targety, Transform _followedObject, float _takePositionTime = 2f)
+	public void Init(float startx, float starty, float targetx, float targety, Transform _followedObject = null, float _takePositionTime = 2f)
 	{
 		if (fship == null) { fship = GetComponent<FollowerShip>(); }
 		followedObject = _followedObject;

@@ -259,9 +259,9 @@ public class CarrierBoss : MonoBehaviour
             lastFighterSpawn -= Time.deltaTime;
             if (lastFighterSpawn <= 0f)
             {
-                // HARD and INSANE get two fighters per wave, other modes one.
+                // NORMAL and INSANE get two fighters per wave, EASY one.
                 int fighterAmount = 2;
-                if ((Session.getInstance().difficultyMode == Session.DIFFICULTY_MODE.HARD) ||
+                if ((Session.getInstance().difficultyMode == Session.DIFFICULTY_MODE.NORMAL) ||
                     Session.getInstance().difficultyMode == Session.DIFFICULTY_MODE.INSANE)
                 {
                     fighterAmount = 2;

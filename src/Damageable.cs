@@ -161,7 +161,7 @@ public class Damageable : MonoBehaviour
 						Damageable playerShip = MasterLevelManager.activeManager.playerShips[sourcePlayer].GetComponent<Damageable>();
 						// Replaces an existing speed buff instead of stacking, which restarts its
 						// 3 second duration.
-						playerShip.AddReplaceBuff(BuffDebuff.TYPE.MOVEMENT_SPEED_UP, new BuffDebuff(BuffDebuff.TYPE.MOVEMENT_SPEED_UP, "", 3f, new Dictionary<BuffDebuff.VALUE_TYPE, object>() {
+						playerShip.AddReplaceBuff(BuffDebuff.TYPE.MOVESPEED_CHANGE_ASSASSIN, new BuffDebuff(BuffDebuff.TYPE.MOVESPEED_CHANGE_ASSASSIN, "", 3f, new Dictionary<BuffDebuff.VALUE_TYPE, object>() {
 							{ BuffDebuff.VALUE_TYPE.BUFF_SPEED_KEY, 0.20f }
 						}));
 					}
@@ -228,7 +228,7 @@ public class Damageable : MonoBehaviour
 				}
 			}
 			// On the easiest difficulty the player's window grows from 0.25 to 0.75 seconds.
-			if (isPlayer && triggerInvulnerability && Session.getInstance().difficultyMode == Session.DIFFICULTY_MODES.BABY)
+			if (isPlayer && triggerInvulnerability && Session.getInstance().difficultyMode == Session.DIFFICULTY_MODE.EASY)
 				lastDamageTime += 0.5f;
 		}
 		if (hp > 0f) {

@@ -102,7 +102,7 @@ public class DamagingBullet : MonoBehaviour
         // Adds 0.2 to the special gauge on every hit, whatever the state of used. For example,
         // five hits add 1.0.
         if (this.currentBullet != null && this.currentBullet.p_playerNum > -1 && this.currentBullet.p_playerNum < 2
-            && (this.currentBullet.p_allyType == AllyDescriptor.ALLY_TYPE.PLAYER)
+            && (this.currentBullet.p_allyType == AllyDescriptor.AType.PLAYER)
             && Session.getInstance().players[this.currentBullet.p_playerNum].selectedPickups.Contains(PickupDescriptor.PICKUP_TYPE.SPECIAL_GAUGE_FILL_ON_HITS))
         {
             MasterLevelManager.activeManager.specialCharges[this.currentBullet.p_playerNum] += 0.2f;

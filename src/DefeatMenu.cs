@@ -44,7 +44,7 @@ public class DefeatMenu : MonoBehaviour
 
         // In standard mode the score feeds the unlocks and play restarts at the current level.
         // Other modes record the score and restart at level 0.
-        if (session.difficultyMode == Session.DIFFICULTY_MODE.STANDARD)
+        if (session.difficultyMode == Session.DIFFICULTY_MODE.EASY)
         {
             session.AddToUnlockScore(session.currentScore);
         }
@@ -53,14 +53,14 @@ public class DefeatMenu : MonoBehaviour
             session.WriteDownScore();
         }
         // The last argument is true only in easy mode.
-        session.PrepareForGame(Session.getInstance().currentPlayerAmount, session.difficultyMode == Session.DIFFICULTY_MODE.STANDARD ? session.levelNum : 0, true, session.difficultyMode == Session.DIFFICULTY_MODE.EASY);
+        session.PrepareForGame(Session.getInstance().currentPlayerAmount, session.difficultyMode == Session.DIFFICULTY_MODE.EASY ? session.levelNum : 0, true, session.difficultyMode == Session.DIFFICULTY_MODE.EASY);
         MasterLevelManager.activeManager.LoadScene("BattleScene");
     }
 
     public void Quit()
     {
         // The score is recorded only outside standard mode.
-        if (Session.getInstance().difficultyMode != Session.DIFFICULTY_MODE.STANDARD)
+        if (Session.getInstance().difficultyMode != Session.DIFFICULTY_MODE.EASY)
         {
             Session.getInstance().WriteDownScore();
         }
@@ -76,7 +76,7 @@ public class DefeatMenu : MonoBehaviour
         gameObject.SetActive(true);
         transform.localScale = Vector3.zero;
         // Outside standard mode the run ends here.
-        if (Session.getInstance().difficultyMode != Session.DIFFICULTY_MODE.STANDARD)
+        if (Session.getInstance().difficultyMode != Session.DIFFICULTY_MODE.EASY)
         {
             Session.getInstance().gameInProgress = false;
         }
@@ -141,8 +141,8 @@ public class DefeatMenu : MonoBehaviour
     public void MoveIndicators(float percentage, bool reachedBoss)
     {
 
-        // FINAL means every unlockable is already earned.
-        if (Session.getInstance().currentUnlockableType < UnlockableDescriptor.UNLOCKABLE_TYPE.FINAL)
+        // UNLOCKABLE_AMOUNT means every unlockable is already earned.
+        if (Session.getInstance().currentUnlockableType < UnlockableDescriptor.UNLOCKABLE_TYPE.UNLOCKABLE_AMOUNT)
         {
             UnlockableDescriptor.UNLOCKABLE_TYPE uType = Session.getInstance().currentUnlockableType + 1;
             // The count starts at 0. When it ends, the callback announces the unlock only if score

@@ -19,7 +19,7 @@ public class DescriptionWindow : MonoBehaviour {
     /// <summary>
     /// The unlock hint is added after the description, separated by a blank line.
     /// </summary>
-    public void SetText(string _name, string _desc, bool showUnlockHint) {
+    public void SetText(string _name, string _desc, bool showUnlockHint = false) {
         name.text = TranslationHandler.TranslateRichText(_name);
         description.text = TranslationHandler.TranslateRichText(_desc);
         if (showUnlockHint) {

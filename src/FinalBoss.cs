@@ -172,9 +172,9 @@ public class FinalBoss : MonoBehaviour
             lastFighterSpawn -= Time.deltaTime;
             if (lastFighterSpawn <= 0f)
             {
-                // HARD and INSANE send four fighters, other modes two.
+                // NORMAL and INSANE send four fighters, EASY two.
                 int fighterAmount = 4;
-                if ((Session.getInstance().difficultyMode == Session.DIFFICULTY_MODE.HARD) ||
+                if ((Session.getInstance().difficultyMode == Session.DIFFICULTY_MODE.NORMAL) ||
                     Session.getInstance().difficultyMode == Session.DIFFICULTY_MODE.INSANE)
                 {
                     fighterAmount = 4;

@@ -43,7 +43,7 @@ public class FollowerShip : MonoBehaviour
         lifeTime += UnityEngine.Random.Range(10, 20);
     }
 
-    public void RegisterTarget(Transform _mainTarget, Transform _backupTarget)
+    public void RegisterTarget(Transform _mainTarget, Transform _backupTarget = null)
     {
         target = _mainTarget;
         backupTarget = _backupTarget;

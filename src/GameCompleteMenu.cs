@@ -96,7 +96,7 @@ public class GameCompleteMenu : MonoBehaviour
     public void MoveIndicators()
     {
 
-        if (Session.getInstance().currentUnlockableType < UnlockableDescriptor.UNLOCKABLE_TYPE.FINAL)
+        if (Session.getInstance().currentUnlockableType < UnlockableDescriptor.UNLOCKABLE_TYPE.UNLOCKABLE_AMOUNT)
         {
             UnlockableDescriptor.UNLOCKABLE_TYPE uType = Session.getInstance().currentUnlockableType + 1;
             // The callback runs when the count-up ends and announces the unlock only if score plus

@@ -32,7 +32,7 @@ public class GroundLevel1Manager : GenericLevelManager
 		// first eligible frame instead of after a full delay.
 		lastMinorSpawn = minorSpawnDelay;
 
-		LargeCloudLayer cloud = parallaxHolder.SpawnCloud(true);
+		GameObject cloud = parallaxHolder.SpawnCloud(true);
 		cloud.transform.position = Vector3.zero;
 	}
 	

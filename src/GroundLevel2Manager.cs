@@ -34,7 +34,7 @@ public class GroundLevel2Manager : GenericLevelManager
 		// first eligible frame.
 		lastMinorSpawn = minorSpawnDelay;
 
-		LargeCloudLayer cloud = parallaxHolder.SpawnCloud(true);
+		GameObject cloud = parallaxHolder.SpawnCloud(true);
 		cloud.transform.position = Vector3.zero;
 	}
 

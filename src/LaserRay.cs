@@ -111,7 +111,7 @@ public class LaserRay : MonoBehaviour
 		);
 	}
 
-	public void TurnOff(bool instantly)
+	public void TurnOff(bool instantly = false)
 	{
 		turnedOn = false;
 		activeDistance = 0f;

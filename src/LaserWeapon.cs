@@ -79,7 +79,7 @@ public class LaserWeapon : WeaponRegistrator
 		{
 			OnShot();
 			firing = true;
-			ownerDamageable.AddReplaceBuff(BuffDebuff.TYPE.BUFF_SPEED, new BuffDebuff(BuffDebuff.TYPE.BUFF_SPEED, "", modifierDuration, new Dictionary<BuffDebuff.VALUE_TYPE, object> { { BuffDebuff.VALUE_TYPE.BUFF_SPEED_KEY, moveSpeedPercentageChange } }));
+			ownerDamageable.AddReplaceBuff(BuffDebuff.TYPE.MOVESPEED_CHANGE, new BuffDebuff(BuffDebuff.TYPE.MOVESPEED_CHANGE, "", modifierDuration, new Dictionary<BuffDebuff.VALUE_TYPE, object> { { BuffDebuff.VALUE_TYPE.BUFF_SPEED_KEY, moveSpeedPercentageChange } }));
 
 		}
 	}

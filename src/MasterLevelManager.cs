@@ -1022,7 +1022,7 @@ public class MasterLevelManager : MonoBehaviour
         // Ally bonus support
         if (session.players[playerNum].selectedPickups.Contains(PickupDescriptor.PICKUP_TYPE.ALLY_FIRE_RATE_ON_SPECIAL)) {
             for (int i = 1; i < allies[playerNum].Count; i++) {
-                allies[playerNum][i].activeEffects.Add(new BuffDebuff(BuffDebuff.TYPE.BUFF_SPEED, "bullet speed", 4, 
+                allies[playerNum][i].activeEffects.Add(new BuffDebuff(BuffDebuff.TYPE.SHOOTING_SPEED_CHANGE, "bullet speed", 4, 
                     new Dictionary<BuffDebuff.VALUE_TYPE, object>() { { BuffDebuff.VALUE_TYPE.BUFF_SPEED_KEY, 0.5f } }));
             }
         }
@@ -1427,7 +1427,7 @@ public class MasterLevelManager : MonoBehaviour
         }
     }
 
-    public void SpawnSinFighters(int rows, int amnt, float sinAmplitude, int rowIndex) {
+    public void SpawnSinFighters(int rows, int amnt, float sinAmplitude, int rowIndex = 0) {
         float speed = Random.Range(120, 150);
         bool should2Rows = false;
         if (rows > 1 && Random.Range(0, 2) > 0) {
@@ -1552,7 +1552,7 @@ public class MasterLevelManager : MonoBehaviour
     /// <param name="amount"></param>
     /// <param name="startY"></param>
     /// <param name="allowBackSpawn"></param>
-    public void SpawnTargetingEnemy(int amount, float startY, bool allowBackSpawn)
+    public void SpawnTargetingEnemy(int amount, float startY, bool allowBackSpawn = true)
     {
         int spawnSide = 0;
         if (allowBackSpawn)
@@ -1587,7 +1587,7 @@ public class MasterLevelManager : MonoBehaviour
 
     }
 
-    public void SpawnMineField(bool singleSquare)
+    public void SpawnMineField(bool singleSquare = false)
     {
 
         int formation = Random.Range(1, 3);

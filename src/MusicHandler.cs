@@ -137,7 +137,7 @@ public class MusicHandler : MonoBehaviour
     /// while the game is paused. It then pauses or stops and restores the entry volume for later
     /// plays.
     /// </summary>
-    public static IEnumerator FadeOut(AudioSource audioSource, float fadeTime, bool pause)
+    public static IEnumerator FadeOut(AudioSource audioSource, float fadeTime = 1f, bool pause = true)
     {
         float startVolume = audioSource.volume;
 
@@ -159,7 +159,7 @@ public class MusicHandler : MonoBehaviour
     /// Starts from silence and rises to the volume the source had on entry. The final assignment
     /// trims any overshoot from the last step.
     /// </summary>
-    public static IEnumerator FadeIn(AudioSource audioSource, float fadeTime, bool unpause)
+    public static IEnumerator FadeIn(AudioSource audioSource, float fadeTime, bool unpause = true)
     {
         float startVolume = audioSource.volume;
         audioSource.volume = 0;

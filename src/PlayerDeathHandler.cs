@@ -33,7 +33,7 @@ public class PlayerDeathHandler : MonoBehaviour
     {
         levelEventManager = GameObject.Find("EventSystem").GetComponent<LevelEvents>();
 
-        if (Session.getInstance().difficultyMode == DifficultyMode.MISSIONARY)
+        if (Session.getInstance().difficultyMode == Session.DIFFICULTY_MODE.EASY)
         {
             // Hp changes are applied in order: difficulty, then +2, then -40% of max hp.
             damageable.AdjustHp(damageable.maxhp / 2f);

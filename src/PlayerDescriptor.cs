@@ -85,9 +85,9 @@ public class PlayerDescriptor {
 
     public void SelectShip(ShipDescriptor.SHIP_TYPE sType) {
         selectedShip = sType ;
-        // The player ship uses PLAYER_NORMAL; other ships take their default weapon from
+        // NONE (no ship selected) uses PLAYER_NORMAL; other ships take their default weapon from
         // GAME_SHIPS.
-        if(sType == ShipDescriptor.SHIP_TYPE.PLAYER ) {
+        if(sType == ShipDescriptor.SHIP_TYPE.NONE ) {
             selectedWeapon = WeaponDescriptor.WEAPON_TYPE.PLAYER_NORMAL;
         } else {
             selectedWeapon = ShipDescriptor.GAME_SHIPS[sType].defaultWeapon;

@@ -118,7 +118,7 @@ public class RecordingWindow : MonoBehaviour {
             if(page*LINES_PER_PAGE+i < Session.getInstance().allyProgress[firstAlly][secondAlly]) {
                 build += "<color=red>" + (page * LINES_PER_PAGE + i + 1) +"/"+ (maxConv == Session.getInstance().allyProgress[firstAlly][secondAlly] ? (maxConv + "") : "?") + ":</color>\n";
 
-                ConversationManager.Conversation conv = ConversationManager.getInstance().getCharProgressionConversation((AllyDescriptor.AType)firstAlly, (AllyDescriptor.AType)secondAlly, page * LINES_PER_PAGE + i);
+                ConversationManager.Converastion conv = ConversationManager.getInstance().getCharProgressionConversation((AllyDescriptor.AType)firstAlly, (AllyDescriptor.AType)secondAlly, page * LINES_PER_PAGE + i);
                 foreach(ConversationManager.ConversationLine CL in conv.lines) {
                     build += TranslationHandler.Translate(AllyDescriptor.getNameFromPortrait(CL.portrait_name)) + ":" + CL.language_key.Replace("$", "") + "\n";
                 }

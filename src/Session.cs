@@ -259,7 +259,7 @@ public class Session
 			{
 				if (players[playerNum].selectedPickups.Contains(PickupDescriptor.PICKUP_TYPE.PLUS_PRIEST_DAMAGE)) modifier += 0.5f;
 			}
-			else if (allyType == AllyDescriptor.AType.RYU_MAGICIAN)
+			else if (allyType == AllyDescriptor.AType.PLAYER)
 			{
 				if (players[playerNum].selectedPickups.Contains(PickupDescriptor.PICKUP_TYPE.PLUS_BULLET_DAMAGE_I)) modifier += 0.05f;
 				if (players[playerNum].selectedPickups.Contains(PickupDescriptor.PICKUP_TYPE.PLUS_BULLET_DAMAGE_II)) modifier += 0.10f;
@@ -285,7 +285,7 @@ public class Session
 
 		// This check runs outside the player-number guard, so playerNum must be a valid index into
 		// players.
-		if (players[playerNum].currentAllies.Contains(AllyDescriptor.AType.OXELG_SAMURAI) && allyUnlockStatus[(int)AllyDescriptor.AType.RUER_PRINCE] >= AllyDescriptor.AllyUnlockStatus.KNOW_MORE)
+		if (players[playerNum].currentAllies.Contains(AllyDescriptor.AType.OXELG_SAMURAI) && allyUnlockStatus[(int)AllyDescriptor.AType.OXELG_SAMURAI] >= AllyDescriptor.AllyUnlockStatus.KNOW_MORE)
 			modifier += 0.25f;
 
 		return modifier;
@@ -303,9 +303,9 @@ public class Session
 	public void RemoveAlly(int playerNum, AllyDescriptor.AType aType)
 	{
 		players[playerNum].currentAllies.Remove(aType);
-		// When VAMPIRE_CAPTAIN is at KNOW_MORE or above, a removed UNKILLABLE_GIRL is not recorded
+		// When UNKILLABLE_GIRL is at KNOW_MORE or above, a removed UNKILLABLE_GIRL is not recorded
 		// as dead.
-		if (aType != AllyDescriptor.AType.UNKILLABLE_GIRL || allyUnlockStatus[(int)AllyDescriptor.AType.VAMPIRE_CAPTAIN] < AllyDescriptor.AllyUnlockStatus.KNOW_MORE)
+		if (aType != AllyDescriptor.AType.UNKILLABLE_GIRL || allyUnlockStatus[(int)AllyDescriptor.AType.UNKILLABLE_GIRL] < AllyDescriptor.AllyUnlockStatus.KNOW_MORE)
 		{
 			if (difficultyMode == Session.DIFFICULTY_MODE.EASY)
 			{
@@ -325,7 +325,7 @@ public class Session
 		return players[playerNum].selectedPickups.Contains(pType);
 	}
 
-	public bool PrepareForGame(int numberOfPlayers, int levelNumber, bool restart, bool easyMode)
+	public bool PrepareForGame(int numberOfPlayers, int levelNumber, bool restart = false, bool easyMode = false)
 	{
 		this.gameInProgress = false;
 
@@ -630,9 +630,9 @@ public class Session
 
 	public void AddToUnlockScore(ulong score)
 	{
-		// Unlocks advance one type at a time until AYY is reached; after that experience is kept
+		// Unlocks advance one type at a time until UNLOCKABLE_AMOUNT is reached; after that experience is kept
 		// at zero.
-		if (currentUnlockableType < UnlockableDescriptor.UNLOCKABLE_TYPE.AYY)
+		if (currentUnlockableType < UnlockableDescriptor.UNLOCKABLE_TYPE.UNLOCKABLE_AMOUNT)
 		{
 			accumulatedUnlockExp += score;
 			// Experience above the threshold is discarded, not carried over to the next

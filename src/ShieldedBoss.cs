@@ -11,8 +11,8 @@ public class ShieldedBoss : MonoBehaviour
 {
     public delegate void BossDeathCallback();
 
-    private readonly List<GameObject> leftTractionPoints = new List<GameObject>(2);
-    private readonly List<GameObject> rightTractionPoints = new List<GameObject>(2);
+    private List<GameObject> leftTractionPoints = new List<GameObject>(2);
+    private List<GameObject> rightTractionPoints = new List<GameObject>(2);
 
     public GameObject[] exhausts;
     public GameObject stage2weapons;

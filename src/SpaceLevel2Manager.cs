@@ -40,7 +40,7 @@ public class SpaceLevel2Manager : GenericLevelManager
     }
 
     // Use this for initialization
-    protected override void Start()
+    protected new void Start()
     {
         base.Start();
 
@@ -121,9 +121,9 @@ public class SpaceLevel2Manager : GenericLevelManager
                 wavesLeft--;
 
                 // The captive transport only appears on the second wave, and only if OWL_BRUTE is
-                // fully unlocked and in the team. The else-if chain makes this take the place of
+                // at KNOW_MORE or above and in the team. The else-if chain makes this take the place of
                 // the normal wave spawn.
-                if (wavesLeft == levelWaveAmount - 2 && session.allyUnlockStatus[(int)AllyDescriptor.AType.OWL_BRUTE] >= AllyDescriptor.AllyUnlockStatus.UNLOCKED_BOTH && session.isAllyInTeam(AllyDescriptor.AType.OWL_BRUTE))
+                if (wavesLeft == levelWaveAmount - 2 && session.allyUnlockStatus[(int)AllyDescriptor.AType.OWL_BRUTE] >= AllyDescriptor.AllyUnlockStatus.KNOW_MORE && session.isAllyInTeam(AllyDescriptor.AType.OWL_BRUTE))
                 {
                     masterLevelManager.SpawnTransport(masterLevelManager.DefaultTransportDeathCallback);
                 }
@@ -186,7 +186,7 @@ public class SpaceLevel2Manager : GenericLevelManager
 
                         // SAFE difficulty leaves out the two ships coming from the other side.
                         // INSANE swaps the blocking ships for explosive ones.
-                        if (session.difficultyMode != Session.DIFFICULTY_MODE.SAFE)
+                        if (session.difficultyMode != Session.DIFFICULTY_MODE.EASY)
                         {
                             masterLevelManager.SpawnStraightMovingShip(shipPref, -410.0f, 63.75f, 120.0f, Quaternion.Euler(0.0f, 0.0f, 270.0f));
                             masterLevelManager.SpawnStraightMovingShip(shipPref, -410.0f, -63.75f, 120.0f, Quaternion.Euler(0.0f, 0.0f, 270.0f));
@@ -260,7 +260,7 @@ public class SpaceLevel2Manager : GenericLevelManager
                 break;
 
             case 2:
-                bool twoRows = session.difficultyMode != Session.DIFFICULTY_MODE.SAFE;
+                bool twoRows = session.difficultyMode != Session.DIFFICULTY_MODE.EASY;
 
                 if (!twoRows)
                 {
@@ -280,8 +280,8 @@ public class SpaceLevel2Manager : GenericLevelManager
                 int squadron = UnityEngine.Random.Range(0, 3);
                 // The squadron offset shifts both lines by 0, 15 or 30. Lines are 180 apart, and
                 // SAFE uses 4 ships instead of 6.
-                masterLevelManager.SpawnFigherLine(30 + squadron * 15, 150.0f, session.difficultyMode == Session.DIFFICULTY_MODE.SAFE ? 4 : 6);
-                masterLevelManager.SpawnFigherLine(210 + squadron * 15, 150.0f, session.difficultyMode == Session.DIFFICULTY_MODE.SAFE ? 4 : 6);
+                masterLevelManager.SpawnFigherLine(30 + squadron * 15, 150.0f, session.difficultyMode == Session.DIFFICULTY_MODE.EASY ? 4 : 6);
+                masterLevelManager.SpawnFigherLine(210 + squadron * 15, 150.0f, session.difficultyMode == Session.DIFFICULTY_MODE.EASY ? 4 : 6);
                 break;
 
             case 4:

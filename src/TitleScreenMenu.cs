@@ -186,9 +186,9 @@ public class TitleScreenMenu : MonoBehaviour
             mainMenu.GetComponent<GamepadMenu>().buttons[CONTINUE_BUTTON_INDEX].gameObject.GetComponent<Selectable>().interactable = false;
         }
 
-        // DEF means no language has been picked yet, so the language menu replaces the main menu
+        // NOT_SELECTED means no language has been picked yet, so the language menu replaces the main menu
         // on first launch.
-        if (session.settings.currentLanguage == Settings.SupportedLanguage.DEF)
+        if (session.settings.currentLanguage == Settings.SupportedLanguage.NOT_SELECTED)
         {
 
             mainMenu.gameObject.SetActive(false);
@@ -519,14 +519,14 @@ public class TitleScreenMenu : MonoBehaviour
             session.players[0].ClearAllySelection();
             titleText = "ally_selection_p1_one";
             charSelectionMenu.pNum = 0;
-            // With fewer than 2 unlocked allies there is nothing to choose. Every ally known
-            // beyond KNOW_NOTHING is added, and the battle starts at once.
+            // With fewer than 2 unlocked allies there is nothing to choose. Every ally
+            // beyond LOCKED is added, and the battle starts at once.
             if (session.getUnlockedAllyAmount() < 2)
             {
                 // The loop starts at 1, skipping ally type value 0.
                 for (int i = 1; i < session.allyUnlockStatus.Length; i++)
                 {
-                    if (session.allyUnlockStatus[i] > AllyDescriptor.AllyUnlockStatus.KNOW_NOTHING)
+                    if (session.allyUnlockStatus[i] > AllyDescriptor.AllyUnlockStatus.LOCKED)
                     {
                         session.players[0].SelectAlly(session.players[0].initiallySelectedAllies.Count, (AllyDescriptor.AType)i);
                     }
@@ -656,7 +656,7 @@ public class TitleScreenMenu : MonoBehaviour
     {
         MusicHolder.instance.PlayButtonConfirm();
         AllyDescriptor.AType selected = getAllyByIndex(idx);
-        if (selected != AllyDescriptor.AType.NONE && session.allyUnlockStatus[(short)selected] > AllyDescriptor.AllyUnlockStatus.KNOW_NOTHING)
+        if (selected != AllyDescriptor.AType.NONE && session.allyUnlockStatus[(short)selected] > AllyDescriptor.AllyUnlockStatus.LOCKED)
         {
             if (session.isAllyInUse(selected))
             {
@@ -1079,7 +1079,7 @@ public class TitleScreenMenu : MonoBehaviour
     public void HideLanguageSettings()
     {
         // The language menu cannot be closed until a real language is chosen.
-        if (session.settings.currentLanguage != Settings.SupportedLanguage.DEF)
+        if (session.settings.currentLanguage != Settings.SupportedLanguage.NOT_SELECTED)
         {
             languageMenu.gameObject.SetActive(false);
             settings.gameObject.SetActive(true);

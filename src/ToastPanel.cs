@@ -54,7 +54,7 @@ using UnityEngine.UI;
             }
         }
 
-        public void Show(string _text, bool isPositive, bool block = false)
+        public void Show(string _text, bool isPositive = false, bool block = false)
 		{
             this.gameObject.SetActive(true);
             t = 0f;

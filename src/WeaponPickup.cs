@@ -97,7 +97,7 @@ public class WeaponPickup : MonoBehaviour
     /// Resets all per-use state, because pooled pickups come back through Init instead of through
     /// Awake.
     /// </summary>
-    public void Init(OnObjectPickup _pickupCallback, GameObject _pickupPrefab, PickupTooltipUI _pickupUI, string _name, bool _finite, bool _alwaysShow)
+    public void Init(OnObjectPickup _pickupCallback, GameObject _pickupPrefab, PickupTooltipUI _pickupUI, string _name, bool _finite, bool _alwaysShow = false)
     {
         alwaysShow = _alwaysShow;
         sr = GetComponent<SpriteRenderer>();

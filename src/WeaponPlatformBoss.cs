@@ -197,18 +197,18 @@ public class WeaponPlatformBoss : MonoBehaviour
 		AchievementWrapper.Complete(AchievementWrapper.AType.BOSS_3_DEAD);
 
 		lEvents.StartConversation(new ConversationManager.Converastion(
-			lines: new ConversationManager.ConversationLine[] {
+			contents: new ConversationManager.ConversationLine[] {
 				new ConversationManager.ConversationLine(
-					icon: "boss3",
-					charcaterKey: "boss3",
-					displayMessage: "sky_level_1_boss_defeated",
-					activeBgType: DialogBox.ActiveBgType.Dying
+					_portrait_name: "boss3",
+					_header: "boss3",
+					_key: "sky_level_1_boss_defeated",
+					dType: DialogBox.ActiveBgType.Dying
 				),
 				lEvents.GetRandomBossDefeatedLine()
 			},
-			rewireText: false,
-			overridenDialogAction: null,
-			hideHintTutorial : true
+			_slowDown: false,
+			_postcallback: null,
+			_semiTransparent: true
 			), false);
 		StartCoroutine(BossDeathProcess());
 	}

@@ -90,8 +90,8 @@ public class WeaponRegistrator : MonoBehaviour
         // Each active buff multiplies in its speed value, so bonuses stack: a player pickup (0.85)
         // and a 0.8 buff give 0.68.
         for (int i = 0; i < ownerDamageable.activeEffects.Count; i++) {
-            if (ownerDamageable.activeEffects[i].buffType == BuffDebuff.BUFF_TYPE.BUFF) {
-                modifier *= ownerDamageable.activeEffects[i].buffValues[BuffDebuff.VALUE_TYPE.BUFF_SPEED_KEY];
+            if (ownerDamageable.activeEffects[i].buffType == BuffDebuff.TYPE.SHOOTING_SPEED_CHANGE) {
+                modifier *= (float)ownerDamageable.activeEffects[i].buffValues[BuffDebuff.VALUE_TYPE.BUFF_SPEED_KEY];
             }
         }
         return modifier;

@@ -151,8 +151,8 @@ public class DialogBox : MonoBehaviour
         }
     }
 
-    public void Show(string _portraitIndex, string _name, string _plannedText, OnDialogClose _closeAction, bool slowDown, 
-        float post_dialog_delay, ActiveBgType aBgType = ActiveBgType.None, bool semiTransparent = true)
+    public void Show(string _portraitIndex, string _name, string _plannedText, OnDialogClose _closeAction = null, bool slowDown = false, 
+        float post_dialog_delay = 1f, ActiveBgType aBgType = ActiveBgType.None, bool semiTransparent = true)
     {
         MusicHandler.currentHandler.PlayRandomizedAudio(possibleShowSounds, 1f, 1f, 0.5f);
 

@@ -51,7 +51,7 @@ public class ModalQuestionPanel : MonoBehaviour
         
     }
 
-    public void Show(string _desc,string _yestext, string _notext, TooltipClickAction _yesAction, TooltipClickAction _noAction, int pnum, bool _important = true)
+    public void Show(string _desc,string _yestext, string _notext, TooltipClickAction _yesAction, TooltipClickAction _noAction, int pnum = 0, bool _important = true)
     {
         isOpen = true;
         this.gameObject.SetActive(true);

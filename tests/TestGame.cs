@@ -1,0 +1,51 @@
+using System;
+using System.IO;
+using System.Reflection;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Tests
+{
+    // Starts the game as the host does, on a save folder of its own, and runs typed commands.
+    public static class TestGame
+    {
+        static readonly string saveFolder = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "game-tests-" + Environment.ProcessId);
+        static StringWriter output;
+        static Host.Commands commands;
+
+        // A new start of the program; the save folder is emptied first unless keepSave.
+        public static void Start(bool keepSave = false)
+        {
+            if (!keepSave && Directory.Exists(saveFolder)) Directory.Delete(saveFolder, true);
+            Directory.CreateDirectory(saveFolder);
+            Application.persistentDataPath = saveFolder;
+            EngineLoop.Reset();
+            Application.quitRequested = false;
+            Application.openedUrls.Clear();
+            foreach (Type t in typeof(Session).Assembly.GetTypes())
+                foreach (FieldInfo f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
+                    if (!f.IsLiteral && !f.IsInitOnly && t.Namespace == null && !t.ContainsGenericParameters && f.FieldType.IsClass && f.FieldType.Assembly == t.Assembly)
+                        f.SetValue(null, null);
+            Rewired.ReInput.Reset();
+            output = new StringWriter();
+            Debug.logged -= Log;
+            Debug.logged += Log;
+            commands = new Host.Commands(output);
+            Host.Commands.Start(saveFolder, System.IO.Path.Combine(AppContext.BaseDirectory, "Resources"));
+        }
+
+        static void Log(string line) { output.WriteLine(line); }
+
+        // Runs the commands and returns what the console showed meanwhile.
+        public static string Run(params string[] lines)
+        {
+            output.GetStringBuilder().Clear();
+            foreach (var line in lines) commands.Run(line);
+            return output.ToString();
+        }
+
+        public static GameObject Find(string name) { return GameObject.Find(name); }
+    }
+}
