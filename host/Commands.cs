@@ -16,7 +16,7 @@ namespace Host
     //   wait SECONDS               run the game for that much game time (frames of 0.02 s)
     //   show                       the active scene, every active UI text, hp on screen
     //   quit
-    public class Commands
+    public partial class Commands
     {
         readonly TextWriter output;
         public bool quit;
