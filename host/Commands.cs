@@ -94,7 +94,14 @@ namespace Host
                 if (text != null && text.enabled && text.text.Length > 0)
                     output.WriteLine("text " + PathOf(go.transform) + ": " + text.text.Replace("\n", "\\n"));
             }
+            ShowBattle();
+            ShowAudio();
         }
+
+        // The hp of ships and enemies on screen (CommandsBattle.cs) and what the audio sources
+        // play (CommandsAudio.cs).
+        partial void ShowBattle();
+        partial void ShowAudio();
 
         static string PathOf(Transform t)
         {
