@@ -281,6 +281,7 @@ namespace UnityEngine
             }
             if (value is string || type.IsPrimitive || type.IsEnum) return true;
             if (value is Delegate) return engine;
+            if (value is Events.UnityEventBase) return true;
             if (value is Array arr)
             {
                 var copy = Array.CreateInstance(arr.GetType().GetElementType(), arr.Length);
@@ -308,7 +309,8 @@ namespace UnityEngine
             if (engine) return true;
             if (vt.IsDefined(typeof(SerializableAttribute)) && !(value is IDictionary))
             {
-                object copy = Activator.CreateInstance(vt, true);
+                object copy = vt.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
+                    ? Activator.CreateInstance(vt, true) : System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(vt);
                 foreach (var f in vt.GetFields(BindingFlags.Instance | BindingFlags.Public))
                 {
                     if (Copy(f.GetValue(value), f.FieldType, map, false, out object e)) f.SetValue(copy, e);
