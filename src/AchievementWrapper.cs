@@ -1,7 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// Complete does nothing for now, so calls to it have no effect.
+/// Complete hands the achievement on to the one SteamWrapper.
 /// </summary>
 public class AchievementWrapper{
     // ACHIEVEMENTS
@@ -18,6 +18,8 @@ public class AchievementWrapper{
         DEATH_ENDING,
         HAPPY_ENDING
     }
+    private static readonly SteamWrapper steam = new SteamWrapper();
+
     void Start(){}
 
     void Update()
@@ -26,6 +28,6 @@ public class AchievementWrapper{
     }
 
     public static void Complete(AType aType) {
-
+        steam.UnlockAchievement(aType);
     }
 }

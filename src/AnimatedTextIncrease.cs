@@ -50,6 +50,7 @@ public class AnimatedTextIncrease : MonoBehaviour
             if (lastTime <= 0)
             {
                 currentVal = finalVal;
+                RefreshText();
                 if (cb != null)
                 {
                     cb();

@@ -130,6 +130,9 @@ public class BaseLevel1Manager : GenericLevelManager
     
     private void SpawnAds()
     {
+        int y = Random.Range(0, 3);
+        masterLevelManager.SpawnFigherLine(30 + y * 15, 150, 4);
+        masterLevelManager.SpawnFigherLine(210 + y * 15, 150, 4);
     }
     
     private void TriggerMinorSpawn()
@@ -183,8 +186,7 @@ public class BaseLevel1Manager : GenericLevelManager
     
     private void SpawnGreaterRow(bool upper)
     {
-        // Random.Range(0, 1) always returns 0, so only the first case runs.
-        int rowtype = Random.Range(0, 1);
+        int rowtype = Random.Range(0, 2);
         switch(rowtype)
         {
             case 0:

@@ -118,6 +118,9 @@ public class BaseLevel2Manager : GenericLevelManager {
 	}
 
 	private void SpawnAds() {
+		int y = Random.Range(0, 3);
+		masterLevelManager.SpawnFigherLine(30 + y * 15, 150, 4);
+		masterLevelManager.SpawnFigherLine(210 + y * 15, 150, 4);
 	}
 
 	private void TriggerMinorSpawn() {
@@ -153,9 +156,7 @@ public class BaseLevel2Manager : GenericLevelManager {
 	}
 
 	private void SpawnGreaterRow(bool upper) {
-		// The upper bound is exclusive, so this is always 0 and only the targeting enemies are
-		// spawned.
-		int spawnType = Random.Range(0, 1);
+		int spawnType = Random.Range(0, 2);
 		switch (spawnType) {
 			case 0:
 				int spawnAmount = 4 + (session.difficultyMode == Session.DIFFICULTY_MODE.INSANE ? 4 : 0);

@@ -53,7 +53,8 @@ public class ComboNumber : MonoBehaviour
         {
             lifeTime += Time.deltaTime;
             comboText.color = new Color(baseColor.r, baseColor.g, baseColor.b, Mathf.SmoothStep(1, 0, (lifeTime - shrinkTime) / disappearTime));
-            gameObject.SetActive(false);
+            if (lifeTime >= disappearTime + shrinkTime)
+                gameObject.SetActive(false);
         }
     }
 

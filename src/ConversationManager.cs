@@ -96,17 +96,18 @@ public class ConversationManager{
 
         if(xmlDocument != null) {
             XElement data = xmlDocument.Element("data");
-            XElement plot = data.Element("plot");
-            foreach (XElement conversationList in plot.Descendants("conversations")) {
+            foreach (XElement conversationList in data.Descendants("conversations")) {
                 // Ally attribute values must match AType names exactly, or Enum.Parse throws.
                 AllyDescriptor.AType charAlly1 = (AllyDescriptor.AType) Enum.Parse(enumType, conversationList.Attribute("ally1").Value);
                 AllyDescriptor.AType charAlly2 = (AllyDescriptor.AType)Enum.Parse(enumType, conversationList.Attribute("ally2").Value);
                 ConversationProgression progression = new ConversationProgression();
                 ReadConversations(conversationList,ref progression);
+                // Pairs under <banter> fill the banter table, the rest the plot table.
+                ConversationProgression[][] table = conversationList.Parent.Name == "banter" ? banterConversations : plotConversations;
                 // Stores the same progression under both orders of the pair so lookups work either
                 // way round.
-                plotConversations[(int) charAlly1][(int) charAlly2] = progression;
-                plotConversations[(int)charAlly2][(int)charAlly1] = progression;
+                table[(int) charAlly1][(int) charAlly2] = progression;
+                table[(int)charAlly2][(int)charAlly1] = progression;
             }
         }
             
@@ -133,9 +134,7 @@ public class ConversationManager{
 
     public Converastion getCharacterBanter(AllyDescriptor.AType a1, AllyDescriptor.AType a2) {
         if (banterConversations[(int)a1][(int)a2] != null) {
-            // Random.Range with ints excludes the maximum, so the last conversation is never
-            // picked, and a single entry gives Range(0, 0), which returns 0.
-            int randomConversationIndex = banterConversations[(int)a1][(int)a2].conversations.Count - 1;
+            int randomConversationIndex = banterConversations[(int)a1][(int)a2].conversations.Count;
             return banterConversations[(int)a1][(int)a2].conversations[UnityEngine.Random.Range(0, randomConversationIndex)];
         }
         return null;

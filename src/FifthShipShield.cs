@@ -24,8 +24,7 @@ public class FifthShipShield : MonoBehaviour
         this.transform.Rotate(0, 0, 25 * Time.deltaTime);
         lifetime += Time.deltaTime;
 
-        // This starts a new shrink coroutine on every frame between 7 and 8 seconds.
-        if (lifetime > 7)
+        if (lifetime > 7 && lifetime - Time.deltaTime <= 7)
             StartCoroutine(UIUtil.Rescale(this.transform.parent.gameObject, Vector3.zero, 0.9f));
 
         if (lifetime > 8)

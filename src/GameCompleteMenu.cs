@@ -73,7 +73,7 @@ public class GameCompleteMenu : MonoBehaviour
             // unlock count. With an empty array, that count never starts.
             if (k== fadeComponents.Length-1)
             {
-                StartCoroutine(UIUtil.FadeColor(resultText, 2, new Color(0,0,0), fadeComponents[k].color, true, delegate
+                StartCoroutine(UIUtil.FadeColor(fadeComponents[k], 2, new Color(0,0,0), fadeComponents[k].color, true, delegate
                 {
                     MoveIndicators();
                     return;
@@ -81,7 +81,7 @@ public class GameCompleteMenu : MonoBehaviour
                 ));
             } else
             {
-                StartCoroutine(UIUtil.FadeColor(resultText, 2, new Color(0, 0, 0), fadeComponents[k].color, true, null
+                StartCoroutine(UIUtil.FadeColor(fadeComponents[k], 2, new Color(0, 0, 0), fadeComponents[k].color, true, null
                 ));
             }
 

@@ -13,6 +13,7 @@ public class GroundLevel1Manager : GenericLevelManager
 	private float lastMineFieldSpawn = 0;
 
 	public LargeLevelParallaxHolder parallaxHolder;
+	public AudioClip rocketsInbound;
 
 	private void Start()
 	{
@@ -303,5 +304,15 @@ public class GroundLevel1Manager : GenericLevelManager
 	
 	public void SpawnMissiles(int amount)
 	{
+		MusicHandler.currentHandler.PlayAudio(rocketsInbound, 1, 1, 1, true, false);
+		// 700 / (amount + 2) spaces the missiles off both ends of the -350..350 span.
+		float interval = (Mathf.Abs(-350) + 350) / (amount + 2);
+		// One side is chosen for the whole volley.
+		int side = UnityEngine.Random.Range(0, 2);
+		for (int i = 0; i < amount; i++)
+		{
+			masterLevelManager.SpawnStraightMovingShip(masterLevelManager.carrierMissilePrefab, -350 + interval * (i + 1),
+				side == 0 ? -470 : 470, 150, side == 0 ? Quaternion.Euler(0, 0, 0) : Quaternion.Euler(0, 0, 180));
+		}
 	}
 }

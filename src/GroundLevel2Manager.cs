@@ -10,6 +10,7 @@ using UnityEngine;
 public class GroundLevel2Manager : GenericLevelManager
 {
 	public GameObject boxPrefab;
+	public AudioClip rocketsInbound;
 
 	private const float MISSILE_TIME = 16;
 	private float lastMissileSpawn = 0;
@@ -123,11 +124,11 @@ public class GroundLevel2Manager : GenericLevelManager
 		}
 		if (!bossSpawned) // regular minor spawns
 		{
-			// The timer only resets here and starts no spawn.
 			lastMissileSpawn -= Time.deltaTime;
 			if (lastMissileSpawn <= 0)
 			{
 				lastMissileSpawn = MISSILE_TIME;
+				SpawnMissiles(6);
 			}
 			if (masterLevelManager.bigUnits > 0)
 			{
@@ -300,6 +301,20 @@ public class GroundLevel2Manager : GenericLevelManager
 		if (UnityEngine.Random.Range(0, 4) < 2)
 		{
 			masterLevelManager.SpawnStraightMovingShip(masterLevelManager.basicFighterPrefab, -390, upper ? 85 : -85, 120, Quaternion.Euler(0, 0, -90));
+		}
+	}
+
+	public void SpawnMissiles(int amount)
+	{
+		MusicHandler.currentHandler.PlayAudio(rocketsInbound, 1, 1, 1, true, false);
+		// 700 / (amount + 2) spaces the missiles off both ends of the -350..350 span.
+		float interval = (Mathf.Abs(-350) + 350) / (amount + 2);
+		// One side is chosen for the whole volley.
+		int side = UnityEngine.Random.Range(0, 2);
+		for (int i = 0; i < amount; i++)
+		{
+			masterLevelManager.SpawnStraightMovingShip(masterLevelManager.carrierMissilePrefab, -350 + interval * (i + 1),
+				side == 0 ? -470 : 470, 150, side == 0 ? Quaternion.Euler(0, 0, 0) : Quaternion.Euler(0, 0, 180));
 		}
 	}
 }

@@ -113,6 +113,12 @@ public class LaserRay : MonoBehaviour
 
 	public void TurnOff(bool instantly = false)
 	{
+		if (initialScaleSet == false)
+		{
+			// A turn-off before the first turn-on records the full scale first.
+			initialScale = new Vector3(transform.localScale.x, transform.localScale.y);
+			initialScaleSet = true;
+		}
 		turnedOn = false;
 		activeDistance = 0f;
 
@@ -144,8 +150,8 @@ public class LaserRay : MonoBehaviour
 
 		if (initialScaleSet == false)
 		{
-			// Records the full scale on the first turn-on only, because later turn-offs leave the
-			// y scale at zero.
+			// Records the full scale once, here or at an earlier turn-off, because turn-offs leave
+			// the y scale at zero.
 			initialScale = new Vector3(transform.localScale.x, transform.localScale.y);
 			initialScaleSet = true;
 		}

@@ -406,7 +406,7 @@ public class MasterLevelManager : MonoBehaviour
 
             // Assumes every player index has an ally list; a ship registers itself, so the list
             // exists once a ship was instantiated.
-            for (int j = 0; j < allies[i].Count; j++)
+            for (int j = 1; j < allies[i].Count; j++)
             {
                 if (allies[i][j].isActiveAndEnabled)
                 {
@@ -1094,6 +1094,7 @@ public class MasterLevelManager : MonoBehaviour
         if (reducedHp) {
             // Halves the current hp by subtracting half of max hp.
             movement.unitHandler.AdjustHp(-movement.unitHandler.maxhp / 2);
+            movement.unitHandler.maxhp *= 2;
         }
     }
 
@@ -1174,9 +1175,7 @@ public class MasterLevelManager : MonoBehaviour
         switch (count)
         {
             case 1:
-                // Range(1, 4) yields 1 to 3, so case 0 is never chosen and a roll of 3 spawns
-                // nothing.
-                switch (Random.Range(1, 4))
+                switch (Random.Range(0, 3))
                 {
                     case 0:
                         SpawnStraightEnemyMovingShip(shootingBarricadePrefab, 500, 0, 90, 35);

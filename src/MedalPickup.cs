@@ -24,8 +24,8 @@ public class MedalPickup : MonoBehaviour
     {
         this.medalType = _medalType;
         this.GetComponent<SpriteRenderer>().sprite = this.medalSprites[this.medalType];
-        // Score scales with the type. Type 2 gives 300 and type 0 gives 0.
-        this.scoreValue = 150 * (ulong)this.medalType;
+        // Score scales with the type. Type 0 gives 150 and type 2 gives 450.
+        this.scoreValue = 150 * (ulong)(this.medalType + 1);
     }
 
     void Update()

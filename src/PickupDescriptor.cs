@@ -76,12 +76,12 @@ public class PickupDescriptor
 
         {
             PICKUP_TYPE.RELOAD_TIME_SNAKE,
-            new PickupDescriptor( PICKUP_TYPE.RELOAD_TIME_PLAYER, PICKUP_COLOR.GREEN, "pickup_reload_time_snake", "pickup_reload_time_snake_desc")
+            new PickupDescriptor( PICKUP_TYPE.RELOAD_TIME_SNAKE, PICKUP_COLOR.GREEN, "pickup_reload_time_snake", "pickup_reload_time_snake_desc")
         },
 
         {
             PICKUP_TYPE.RELOAD_TIME_PRIEST,
-            new PickupDescriptor( PICKUP_TYPE.RELOAD_TIME_PLAYER, PICKUP_COLOR.GREEN, "pickup_reload_time_priest", "pickup_reload_time_priest_desc")
+            new PickupDescriptor( PICKUP_TYPE.RELOAD_TIME_PRIEST, PICKUP_COLOR.GREEN, "pickup_reload_time_priest", "pickup_reload_time_priest_desc")
         },
 
         {

@@ -108,9 +108,8 @@ public class RailgunEffect : WeaponEffect2DBase
                     for (int i = 0; i < amount; i++)
                     {
                         // Particles near minX keep 75% of their lifetime, and those farther along
-                        // keep up to all of it, so the beam fades from the source end. The divisor
-                        // is maxX, not the span.
-                        particles[i].remainingLifetime *= Mathf.Lerp(0.75f, 1f, (particles[i].position.x - minX) / maxX);
+                        // keep up to all of it, so the beam fades from the source end.
+                        particles[i].remainingLifetime *= Mathf.Lerp(0.75f, 1f, (particles[i].position.x - minX) / (maxX - minX));
                     }
                     ps.SetParticles(particles, amount);
                 }

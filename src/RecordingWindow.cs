@@ -120,7 +120,7 @@ public class RecordingWindow : MonoBehaviour {
 
                 ConversationManager.Converastion conv = ConversationManager.getInstance().getCharProgressionConversation((AllyDescriptor.AType)firstAlly, (AllyDescriptor.AType)secondAlly, page * LINES_PER_PAGE + i);
                 foreach(ConversationManager.ConversationLine CL in conv.lines) {
-                    build += TranslationHandler.Translate(AllyDescriptor.getNameFromPortrait(CL.portrait_name)) + ":" + CL.language_key.Replace("$", "") + "\n";
+                    build += TranslationHandler.Translate(AllyDescriptor.getNameFromPortrait(CL.portrait_name)) + ":" + TranslationHandler.Translate(CL.language_key).Replace("$", "") + "\n";
                 }
             } else {
                 // An empty first slot replaces the whole text, so any earlier slot text is

@@ -117,8 +117,8 @@ public class Session
 
 		if (!loadSuccess)
 		{
-			SetLanguage(Settings.SupportedLanguage.NOT_SELECTED);
 			makeBackup();
+			SetLanguage(Settings.SupportedLanguage.NOT_SELECTED);
 			fullReset();
 		}
 		else
@@ -249,11 +249,11 @@ public class Session
 	{
 		float modifier = 1.0f;
 		if (difficultyMode == Session.DIFFICULTY_MODE.EASY) modifier = 1.5f;
-		if (playerNum >= 0 && playerNum <= currentPlayerAmount)
+		if (playerNum >= 0 && playerNum < currentPlayerAmount)
 		{
 			if (allyType == AllyDescriptor.AType.GENTLEMAN_SNAKE)
 			{
-				if (players[playerNum].selectedPickups.Contains(PickupDescriptor.PICKUP_TYPE.PLUS_PRIEST_DAMAGE)) modifier += 0.25f;
+				if (players[playerNum].selectedPickups.Contains(PickupDescriptor.PICKUP_TYPE.PLUS_SNAKE_DAMAGE)) modifier += 0.25f;
 			}
 			else if (allyType == AllyDescriptor.AType.ALLIGATOR_PRIEST)
 			{

@@ -198,9 +198,7 @@ public class ShipControls : MonoBehaviour
 
     void Update()
     {
-        // This uses the fixed step, not the frame delta, so the refresh interval follows frame
-        // count rather than real time.
-        lastBoundCheck += Time.fixedDeltaTime;
+        lastBoundCheck += Time.deltaTime;
         if (lastBoundCheck > 2)
         {
             RefreshBounds();
@@ -486,18 +484,16 @@ public class ShipControls : MonoBehaviour
             {
                 adjustedMaxSpeed = adjustedMaxSpeed * (1 - ((float)mainShipComponent.activeEffects[i].buffValues[BuffDebuff.VALUE_TYPE.BUFF_SPEED_KEY] * mainShipComponent.activeEffects[i].time) / mainShipComponent.activeEffects[i].maxtime);
             }
-            // This check sits inside the effects loop, so the 0.9 factor is applied once per
-            // active effect and not at all when there are none.
-            if (Session.getInstance().players[playerNum].selectedPickups.Contains(PickupDescriptor.PICKUP_TYPE.HEAVILY_ARMORED))
-            {
-                adjustedMaxSpeed = adjustedMaxSpeed * .9f;
-            }
             if (mainShipComponent.activeEffects[i].buffType == BuffDebuff.TYPE.MOVESPEED_CHANGE_ASSASSIN)
             {
                 // The assassin buff scales speed up by 1 + its value. For example, 0.5 gives 1.5
                 // times speed.
                 adjustedMaxSpeed = (1f + (float)mainShipComponent.activeEffects[i].buffValues[BuffDebuff.VALUE_TYPE.BUFF_SPEED_KEY]) * adjustedMaxSpeed;
             }
+        }
+        if (Session.getInstance().players[playerNum].selectedPickups.Contains(PickupDescriptor.PICKUP_TYPE.HEAVILY_ARMORED))
+        {
+            adjustedMaxSpeed = adjustedMaxSpeed * .9f;
         }
 
         return adjustedMaxSpeed;

@@ -50,7 +50,7 @@ public class SixthPlayerShip : MonoBehaviour
         // from killing them.
         if (lastPing > 2)
         {
-            for (int i = 0; i < lm.allies[sc.playerNum].Count; i++)
+            for (int i = 1; i < lm.allies[sc.playerNum].Count; i++)
             {
                 if (lm.allies[sc.playerNum][i].getHpPercentage() > 0.1f)
                 {

@@ -168,11 +168,12 @@ public class SpaceLevel2Manager : GenericLevelManager
                 else if (canSpawnStrongEnemies())
                 {
                     int spawnOption = UnityEngine.Random.Range(0, 3);
-                    // A 1-in-3 roll gives a meteor field, or an explosive-ship formation when
-                    // maxMeteorFields is 0. This code never decrements maxMeteorFields.
+                    // A 1-in-3 roll gives a meteor field, or an explosive-ship formation once
+                    // maxMeteorFields is used up.
                     if (spawnOption == 0 && maxMeteorFields > 0)
                     {
                         masterLevelManager.SpawnMeteorField();
+                        maxMeteorFields--;
                     }
                     else if (spawnOption == 0)
                     {

@@ -123,8 +123,9 @@ public class SpiderBoss : MonoBehaviour
     {
         AchievementWrapper.Complete(AchievementWrapper.AType.BOSS_7_DEAD);
 
-        // InvokeRepeating by name, so the method name string must match SpawnFighers exactly.
+        // InvokeRepeating by name, so the method name strings must match exactly.
         CancelInvoke("SpawnFighers");
+        CancelInvoke("Charge");
 
         lEvents.StartConversation(new ConversationManager.Converastion(new ConversationManager.ConversationLine[]
                                                                        {

@@ -195,7 +195,7 @@ public class SpriteBackgroundLayer : BackgroundLayerBase {
 	private int GetSpriteIndex()
 	{
 		// Weighted pick. For example, weights 2 and 3 give a total of 5 and values 0 to 4: values
-		// 0 to 2 pick entry 0, and 3 to 4 pick entry 1. If the pick equals the last sprite, the
+		// 0 to 1 pick entry 0, and 2 to 4 pick entry 1. If the pick equals the last sprite, the
 		// next entry is used instead, wrapping to 0. With a single entry, that sprite repeats.
 		int randomValue = UnityEngine.Random.Range (0,totalSpriteWeights);
 		int sum = 0;
@@ -204,7 +204,7 @@ public class SpriteBackgroundLayer : BackgroundLayerBase {
 		for(i = 0; i < spriteEntities.Length; i++)
 		{
 			sum += spriteEntities[i].weight;
-			if(randomValue <= sum)
+			if(randomValue < sum)
 			{
 				if(preventUsingSameSprite && i == lastUsedSprite)
 				{	

@@ -66,8 +66,8 @@ public class SteamWrapper
 	{
 		if (UNLOCKABLE_STEAM_ACHIEVEMENTS.ContainsKey(unlockedAchievement))
 		{
-			// The name is looked up but not yet passed to any Steam call.
 			string text = UNLOCKABLE_STEAM_ACHIEVEMENTS[unlockedAchievement];
+			SteamStandIn.SetAchievement(text);
 		}
 	}
 }

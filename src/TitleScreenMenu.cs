@@ -634,7 +634,7 @@ public class TitleScreenMenu : MonoBehaviour
         }
         else
         {
-            ToastPanel.activeToastPanel.Show("collect_more_medals_to_unlock_ship");
+            ToastPanel.activeToastPanel.Show(TranslationHandler.Translate("collect_more_medals_to_unlock_ship"));
         }
     }
 
@@ -894,7 +894,7 @@ public class TitleScreenMenu : MonoBehaviour
         Vector3 startingPos = introImage.rectTransform.anchoredPosition;
         // The target lowers the image by 3 * 12 / 10 = 3.6 times its height, so the zoom ends
         // centred lower on the sprite.
-        Vector3 targetPos = new Vector3(introImage.rectTransform.anchoredPosition.x, introImage.rectTransform.position.y - introImage.rectTransform.sizeDelta.y * 3f * finalZoom.x / 10f);
+        Vector3 targetPos = new Vector3(introImage.rectTransform.anchoredPosition.x, introImage.rectTransform.anchoredPosition.y - introImage.rectTransform.sizeDelta.y * 3f * finalZoom.x / 10f);
         MusicHandler.currentHandler.PlayAudio(powerUp, 1f, 1f, 1f, true, false);
         bool doorOpen = false;
 
@@ -1027,6 +1027,15 @@ public class TitleScreenMenu : MonoBehaviour
             {
                 bonusUnlockText.text += "\n" + i + ")" + TranslationHandler.Translate(UnlockableDescriptor.UNLOCKABLE_DATA[(UnlockableDescriptor.UNLOCKABLE_TYPE)(short)i].name);
             }
+        }
+        // The progress to the next unlock, worded as the defeat and game-complete menus word it.
+        if (session.currentUnlockableType < UnlockableDescriptor.UNLOCKABLE_TYPE.UNLOCKABLE_AMOUNT)
+        {
+            bonusUnlockText.text += "\n\n" + TranslationHandler.Translate("unlock_status").Replace("{X}", TranslationHandler.Translate(UnlockableDescriptor.UNLOCKABLE_DATA[session.currentUnlockableType + 1].name)).Replace("{Y}", UnlockableDescriptor.getNextUnlockableExp(session.currentUnlockableType).ToString()).Replace("{0}", session.accumulatedUnlockExp.ToString());
+        }
+        else
+        {
+            bonusUnlockText.text += "\n\n" + TranslationHandler.Translate("all_bonuses_unlocked");
         }
         unlockMenu.TurnOff();
         // The unlock window is driven by the same player who was choosing a ship.

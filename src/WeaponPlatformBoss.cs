@@ -200,7 +200,7 @@ public class WeaponPlatformBoss : MonoBehaviour
 			contents: new ConversationManager.ConversationLine[] {
 				new ConversationManager.ConversationLine(
 					_portrait_name: "boss3",
-					_header: "boss3",
+					_header: "oxelg_captain",
 					_key: "sky_level_1_boss_defeated",
 					dType: DialogBox.ActiveBgType.Dying
 				),

@@ -195,6 +195,7 @@ namespace UnityEngine
             coroutines.RemoveAll(c => c.done);
             RunInvokes();
             SendAll("LateUpdate");
+            SendAll("OnRenderObject");
             Renderer.UpdateVisibility();
             foreach (var o in destroyQueue.ToArray()) DestroyNow(o);
             destroyQueue.Clear();

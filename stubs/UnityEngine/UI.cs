@@ -38,6 +38,23 @@ namespace UnityEngine.EventSystems
     public interface IPointerDownHandler : IEventSystemHandler { void OnPointerDown(PointerEventData eventData); }
     public interface IPointerEnterHandler : IEventSystemHandler { void OnPointerEnter(PointerEventData eventData); }
     public interface IPointerExitHandler : IEventSystemHandler { void OnPointerExit(PointerEventData eventData); }
+    public interface ISelectHandler : IEventSystemHandler { void OnSelect(BaseEventData eventData); }
+    public interface IDeselectHandler : IEventSystemHandler { void OnDeselect(BaseEventData eventData); }
+
+    public enum EventTriggerType { PointerEnter, PointerExit, PointerDown, PointerUp, PointerClick, Select = 9, Deselect = 10 }
+
+    // The editor's event trigger: calls the methods wired to an event of its object (here select
+    // and deselect, which the event system sends when the selection moves).
+    public class EventTrigger : MonoBehaviour, ISelectHandler, IDeselectHandler
+    {
+        public class TriggerEvent : UnityEngine.Events.UnityEvent<BaseEventData> { }
+        public class Entry { public EventTriggerType eventID; public TriggerEvent callback = new TriggerEvent(); }
+        public System.Collections.Generic.List<Entry> triggers = new System.Collections.Generic.List<Entry>();
+
+        void Send(EventTriggerType id, BaseEventData data) { foreach (var e in triggers) if (e.eventID == id) e.callback.Invoke(data); }
+        public virtual void OnSelect(BaseEventData eventData) { Send(EventTriggerType.Select, eventData); }
+        public virtual void OnDeselect(BaseEventData eventData) { Send(EventTriggerType.Deselect, eventData); }
+    }
 }
 
 namespace UnityEngine.UI
@@ -66,7 +83,7 @@ namespace UnityEngine.UI
         public int fontSize { get; set; } = 14;
     }
 
-    public class Selectable : UIBehaviour
+    public class Selectable : UIBehaviour, ISelectHandler, IDeselectHandler
     {
         // The selectable that has the focus, as the event system keeps it.
         public static Selectable current { get; private set; }
@@ -77,9 +94,11 @@ namespace UnityEngine.UI
             if (ReferenceEquals(current, this)) return;
             Selectable previous = current;
             current = this;
-            if (previous != null) previous.OnDeselect(new BaseEventData());
+            if (previous != null) foreach (var h in previous.GetComponents<IDeselectHandler>()) h.OnDeselect(new BaseEventData());
+            foreach (var h in GetComponents<ISelectHandler>()) h.OnSelect(new BaseEventData());
         }
 
+        public virtual void OnSelect(BaseEventData eventData) { }
         public virtual void OnDeselect(BaseEventData eventData) { }
     }
 

@@ -1,0 +1,264 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+namespace Tests
+{
+    // The battle core (jobs 11-16) through BattleScene as MasterLevelManager builds it, with the
+    // loadout prepared the way TitleScreenMenu prepares it. The level's own manager is switched off
+    // before its first frame, so only what a test spawns through MasterLevelManager flies.
+    public class BattleTests
+    {
+        static MasterLevelManager Battle(ShipDescriptor.SHIP_TYPE ship, Session.DIFFICULTY_MODE mode, params AllyDescriptor.AType[] allies)
+        {
+            TestGame.Start();
+            TranslationHandler.getInstance().SetLanguage("en");
+            Session s = Session.getInstance();
+            s.settings.playTutorial = false;
+            s.PrepareForGame(1, 0);
+            s.difficultyMode = mode;
+            s.players[0].SelectShip(ship);
+            foreach (var a in allies)
+            {
+                s.allyUnlockStatus[(int)a] = AllyDescriptor.AllyUnlockStatus.UNLOCKED_BASIC;
+                s.players[0].SelectAlly(s.players[0].initiallySelectedAllies.Count, a);
+            }
+            s.players[0].maxCharactersInBattle = allies.Length;
+            EngineLoop.LoadScene("BattleScene");
+            MasterLevelManager.activeManager.activeLevel.enabled = false;
+            TestGame.Run("wait 0.1");
+            return MasterLevelManager.activeManager;
+        }
+
+        static Damageable Ship(MasterLevelManager m) { return m.playerShips[0].GetComponent<Damageable>(); }
+
+        // A still enemy (speed 0) at the given place, facing the ship.
+        static Damageable Enemy(MasterLevelManager m, GameObject prefab, float x, float y)
+        {
+            m.SpawnStraightMovingShip(prefab, x, y, 0, Quaternion.Euler(0, 0, 90));
+            return EngineLoop.Objects().Select(o => o.GetComponent<Damageable>())
+                .Last(d => d != null && !d.isPlayer && d.gameObject.name.StartsWith(prefab.name) && d.gameObject.activeInHierarchy);
+        }
+
+        [Fact]
+        public void ShipFliesInsideTheScreenFiresBurstHitscanAndLaserPicksUpWeaponsAndChangesFormation()
+        {
+            MasterLevelManager m = Battle(ShipDescriptor.SHIP_TYPE.BASIC, Session.DIFFICULTY_MODE.NORMAL, AllyDescriptor.AType.OWL_BRUTE);
+            TestGame.Run("axis Move Vertical 1", "axis Move Horizontal -1", "wait 2", "axis Move Vertical 0", "axis Move Horizontal 0");
+            Vector3 pos = m.playerShips[0].transform.position;
+            Assert.InRange(pos.y, 160, 166);
+            Assert.InRange(pos.x, -306, -300);
+            TestGame.Run("axis Move Vertical -1", "wait 0.54", "axis Move Vertical 0", "axis Move Horizontal 1", "wait 0.34", "axis Move Horizontal 0");
+
+            float y = m.playerShips[0].transform.position.y;
+            Damageable burstTarget = Enemy(m, m.basicFighterPrefab, 150, y);
+            string screen = TestGame.Run("hold Attack", "wait 1", "release Attack", "show");
+            Assert.True(burstTarget.isDead);
+            Assert.Contains("score 7 ", screen);
+
+            // Formation: the owl moves from beside the ship to behind it in a line.
+            TestGame.Run("press Formation Change", "wait 0.5");
+            Vector3 owl = m.allies[0][1].transform.position - m.playerShips[0].transform.position;
+            Assert.InRange(owl.x, -45, -35);
+            Assert.InRange(owl.y, -5, 5);
+
+            // A dropped weapon under the ship is taken with Pickup.
+            m.bonusHandler.CreateRandomWeaponPickup(m.playerShips[0].transform.position.x, m.playerShips[0].transform.position.y);
+            TestGame.Run("wait 0.1", "press Pickup", "wait 0.1");
+            Assert.NotEqual(WeaponDescriptor.WEAPON_TYPE.PLAYER_NORMAL, Session.getInstance().players[0].selectedWeapon);
+            Assert.Contains(m.bonusHandler.droppableWeapons, w => w.GetComponent<WeaponRegistrator>().wType == Session.getInstance().players[0].selectedWeapon);
+
+            // The hitscan ship and the laser ship hurt the enemy in front.
+            foreach (var ship in new[] { ShipDescriptor.SHIP_TYPE.BASIC_ALTERNATIVE, ShipDescriptor.SHIP_TYPE.SHIP_SIX })
+            {
+                m = Battle(ship, Session.DIFFICULTY_MODE.INSANE);
+                Damageable target = Enemy(m, m.tortoiseEnemyPrefab, 100, m.playerShips[0].transform.position.y);
+                TestGame.Run("hold Attack", "wait 1", "release Attack");
+                Assert.InRange(target.getHp(), 1, target.maxhp - 2);
+            }
+        }
+
+        [Fact]
+        public void EachShipsSpecialNeedsItsChargeAndTheBarRefills()
+        {
+            var ships = new[] { ShipDescriptor.SHIP_TYPE.BASIC, ShipDescriptor.SHIP_TYPE.BASIC_ALTERNATIVE, ShipDescriptor.SHIP_TYPE.SHIP_THREE,
+                ShipDescriptor.SHIP_TYPE.SHIP_FOUR, ShipDescriptor.SHIP_TYPE.SHIP_FIVE, ShipDescriptor.SHIP_TYPE.SHIP_SIX };
+            float[] left = { 0, 0, 0, 5, 2.5f, 0 };
+            for (int i = 0; i < ships.Length; i++)
+            {
+                MasterLevelManager m = Battle(ships[i], Session.DIFFICULTY_MODE.NORMAL, AllyDescriptor.AType.ALLIGATOR_PRIEST);
+                Damageable ship = Ship(m), priest = m.allies[0][1];
+                ship.TakeDamage(2);
+                TestGame.Run("wait 1");
+                float x = ship.transform.position.x;
+                TestGame.Run("press Special", "wait 0.1");
+                Assert.InRange(m.specialCharges[0], left[i], left[i] + 0.2f);
+                switch (ships[i])
+                {
+                    case ShipDescriptor.SHIP_TYPE.BASIC:
+                    case ShipDescriptor.SHIP_TYPE.SHIP_SIX:
+                        Assert.True(ship.transform.Find("Shield").gameObject.activeSelf);
+                        break;
+                    case ShipDescriptor.SHIP_TYPE.BASIC_ALTERNATIVE:
+                        Assert.Equal(16, UbhObjectPool.instance.ActiveBulletCount());
+                        break;
+                    case ShipDescriptor.SHIP_TYPE.SHIP_THREE:
+                        Assert.Equal(5, ship.getHp(), 3);
+                        break;
+                    case ShipDescriptor.SHIP_TYPE.SHIP_FOUR:
+                        Assert.InRange(ship.transform.position.x - x, 95, 105);
+                        Assert.True(priest.hasBuff(BuffDebuff.TYPE.INVULNERABLE));
+                        break;
+                    case ShipDescriptor.SHIP_TYPE.SHIP_FIVE:
+                        Assert.Equal(5, EngineLoop.Objects().Count(o => o.name == "FlyingShield(Clone)" && o.activeInHierarchy));
+                        Assert.True(priest.hasBuff(BuffDebuff.TYPE.INVULNERABLE));
+                        break;
+                }
+                float charge = m.specialCharges[0];
+                TestGame.Run("wait 0.5", "press Special", "wait 0.1");
+                Assert.True(m.specialCharges[0] > charge, ships[i] + " used its special without charge");
+                TestGame.Run("wait 10");
+                Assert.True(m.specialCharges[0] >= MasterLevelManager.MAX_CHARGE);
+            }
+        }
+
+        [Fact]
+        public void AlliesFlyInFormationFireAndTheirSpecialsChargeFromHitsAndADeadAllyIsReported()
+        {
+            MasterLevelManager m = Battle(ShipDescriptor.SHIP_TYPE.BASIC, Session.DIFFICULTY_MODE.EASY, AllyDescriptor.AType.OWL_BRUTE, AllyDescriptor.AType.OXELG_SAMURAI);
+            Assert.Equal(3, m.allies[0].Count);
+            TestGame.Run("axis Move Vertical 1", "wait 0.3", "axis Move Vertical 0", "wait 0.5");
+            Vector3 ship = m.playerShips[0].transform.position;
+            Vector3 owl = m.allies[0][1].transform.position - ship, samurai = m.allies[0][2].transform.position - ship;
+            Assert.InRange(owl.x, -25, -15);
+            Assert.InRange(owl.y, 20, 30);
+            Assert.InRange(samurai.y, -30, -20);
+
+            // The owl's bullets heal the weakest friend on each hit; the samurai's charge a salvo.
+            Ship(m).TakeDamage(3);
+            float hp = Ship(m).getHp();
+            Damageable tortoise = Enemy(m, m.tortoiseEnemyPrefab, 120, ship.y);
+            tortoise.maxhp = 1000;
+            tortoise.Init();
+            string log = TestGame.Run("hold Attack", "wait 12", "release Attack");
+            Assert.True(Ship(m).getHp() > hp);
+            Assert.Contains("OXELG!", log);
+
+            Damageable samuraiShip = m.allies[0][2];
+            samuraiShip.TakeDamage(100);
+            string screen = TestGame.Run("wait 1", "show");
+            Assert.DoesNotContain(AllyDescriptor.AType.OXELG_SAMURAI, Session.getInstance().players[0].currentAllies);
+            Assert.Contains(AllyDescriptor.AType.OXELG_SAMURAI, Session.getInstance().players[0].deadAllies);
+            Assert.Equal(2, m.allies[0].Count);
+            Assert.Contains("DialogBox/Name: Samurai", screen);
+        }
+
+        [Fact]
+        public void EnemyFireMinesAndContactHurtTheShipShieldsAndInvulnerabilityHoldAndKillsDropCoins()
+        {
+            MasterLevelManager m = Battle(ShipDescriptor.SHIP_TYPE.BASIC, Session.DIFFICULTY_MODE.NORMAL);
+            Damageable ship = Ship(m);
+            Vector3 at = ship.transform.position;
+
+            Enemy(m, m.shootingFighterPrefab, 200, at.y);
+            string screen = TestGame.Run("wait 3", "show");
+            Assert.True(ship.getHp() < ship.maxhp);
+            Assert.Contains("text Canvas/EffectLayer/Healthbar(Clone)/Percent: ", screen);
+
+            // A shield takes one whole hit; invulnerability takes all.
+            float hp = ship.getHp();
+            ship.AddReplaceBuff(BuffDebuff.TYPE.SHIELDED, new BuffDebuff(BuffDebuff.TYPE.SHIELDED, "", -1));
+            ship.TakeDamage(1);
+            Assert.Equal(hp, ship.getHp());
+            Assert.False(ship.hasBuff(BuffDebuff.TYPE.SHIELDED));
+            ship.AddReplaceBuff(BuffDebuff.TYPE.INVULNERABLE, new BuffDebuff(BuffDebuff.TYPE.INVULNERABLE, "", 1));
+            ship.TakeDamage(1);
+            Assert.Equal(hp, ship.getHp());
+            TestGame.Run("wait 1.1");
+
+            // Right after a hit the ship is invulnerable for a moment.
+            ship.TakeDamage(1);
+            ship.TakeDamage(1);
+            Assert.Equal(hp - 1, ship.getHp());
+
+            // Ramming an enemy and a homing mine each cost hp.
+            hp = ship.getHp();
+            Enemy(m, m.basicFighterPrefab, at.x + 40, at.y);
+            m.SpawnMines(2);
+            TestGame.Run("wait 1");
+            Assert.True(ship.getHp() < hp);
+            hp = ship.getHp();
+            TestGame.Run("wait 8");
+            Assert.True(ship.getHp() < hp);
+
+            // A killed enemy explodes and leaves a coin where it was.
+            Damageable fighter = Enemy(m, m.basicFighterPrefab, 150, 120);
+            fighter.coinDropChance = 1;
+            fighter.TakeDamage(5);
+            TestGame.Run("wait 0.1");
+            Assert.Contains(EngineLoop.Objects(), o => o.name == "Coin(Clone)" && o.activeInHierarchy && (o.transform.position - new Vector3(150, 120)).magnitude < 1);
+            Assert.Contains(EngineLoop.Objects(), o => o.name == "Explosion(Clone)" && o.activeInHierarchy);
+        }
+
+        [Fact]
+        public void KillsCoinsAndMedalsRaiseScoreComboAndShipPartsOnTheHud()
+        {
+            MasterLevelManager m = Battle(ShipDescriptor.SHIP_TYPE.BASIC, Session.DIFFICULTY_MODE.INSANE);
+            Session s = Session.getInstance();
+            Vector3 at = m.playerShips[0].transform.position;
+            Damageable fighter = Enemy(m, m.basicFighterPrefab, 150, at.y);
+            fighter.coinDropChance = 1;
+            string screen = TestGame.Run("hold Attack", "wait 1", "release Attack", "wait 0.5", "show");
+            Assert.Contains("text Canvas/HUD/Score: Score: 10", screen);
+
+            IxnenexPoolManager.Create(m.coinPrefab, at, Quaternion.identity).GetComponent<CoinPickup>().scoreValue = 50;
+            TestGame.Run("wait 0.5");
+            Assert.Equal(110UL, s.currentScore);
+            Assert.Equal(2UL, s.comboMeter);
+
+            short parts = s.partsToUnlockShip[4];
+            IxnenexPoolManager.Create(m.medalPrefab, at, Quaternion.identity).GetComponent<MedalPickup>().Init(1);
+            screen = TestGame.Run("wait 0.5", "show");
+            Assert.Equal(parts - 1, s.partsToUnlockShip[4]);
+            Assert.Equal(110UL + 600 * 2, s.currentScore);
+            Assert.Contains("text Canvas/HUD/Score: Score: 1310", screen);
+            Assert.Contains("text Canvas/HUD/ComboNumber: x" + s.comboMeter, screen);
+            Assert.Contains("text Canvas/HUD/ScoreMeter/Combo: x" + s.comboMeter, screen);
+            Assert.Null(TestGame.Find("ComboNumber") is GameObject g && g.activeInHierarchy ? null : "hidden");
+            TestGame.Run("wait 2");
+            Assert.False(TestGame.Find("ComboNumber")?.activeInHierarchy ?? false);
+        }
+
+        [Fact]
+        public void PauseStopsTimeShowsBonusesOpensSettingsAndQuitsToTheTitleAfterTheQuestion()
+        {
+            MasterLevelManager m = Battle(ShipDescriptor.SHIP_TYPE.BASIC, Session.DIFFICULTY_MODE.NORMAL);
+            Session.getInstance().AddPickUp(0, PickupDescriptor.PICKUP_TYPE.PLUS_HP);
+            Vector3 at = m.playerShips[0].transform.position;
+            string screen = TestGame.Run("press Pause", "wait 0.1", "axis Move Horizontal 1", "wait 0.5", "axis Move Horizontal 0", "show");
+            Assert.Equal(0f, Time.timeScale);
+            Assert.Equal(at.x, m.playerShips[0].transform.position.x, 1);
+            Assert.Contains("text Canvas/PauseWindow/P1Bonuses: <color=red>Player bonus</color>\\n" + TranslationHandler.Translate("pickup_plus_hp"), screen);
+            Assert.Contains("paused", screen);
+
+            TestGame.Run("press Pause", "wait 0.1");
+            Assert.Equal(1f, Time.timeScale);
+            Assert.False(m.pauseWindow.activeSelf);
+
+            // Settings open over the pause menu for this player and close back to it.
+            System.Console.WriteLine(TestGame.Run("press Pause", "wait 0.1", "axis Move Vertical -1", "wait 0.1", "axis Move Vertical 0", "press Attack", "wait 0.1", "show"));
+            Assert.True(TestGame.Find("SettingsPanel").activeInHierarchy);
+            System.Console.WriteLine(m.pauseWindow.activeSelf + " " + Time.timeScale + " " + m.paused);
+            Assert.Equal(Vector3.zero, m.pauseWindow.transform.localScale);
+            TestGame.Run("press Attack", "wait 0.1");
+            Assert.Null(TestGame.Find("SettingsPanel"));
+            Assert.Equal(Vector3.one, m.pauseWindow.transform.localScale);
+
+            // Quit asks first; its second choice is the yes.
+            screen = TestGame.Run("axis Move Vertical -1", "wait 0.1", "axis Move Vertical 0", "press Attack", "wait 0.1", "show");
+            Assert.Contains("text Canvas/ModalQuestionPanel/QuestionText: Quit to the main menu?", screen);
+            string log = TestGame.Run("axis Move Vertical -1", "wait 0.1", "axis Move Vertical 0", "press Attack", "wait 0.2");
+            Assert.Contains("[scene] loading TitleScreen", log);
+        }
+    }
+}
