@@ -384,7 +384,7 @@ namespace Host
             m.tortoiseEnemyPrefab.Add<StraightEnemyMovement>();
             EnemyGun<UbhHoleCircleLockOnShot>(m.tortoiseEnemyPrefab, enemyBullet, 12, 2f);
 
-            m.minePrefab = Enemy("Mine", 1, 8, 5, 0.3f);
+            m.minePrefab = Enemy("Mine", 3, 8, 5, 0.3f);
             m.minePrefab.Add<Mine>();
             m.spaceBaseMine = m.minePrefab;
 

@@ -140,11 +140,9 @@ namespace Host
                 Button<Button>("Settings", window.transform, "menu_settings", pause.OpenSettings),
                 Button<Button>("Quit", window.transform, "menu_quit", pause.ConfirmExit));
 
-            // The settings window's own rows come with the settings panel (SettingsPanel.cs);
-            // here it is opened and closed.
-            GameObject settings = UI("SettingsPanel", canvas, false);
-            pause.activeSettings = settings.Add<SettingsPanel>();
-            Menu(settings, 0, Button<Button>("Back", settings.transform, "menu_back", pause.activeSettings.Close));
+            // The title's settings window (TitleScene.cs). Its language row, bound to a title menu
+            // that never enters this scene, is hidden when opened from the pause menu.
+            pause.activeSettings = BuildSettings(Template(Obj("TitleMenuLink")).Add<TitleScreenMenu>(), canvas);
             return window;
         }
 

@@ -193,7 +193,8 @@ namespace Host
             recordings.rightCharMenu = Grid(right, recordings.GoToAllyChoice, partners);
         }
 
-        // The settings window: one control per setting, each calling SettingsPanel.Apply.
+        // The settings window: one control per setting, each calling SettingsPanel.Apply. The
+        // pause menu builds the same window; its title may be null (no language button to call).
         static SettingsPanel BuildSettings(TitleScreenMenu title, Transform canvas)
         {
             GameObject go = UI("SettingsPanel", canvas, false);
@@ -217,7 +218,7 @@ namespace Host
             panel.dialogueSlowdown = Check("settings_dialogue_slowdown", t, panel);
             panel.deathAnimation = Check("settings_death_animation", t, panel);
             panel.accessibility = Check("settings_accessibility", t, panel);
-            Button languageButton = Button<Button>("Language", t, "settings_language", title.ShowLanguageSettings);
+            Button languageButton = Button<Button>("Language", t, "settings_language", title != null ? title.ShowLanguageSettings : null);
             panel.languageButton = languageButton.gameObject;
             panel.menu = Back(Menu(options, 0,
                 panel.musicOn, panel.musicVolume, panel.soundOn, panel.soundVolume, panel.screenshake, panel.screenshakeAmount,

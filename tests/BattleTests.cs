@@ -114,9 +114,9 @@ namespace Tests
                         Assert.True(priest.hasBuff(BuffDebuff.TYPE.INVULNERABLE));
                         break;
                 }
-                float charge = m.specialCharges[0];
-                TestGame.Run("wait 0.5", "press Special", "wait 0.1");
-                Assert.True(m.specialCharges[0] > charge, ships[i] + " used its special without charge");
+                m.specialCharges[0] = 1;
+                TestGame.Run("press Special", "wait 0.1");
+                Assert.True(m.specialCharges[0] > 1, ships[i] + " used its special without charge");
                 TestGame.Run("wait 10");
                 Assert.True(m.specialCharges[0] >= MasterLevelManager.MAX_CHARGE);
             }
@@ -137,9 +137,12 @@ namespace Tests
             // The owl's bullets heal the weakest friend on each hit; the samurai's charge a salvo.
             Ship(m).TakeDamage(3);
             float hp = Ship(m).getHp();
-            Damageable tortoise = Enemy(m, m.tortoiseEnemyPrefab, 120, ship.y);
-            tortoise.maxhp = 1000;
-            tortoise.Init();
+            foreach (float y in new[] { owl.y, samurai.y })
+            {
+                Damageable tortoise = Enemy(m, m.tortoiseEnemyPrefab, 120, ship.y + y);
+                tortoise.maxhp = 1000;
+                tortoise.Init();
+            }
             string log = TestGame.Run("hold Attack", "wait 12", "release Attack");
             Assert.True(Ship(m).getHp() > hp);
             Assert.Contains("OXELG!", log);
@@ -158,14 +161,11 @@ namespace Tests
         {
             MasterLevelManager m = Battle(ShipDescriptor.SHIP_TYPE.BASIC, Session.DIFFICULTY_MODE.NORMAL);
             Damageable ship = Ship(m);
+            ship.AdjustHp(20);
             Vector3 at = ship.transform.position;
 
-            Enemy(m, m.shootingFighterPrefab, 200, at.y);
-            string screen = TestGame.Run("wait 3", "show");
-            Assert.True(ship.getHp() < ship.maxhp);
-            Assert.Contains("text Canvas/EffectLayer/Healthbar(Clone)/Percent: ", screen);
-
-            // A shield takes one whole hit; invulnerability takes all.
+            // A shield takes one whole hit; invulnerability takes all; right after a hit the ship
+            // is invulnerable for a moment.
             float hp = ship.getHp();
             ship.AddReplaceBuff(BuffDebuff.TYPE.SHIELDED, new BuffDebuff(BuffDebuff.TYPE.SHIELDED, "", -1));
             ship.TakeDamage(1);
@@ -175,21 +175,23 @@ namespace Tests
             ship.TakeDamage(1);
             Assert.Equal(hp, ship.getHp());
             TestGame.Run("wait 1.1");
-
-            // Right after a hit the ship is invulnerable for a moment.
             ship.TakeDamage(1);
             ship.TakeDamage(1);
             Assert.Equal(hp - 1, ship.getHp());
 
-            // Ramming an enemy and a homing mine each cost hp.
+            // Ramming an enemy, a homing mine and enemy fire each cost hp; the health bar shows.
             hp = ship.getHp();
-            Enemy(m, m.basicFighterPrefab, at.x + 40, at.y);
+            m.SpawnStraightMovingShip(m.basicFighterPrefab, at.x + 100, at.y, 100, Quaternion.Euler(0, 0, 90));
+            TestGame.Run("wait 1.5");
+            Assert.Equal(hp - 1, ship.getHp());
             m.SpawnMines(2);
-            TestGame.Run("wait 1");
-            Assert.True(ship.getHp() < hp);
+            TestGame.Run("wait 11");
+            Assert.True(ship.getHp() < hp - 1);
             hp = ship.getHp();
-            TestGame.Run("wait 8");
+            Enemy(m, m.shootingFighterPrefab, 200, at.y);
+            string screen = TestGame.Run("wait 4.5", "show");
             Assert.True(ship.getHp() < hp);
+            Assert.Contains("text Canvas/EffectLayer/Healthbar(Clone)/Percent: ", screen);
 
             // A killed enemy explodes and leaves a coin where it was.
             Damageable fighter = Enemy(m, m.basicFighterPrefab, 150, 120);
@@ -246,11 +248,10 @@ namespace Tests
             Assert.False(m.pauseWindow.activeSelf);
 
             // Settings open over the pause menu for this player and close back to it.
-            System.Console.WriteLine(TestGame.Run("press Pause", "wait 0.1", "axis Move Vertical -1", "wait 0.1", "axis Move Vertical 0", "press Attack", "wait 0.1", "show"));
+            TestGame.Run("press Pause", "wait 0.1", "axis Move Vertical -1", "wait 0.1", "axis Move Vertical 0", "press Attack", "wait 0.1");
             Assert.True(TestGame.Find("SettingsPanel").activeInHierarchy);
-            System.Console.WriteLine(m.pauseWindow.activeSelf + " " + Time.timeScale + " " + m.paused);
             Assert.Equal(Vector3.zero, m.pauseWindow.transform.localScale);
-            TestGame.Run("press Attack", "wait 0.1");
+            TestGame.Run("press Special", "wait 0.1");
             Assert.Null(TestGame.Find("SettingsPanel"));
             Assert.Equal(Vector3.one, m.pauseWindow.transform.localScale);
 

@@ -178,7 +178,7 @@ namespace Tests
             Move("Horizontal", 1, 2);
             string screen = Press() + TestGame.Run("show");
             Assert.Contains("1)The last technology:Small laser", screen);
-            Assert.Contains("Priest heals more of " + UnlockableDescriptor.getNextUnlockableExp(UnlockableDescriptor.UNLOCKABLE_TYPE.LASER_SMALL) + " parts (1000)", screen);
+            Assert.Contains("Next unlock: Priest heals more (1000 / " + UnlockableDescriptor.getNextUnlockableExp(UnlockableDescriptor.UNLOCKABLE_TYPE.LASER_SMALL) + ")", screen);
             Press("Special");
             Assert.NotNull(TestGame.Find("ShipMenu"));
             Assert.Null(TestGame.Find("UnlockWindow"));
