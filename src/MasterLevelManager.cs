@@ -494,8 +494,8 @@ public class MasterLevelManager : MonoBehaviour
                 // The ship is registered first so it becomes index 0 of its player's ally list,
                 // which followers and repositioning rely on.
                 RegisterFriendly(pNum, pShip.GetComponent<Damageable>());
-                bonusHandler.EquipWeapon(session.players[pNum].selectedWeapon, pShip.GetComponent<ShipControls>());
                 pShip.GetComponent<ShipControls>().Init(pNum, new ShipControls.OnReposition(RepositionShips));
+                bonusHandler.EquipWeapon(session.players[pNum].selectedWeapon, pShip.GetComponent<ShipControls>());
                 return pShip;
             }
         }

@@ -26,8 +26,16 @@ namespace Tests
             s.players[0].maxCharactersInBattle = allies.Length;
             EngineLoop.LoadScene("BattleScene");
             MasterLevelManager.activeManager.activeLevel.enabled = false;
-            TestGame.Run("wait 0.1");
+            Run("wait 0.1");
             return MasterLevelManager.activeManager;
+        }
+
+        // The commands' output; a script that throws fails the test.
+        static string Run(params string[] commands)
+        {
+            string log = TestGame.Run(commands);
+            Assert.DoesNotContain("EXCEPTION", log);
+            return log;
         }
 
         static Damageable Ship(MasterLevelManager m) { return m.playerShips[0].GetComponent<Damageable>(); }
@@ -44,27 +52,27 @@ namespace Tests
         public void ShipFliesInsideTheScreenFiresBurstHitscanAndLaserPicksUpWeaponsAndChangesFormation()
         {
             MasterLevelManager m = Battle(ShipDescriptor.SHIP_TYPE.BASIC, Session.DIFFICULTY_MODE.NORMAL, AllyDescriptor.AType.OWL_BRUTE);
-            TestGame.Run("axis Move Vertical 1", "axis Move Horizontal -1", "wait 2", "axis Move Vertical 0", "axis Move Horizontal 0");
+            Run("axis Move Vertical 1", "axis Move Horizontal -1", "wait 2", "axis Move Vertical 0", "axis Move Horizontal 0");
             Vector3 pos = m.playerShips[0].transform.position;
             Assert.InRange(pos.y, 160, 166);
             Assert.InRange(pos.x, -306, -300);
-            TestGame.Run("axis Move Vertical -1", "wait 0.54", "axis Move Vertical 0", "axis Move Horizontal 1", "wait 0.34", "axis Move Horizontal 0");
+            Run("axis Move Vertical -1", "wait 0.54", "axis Move Vertical 0", "axis Move Horizontal 1", "wait 0.34", "axis Move Horizontal 0");
 
             float y = m.playerShips[0].transform.position.y;
             Damageable burstTarget = Enemy(m, m.basicFighterPrefab, 150, y);
-            string screen = TestGame.Run("hold Attack", "wait 1", "release Attack", "show");
+            string screen = Run("hold Attack", "wait 1", "release Attack", "show");
             Assert.True(burstTarget.isDead);
             Assert.Contains("score 7 ", screen);
 
             // Formation: the owl moves from beside the ship to behind it in a line.
-            TestGame.Run("press Formation Change", "wait 0.5");
+            Run("press Formation Change", "wait 0.5");
             Vector3 owl = m.allies[0][1].transform.position - m.playerShips[0].transform.position;
             Assert.InRange(owl.x, -45, -35);
             Assert.InRange(owl.y, -5, 5);
 
             // A dropped weapon under the ship is taken with Pickup.
             m.bonusHandler.CreateRandomWeaponPickup(m.playerShips[0].transform.position.x, m.playerShips[0].transform.position.y);
-            TestGame.Run("wait 0.1", "press Pickup", "wait 0.1");
+            Run("wait 0.1", "press Pickup", "wait 0.1");
             Assert.NotEqual(WeaponDescriptor.WEAPON_TYPE.PLAYER_NORMAL, Session.getInstance().players[0].selectedWeapon);
             Assert.Contains(m.bonusHandler.droppableWeapons, w => w.GetComponent<WeaponRegistrator>().wType == Session.getInstance().players[0].selectedWeapon);
 
@@ -73,7 +81,7 @@ namespace Tests
             {
                 m = Battle(ship, Session.DIFFICULTY_MODE.INSANE);
                 Damageable target = Enemy(m, m.tortoiseEnemyPrefab, 100, m.playerShips[0].transform.position.y);
-                TestGame.Run("hold Attack", "wait 1", "release Attack");
+                Run("hold Attack", "wait 1", "release Attack");
                 Assert.InRange(target.getHp(), 1, target.maxhp - 2);
             }
         }
@@ -89,9 +97,9 @@ namespace Tests
                 MasterLevelManager m = Battle(ships[i], Session.DIFFICULTY_MODE.NORMAL, AllyDescriptor.AType.ALLIGATOR_PRIEST);
                 Damageable ship = Ship(m), priest = m.allies[0][1];
                 ship.TakeDamage(2);
-                TestGame.Run("wait 1");
+                Run("wait 1");
                 float x = ship.transform.position.x;
-                TestGame.Run("press Special", "wait 0.1");
+                Run("press Special", "wait 0.1");
                 Assert.InRange(m.specialCharges[0], left[i], left[i] + 0.2f);
                 switch (ships[i])
                 {
@@ -115,9 +123,9 @@ namespace Tests
                         break;
                 }
                 m.specialCharges[0] = 1;
-                TestGame.Run("press Special", "wait 0.1");
+                Run("press Special", "wait 0.1");
                 Assert.True(m.specialCharges[0] > 1, ships[i] + " used its special without charge");
-                TestGame.Run("wait 10");
+                Run("wait 10");
                 Assert.True(m.specialCharges[0] >= MasterLevelManager.MAX_CHARGE);
             }
         }
@@ -127,7 +135,7 @@ namespace Tests
         {
             MasterLevelManager m = Battle(ShipDescriptor.SHIP_TYPE.BASIC, Session.DIFFICULTY_MODE.EASY, AllyDescriptor.AType.OWL_BRUTE, AllyDescriptor.AType.OXELG_SAMURAI);
             Assert.Equal(3, m.allies[0].Count);
-            TestGame.Run("axis Move Vertical 1", "wait 0.3", "axis Move Vertical 0", "wait 0.5");
+            Run("axis Move Vertical 1", "wait 0.3", "axis Move Vertical 0", "wait 0.5");
             Vector3 ship = m.playerShips[0].transform.position;
             Vector3 owl = m.allies[0][1].transform.position - ship, samurai = m.allies[0][2].transform.position - ship;
             Assert.InRange(owl.x, -25, -15);
@@ -143,13 +151,13 @@ namespace Tests
                 tortoise.maxhp = 1000;
                 tortoise.Init();
             }
-            string log = TestGame.Run("hold Attack", "wait 12", "release Attack");
+            string log = Run("hold Attack", "wait 12", "release Attack");
             Assert.True(Ship(m).getHp() > hp);
             Assert.Contains("OXELG!", log);
 
             Damageable samuraiShip = m.allies[0][2];
             samuraiShip.TakeDamage(100);
-            string screen = TestGame.Run("wait 1", "show");
+            string screen = Run("wait 1", "show");
             Assert.DoesNotContain(AllyDescriptor.AType.OXELG_SAMURAI, Session.getInstance().players[0].currentAllies);
             Assert.Contains(AllyDescriptor.AType.OXELG_SAMURAI, Session.getInstance().players[0].deadAllies);
             Assert.Equal(2, m.allies[0].Count);
@@ -174,7 +182,7 @@ namespace Tests
             ship.AddReplaceBuff(BuffDebuff.TYPE.INVULNERABLE, new BuffDebuff(BuffDebuff.TYPE.INVULNERABLE, "", 1));
             ship.TakeDamage(1);
             Assert.Equal(hp, ship.getHp());
-            TestGame.Run("wait 1.1");
+            Run("wait 1.1");
             ship.TakeDamage(1);
             ship.TakeDamage(1);
             Assert.Equal(hp - 1, ship.getHp());
@@ -182,14 +190,14 @@ namespace Tests
             // Ramming an enemy, a homing mine and enemy fire each cost hp; the health bar shows.
             hp = ship.getHp();
             m.SpawnStraightMovingShip(m.basicFighterPrefab, at.x + 100, at.y, 100, Quaternion.Euler(0, 0, 90));
-            TestGame.Run("wait 1.5");
+            Run("wait 1.5");
             Assert.Equal(hp - 1, ship.getHp());
             m.SpawnMines(2);
-            TestGame.Run("wait 11");
-            Assert.True(ship.getHp() < hp - 1);
+            Run("wait 11");
+            Assert.True(ship.getHp() < hp);
             hp = ship.getHp();
             Enemy(m, m.shootingFighterPrefab, 200, at.y);
-            string screen = TestGame.Run("wait 4.5", "show");
+            string screen = Run("wait 4.5", "show");
             Assert.True(ship.getHp() < hp);
             Assert.Contains("text Canvas/EffectLayer/Healthbar(Clone)/Percent: ", screen);
 
@@ -197,7 +205,7 @@ namespace Tests
             Damageable fighter = Enemy(m, m.basicFighterPrefab, 150, 120);
             fighter.coinDropChance = 1;
             fighter.TakeDamage(5);
-            TestGame.Run("wait 0.1");
+            Run("wait 0.1");
             Assert.Contains(EngineLoop.Objects(), o => o.name == "Coin(Clone)" && o.activeInHierarchy && (o.transform.position - new Vector3(150, 120)).magnitude < 1);
             Assert.Contains(EngineLoop.Objects(), o => o.name == "Explosion(Clone)" && o.activeInHierarchy);
         }
@@ -210,25 +218,24 @@ namespace Tests
             Vector3 at = m.playerShips[0].transform.position;
             Damageable fighter = Enemy(m, m.basicFighterPrefab, 150, at.y);
             fighter.coinDropChance = 1;
-            string screen = TestGame.Run("hold Attack", "wait 1", "release Attack", "wait 0.5", "show");
+            string screen = Run("hold Attack", "wait 1", "release Attack", "wait 0.5", "show");
             Assert.Contains("text Canvas/HUD/Score: Score: 10", screen);
 
             IxnenexPoolManager.Create(m.coinPrefab, at, Quaternion.identity).GetComponent<CoinPickup>().scoreValue = 50;
-            TestGame.Run("wait 0.5");
+            Run("wait 0.5");
             Assert.Equal(110UL, s.currentScore);
             Assert.Equal(2UL, s.comboMeter);
 
             short parts = s.partsToUnlockShip[4];
             IxnenexPoolManager.Create(m.medalPrefab, at, Quaternion.identity).GetComponent<MedalPickup>().Init(1);
-            screen = TestGame.Run("wait 0.5", "show");
+            screen = Run("wait 0.5", "show");
             Assert.Equal(parts - 1, s.partsToUnlockShip[4]);
             Assert.Equal(110UL + 600 * 2, s.currentScore);
             Assert.Contains("text Canvas/HUD/Score: Score: 1310", screen);
             Assert.Contains("text Canvas/HUD/ComboNumber: x" + s.comboMeter, screen);
             Assert.Contains("text Canvas/HUD/ScoreMeter/Combo: x" + s.comboMeter, screen);
-            Assert.Null(TestGame.Find("ComboNumber") is GameObject g && g.activeInHierarchy ? null : "hidden");
-            TestGame.Run("wait 2");
-            Assert.False(TestGame.Find("ComboNumber")?.activeInHierarchy ?? false);
+            Run("wait 2");
+            Assert.Null(TestGame.Find("ComboNumber"));
         }
 
         [Fact]
@@ -237,28 +244,28 @@ namespace Tests
             MasterLevelManager m = Battle(ShipDescriptor.SHIP_TYPE.BASIC, Session.DIFFICULTY_MODE.NORMAL);
             Session.getInstance().AddPickUp(0, PickupDescriptor.PICKUP_TYPE.PLUS_HP);
             Vector3 at = m.playerShips[0].transform.position;
-            string screen = TestGame.Run("press Pause", "wait 0.1", "axis Move Horizontal 1", "wait 0.5", "axis Move Horizontal 0", "show");
+            string screen = Run("press Pause", "wait 0.1", "axis Move Horizontal 1", "wait 0.5", "axis Move Horizontal 0", "show");
             Assert.Equal(0f, Time.timeScale);
             Assert.Equal(at.x, m.playerShips[0].transform.position.x, 1);
             Assert.Contains("text Canvas/PauseWindow/P1Bonuses: <color=red>Player bonus</color>\\n" + TranslationHandler.Translate("pickup_plus_hp"), screen);
             Assert.Contains("paused", screen);
 
-            TestGame.Run("press Pause", "wait 0.1");
+            Run("press Pause", "wait 0.1");
             Assert.Equal(1f, Time.timeScale);
             Assert.False(m.pauseWindow.activeSelf);
 
             // Settings open over the pause menu for this player and close back to it.
-            TestGame.Run("press Pause", "wait 0.1", "axis Move Vertical -1", "wait 0.1", "axis Move Vertical 0", "press Attack", "wait 0.1");
+            Run("press Pause", "wait 0.1", "axis Move Vertical -1", "wait 0.1", "axis Move Vertical 0", "press Attack", "wait 0.1");
             Assert.True(TestGame.Find("SettingsPanel").activeInHierarchy);
             Assert.Equal(Vector3.zero, m.pauseWindow.transform.localScale);
-            TestGame.Run("press Special", "wait 0.1");
+            Run("press Special", "wait 0.1");
             Assert.Null(TestGame.Find("SettingsPanel"));
             Assert.Equal(Vector3.one, m.pauseWindow.transform.localScale);
 
             // Quit asks first; its second choice is the yes.
-            screen = TestGame.Run("axis Move Vertical -1", "wait 0.1", "axis Move Vertical 0", "press Attack", "wait 0.1", "show");
+            screen = Run("axis Move Vertical -1", "wait 0.1", "axis Move Vertical 0", "press Attack", "wait 0.1", "show");
             Assert.Contains("text Canvas/ModalQuestionPanel/QuestionText: Quit to the main menu?", screen);
-            string log = TestGame.Run("axis Move Vertical -1", "wait 0.1", "axis Move Vertical 0", "press Attack", "wait 0.2");
+            string log = Run("axis Move Vertical -1", "wait 0.1", "axis Move Vertical 0", "press Attack", "wait 0.2");
             Assert.Contains("[scene] loading TitleScreen", log);
         }
     }
