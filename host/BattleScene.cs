@@ -142,7 +142,7 @@ namespace Host
 
             // The title's settings window (TitleScene.cs). Its language row, bound to a title menu
             // that never enters this scene, is hidden when opened from the pause menu.
-            pause.activeSettings = BuildSettings(Template(Obj("TitleMenuLink")).Add<TitleScreenMenu>(), canvas);
+            pause.activeSettings = BuildSettings(null, canvas);
             return window;
         }
 
@@ -223,21 +223,15 @@ namespace Host
             question.activeMenu = Menu(UI("Choices", modal.transform), 0, question.yesButton, question.noButton);
         }
 
-        // The eight levels and the tutorial, each with its manager wired to the battle core; the
-        // level's own prefabs and numbers are set on it where the level is built. Levels whose
-        // manager is not written yet carry the plain GenericLevelManager, which spawns nothing.
+        // The eight levels and the tutorial, each with its manager wired to the battle core; each
+        // level's own prefabs and numbers are set where that level is built (BattleLevels*.cs,
+        // BattleStory.cs).
         static void Levels(MasterLevelManager master, LevelEvents events)
         {
-            master.gameLevels = new[] {
-                Level<GenericLevelManager>("SpaceLevel1", master, events),
-                Level<SpaceLevel2Manager>("SpaceLevel2", master, events),
-                Level<SkyLevel1Manager>("SkyLevel1", master, events),
-                Level<SkyLevel2Manager>("SkyLevel2", master, events),
-                Level<GroundLevel1Manager>("GroundLevel1", master, events),
-                Level<GroundLevel2Manager>("GroundLevel2", master, events),
-                Level<BaseLevel1Manager>("BaseLevel1", master, events),
-                Level<BaseLevel2Manager>("BaseLevel2", master, events) };
-            master.tutorialLevel = Level<GenericLevelManager>("Tutorial", master, events);
+            master.gameLevels = new GameObject[8];
+            SpaceSkyLevels(master, events);
+            GroundBaseLevels(master, events);
+            master.tutorialLevel = TutorialLevel(master, events);
         }
 
         static GameObject Level<T>(string name, MasterLevelManager master, LevelEvents events) where T : GenericLevelManager, new()
