@@ -359,34 +359,93 @@ namespace Host
             ctrl.m_shotList.Add(new UbhShotInfo(shot, delay));
         }
 
+        static GameObject enemyBullet;
+
+        // A gun part of a boss or platform: a child that fires at the nearest "Player" on its own.
+        static GameObject EnemyGunPart<S>(string name, Transform parent, int bullets, float delay, bool active = true) where S : UbhBaseShot, new()
+        {
+            GameObject go = Obj(name, parent, active);
+            EnemyGun<S>(go, enemyBullet, bullets, delay);
+            return go;
+        }
+
+        // A hittable part of a boss or platform: its own hull and collider, not counted as a unit.
+        static Damageable Part(string name, Transform parent, float hp, float radius)
+        {
+            Damageable d = Hull(Body(name, parent, Layers.Enemies, radius), hp, false);
+            d.countsAsUnit = false;
+            d.immovable = true;
+            return d;
+        }
+
+        static GameObject Mover<T>(GameObject go) where T : MonoBehaviour, new() { go.Add<T>(); return go; }
+
+        // The enemy prefabs every level shares and the six paths that path followers fly.
         static void Enemies(MasterLevelManager m)
         {
-            GameObject enemyBullet = Bullet<DamagingBullet>("EnemyBullet", Layers.EnemyBullets, 1);
+            enemyBullet = Bullet<DamagingBullet>("EnemyBullet", Layers.EnemyBullets, 1);
 
-            m.basicFighterPrefab = Enemy("BasicFighter", 2, 10, 5, 0.5f);
-            m.basicFighterPrefab.Add<StraightEnemyMovement>();
+            m.basicFighterPrefab = Mover<StraightEnemyMovement>(Enemy("BasicFighter", 2, 10, 5, 0.5f));
 
-            m.shootingFighterPrefab = Enemy("ShootingFighter", 3, 10, 10, 0.6f);
-            m.shootingFighterPrefab.Add<StraightEnemyMovement>();
+            m.shootingFighterPrefab = Mover<StraightEnemyMovement>(Enemy("ShootingFighter", 3, 10, 10, 0.6f));
             EnemyGun<UbhLinearLockOnShot>(m.shootingFighterPrefab, enemyBullet, 2, 1.5f);
 
-            m.basicSinFighter = Enemy("SinFighter", 2, 10, 5, 0.5f);
-            m.basicSinFighter.Add<SinEnemyMovement>();
+            m.basicSinFighter = Mover<SinEnemyMovement>(Enemy("SinFighter", 2, 10, 5, 0.5f));
 
-            m.stoppingShootingFighter = Enemy("StoppingShootingFighter", 4, 10, 10, 0.6f);
-            m.stoppingShootingFighter.Add<SinEnemyMovement>();
+            m.stoppingShootingFighter = Mover<StraightEnemyMovement>(Enemy("StoppingShootingFighter", 4, 10, 10, 0.6f));
             EnemyGun<UbhSpreadNwayLockOnShot>(m.stoppingShootingFighter, enemyBullet, 3, 2f);
 
-            m.transportPrefab = Enemy("Transport", 15, 20, 50, 1, true);
-            m.transportPrefab.Add<StraightEnemyMovement>();
+            m.transportPrefab = Mover<StraightEnemyMovement>(Enemy("Transport", 15, 20, 50, 1, true));
 
-            m.tortoiseEnemyPrefab = Enemy("Tortoise", 20, 22, 40, 1, true);
-            m.tortoiseEnemyPrefab.Add<StraightEnemyMovement>();
+            m.tortoiseEnemyPrefab = Mover<StraightEnemyMovement>(Enemy("Tortoise", 20, 22, 40, 1, true));
             EnemyGun<UbhHoleCircleLockOnShot>(m.tortoiseEnemyPrefab, enemyBullet, 12, 2f);
 
-            m.minePrefab = Enemy("Mine", 3, 8, 5, 0.3f);
-            m.minePrefab.Add<Mine>();
-            m.spaceBaseMine = m.minePrefab;
+            m.minePrefab = Mover<Mine>(Enemy("Mine", 3, 8, 5, 0.3f));
+            m.spaceBaseMine = Mover<StraightMovingMine>(Enemy("SpaceBaseMine", 3, 8, 5, 0.3f));
+
+            m.redMeteorPrefab = Mover<StraightEnemyMovement>(Enemy("RedMeteor", 4, 14, 5, 0.2f));
+            m.blueMeteorPrefab = Mover<StraightEnemyMovement>(Enemy("BlueMeteor", 2, 12, 5, 0.2f));
+
+            m.rhinoPrefab = Mover<SinEnemyMovement>(Enemy("Rhino", 12, 18, 30, 1, true));
+            EnemyGun<UbhSpreadNwayLockOnShot>(m.rhinoPrefab, enemyBullet, 3, 1f);
+            m.waypointFollowerRhino = Mover<WaypointFollower>(Enemy("PathRhino", 12, 18, 30, 1));
+            EnemyGun<UbhSpreadNwayLockOnShot>(m.waypointFollowerRhino, enemyBullet, 3, 1f);
+            m.waypointFollowerNonShootingFighterPrefab = Mover<WaypointFollower>(Enemy("PathFighter", 2, 10, 5, 0.5f));
+            m.waypointFollowerShootingFighterPrefab = Mover<WaypointFollower>(Enemy("PathShootingFighter", 3, 10, 10, 0.6f));
+            EnemyGun<UbhLinearLockOnShot>(m.waypointFollowerShootingFighterPrefab, enemyBullet, 1, 1.5f);
+
+            m.razorShipPrefab = Mover<RotatingRazor>(Enemy("RazorShip", 6, 12, 15, 0.6f));
+
+            m.explosiveShipPrefab = Mover<StraightEnemyMovement>(Enemy("ExplosiveShip", 3, 12, 10, 0.5f));
+            GameObject dispenser = Template(Obj("BulletDispenser"));
+            EnemyGun<UbhHoleCircleShot>(dispenser, enemyBullet, 8, 0);
+            dispenser.GetComponent<UbhShotCtrl>().m_loop = false;
+            m.explosiveShipPrefab.Add<ExplosiveEnemy>().bulletDispenserPrefab = dispenser;
+            m.blockingShipPrefab = Mover<StraightEnemyMovement>(Enemy("BlockingShip", 30, 16, 10, 0.5f));
+
+            m.carrierMissilePrefab = Mover<StraightEnemyMovement>(Enemy("CarrierMissile", 1, 6, 2, 0));
+            m.carrierMissilePrefab.tag = "missile";
+
+            m.targetingEnemyPrefab = Enemy("TargetingEnemy", 3, 10, 10, 0.5f);
+            m.targetingEnemyPrefab.Add<TargetingEnemy>().exhaust = Obj("Exhaust", m.targetingEnemyPrefab.transform);
+            m.targetingEnemyPrefab.GetComponent<TargetingEnemy>().turnPerSecond = 180;
+
+            // Guard ship: the hull opens to fire when both turrets are down, then burns out.
+            m.guardShipPrefab = Enemy("GuardShip", 10, 24, 60, 1, true);
+            m.guardShipPrefab.Add<CannonShip>();
+            m.guardShipPrefab.Add<FollowerShip>();
+            for (int i = 1; i <= 2; i++)
+            {
+                Damageable turret = Part("PlatformTurret" + i, m.guardShipPrefab.transform, 6, 8);
+                turret.transform.localPosition = new Vector3(0, i == 1 ? 14 : -14);
+                EnemyGun<UbhLinearLockOnShot>(turret.gameObject, enemyBullet, 1, 1f + i * 0.5f);
+            }
+
+            m.gunPlatformPrefab = Enemy("GunPlatform", 10, 22, 40, 1, true);
+            m.gunPlatformPrefab.Add<PlatformBaseBehavior>();
+            EnemyGun<UbhSpreadNwayLockOnShot>(Part("PlatformTurret", m.gunPlatformPrefab.transform, 6, 10).gameObject, enemyBullet, 3, 1.5f);
+
+            m.possiblePaths = Paths();
 
             m.coinPrefab = PrefabBody("Coin", Layers.Pickups, 6);
             m.coinPrefab.Add<CoinPickup>().pickupSounds = Clips("coin", 2);
@@ -394,6 +453,29 @@ namespace Host
             MedalPickup medal = m.medalPrefab.Add<MedalPickup>();
             medal.medalSprites = new[] { Blank("medal0"), Blank("medal1"), Blank("medal2"), Blank("medal3") };
             medal.pickupSounds = Clips("medal", 1);
+        }
+
+        // Six paths from the right edge leftwards: 0/1 straight upper/lower lanes, 2/3 upper/lower
+        // waves, 4/5 loops through the top/bottom half.
+        static Path[] Paths()
+        {
+            float[][] ys = {
+                new float[] { 113, 113, 113 }, new float[] { -113, -113, -113 },
+                new float[] { 120, 60, 120, 60 }, new float[] { -120, -60, -120, -60 },
+                new float[] { 150, 150, 20, 150 }, new float[] { -150, -150, -20, -150 } };
+            GameObject holder = Obj("Paths");
+            var paths = new Path[ys.Length];
+            for (int p = 0; p < ys.Length; p++)
+            {
+                paths[p] = Obj("Path" + p, holder.transform).Add<Path>();
+                paths[p].pathWaypoints = new Waypoint[ys[p].Length];
+                for (int w = 0; w < ys[p].Length; w++)
+                {
+                    paths[p].pathWaypoints[w] = Obj("Waypoint" + w, paths[p].transform).Add<Waypoint>();
+                    paths[p].pathWaypoints[w].transform.position = new Vector3(300 - w * 600f / ys[p].Length, ys[p][w]);
+                }
+            }
+            return paths;
         }
 
         #endregion
@@ -442,7 +524,9 @@ namespace Host
             fx.silentExplosionPrefab = Effect("SilentExplosion");
             fx.smokePrefab = Effect("Smoke");
             fx.comboEffect = Effect("ComboEffect");
-            fx.flamePrefab = Effect("Flame");
+            fx.flamePrefab = Template(Obj("Flame"));
+            fx.flamePrefab.Add<SpriteRenderer>();
+            fx.flamePrefab.Add<BurningFlame>();
             fx.pickupEffectPrefab = Effect("PickupEffect");
             fx.specialChargedEffect = Effect("SpecialCharged");
             fx.healedEffect = Effect("Healed");

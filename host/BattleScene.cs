@@ -63,11 +63,9 @@ namespace Host
             Windows(canvas.transform, events);
             QuestionPanel(canvas.transform);
 
+            master.availableFollowers = Allies();
             Levels(master, events);
             master.availableShips = PlayerShips();
-            master.availableFollowers = Allies();
-            master.possiblePaths = new Path[0];
-            Enemies(master);
             Weapons(bonus);
             Pickups(bonus, canvas.transform);
             Effects(fx, canvas.transform);
@@ -172,7 +170,7 @@ namespace Host
             c.unlockText.text = c.unlockText.GetComponent<Text>();
             c.unlockBling = Clip("unlock_bling");
             Button quit = Button<Button>("Quit", complete.transform, "menu_quit", c.Quit);
-            c.fadeComponents = new Graphic[] { c.resultText, quit.GetComponentInChildren<Text>() };
+            c.fadeComponents = new Graphic[] { c.resultText, c.unlockText.text, quit.transform.Find("Text").GetComponent<Text>() };
             Menu(UI("Choices", complete.transform), 0, quit);
 
             GameObject dialog = UI("DialogBox", canvas, false);

@@ -68,8 +68,9 @@ public class DefeatMenu : MonoBehaviour
     }
 
     /// <summary>
-    /// percentage is the share of the level covered. It is capped at 0.99 before animating, so the
-    /// bar never shows full.
+    /// percentage is the share of the level covered. It is kept within 0 to 0.99 before animating,
+    /// so the bar never shows full, nor less than empty while the extra waves of the harder modes
+    /// keep wavesLeft above levelWaveAmount.
     /// </summary>
     public void Show(bool reachedBoss, Sprite bossImage, float percentage)
     {
@@ -106,7 +107,7 @@ public class DefeatMenu : MonoBehaviour
         StartCoroutine(UIUtil.Rescale(gameObject, Vector3.one, 0.25f, true, delegate
         {
             activeMenu.TurnOn();
-            MoveIndicators(Mathf.Min(0.99f,percentage), reachedBoss);
+            MoveIndicators(Mathf.Clamp(percentage, 0f, 0.99f), reachedBoss);
             return;
         }
         ));

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using UnityEngine.UI;
 using Xunit;
 
 namespace Tests
@@ -22,49 +21,155 @@ namespace Tests
             Assert.Null(ConversationManager.getInstance().getCharacterBanter(AllyDescriptor.AType.PLAYER, AllyDescriptor.AType.OWL_BRUTE));
         }
 
-        [Fact]
-        public void TheDialogBoxTypesTheTranslatedLineWithPausesSlowsTimeAndCloses()
+        // A battle as BattleTests starts one, at the given level, the level's own manager off.
+        static MasterLevelManager Battle(Session.DIFFICULTY_MODE mode, int level, params AllyDescriptor.AType[] allies)
         {
             TestGame.Start();
-            TestGame.Run("wait 1");
             TranslationHandler.getInstance().SetLanguage("en");
-            DialogBox db = null;
-            Sprite robo = new Sprite("robo_normal");
-            EngineLoop.Build(() =>
+            Session s = Session.getInstance();
+            s.settings.playTutorial = false;
+            s.PrepareForGame(1, level);
+            s.difficultyMode = mode;
+            s.players[0].SelectShip(ShipDescriptor.SHIP_TYPE.BASIC);
+            foreach (var a in allies)
             {
-                var go = new GameObject("DialogBox");
-                go.SetActive(false);
-                db = go.AddComponent<DialogBox>();
-                db.dialogText = new GameObject("Text").AddComponent<Text>();
-                db.charName = new GameObject("Name").AddComponent<Text>();
-                db.mascotImage = new GameObject("Portrait").AddComponent<Image>();
-                db.activeBg = new GameObject("ActiveBg").AddComponent<Image>();
-                db.activeFg = new GameObject("ActiveFg").AddComponent<Image>();
-                db.portraitOverlay = new GameObject("PortraitOverlay").AddComponent<Image>();
-                db.textOverlay = new GameObject("TextOverlay").AddComponent<Image>();
-                db.dialogBg = new GameObject("Bg").AddComponent<Image>();
-                db.portraitList = new[] { new DialogBox.CharacterPortrait { portraitName = "robo_normal", sprite = robo } };
-                db.possibleShowSounds = new AudioClip[0];
-            });
-            bool closed = false;
-            // As LevelEvents.advanceDialogs does, the close of one line shows the next.
-            db.Show("robo_normal", "robo_name", "robo_death_1", () => db.Show("robo_normal", "p2_name", "p2_name", () => closed = true), true);
-            Assert.Equal("Robot", db.charName.text);
-            Assert.Same(robo, db.mascotImage.sprite);
+                s.allyUnlockStatus[(int)a] = AllyDescriptor.AllyUnlockStatus.UNLOCKED_BASIC;
+                s.players[0].SelectAlly(s.players[0].initiallySelectedAllies.Count, a);
+            }
+            s.players[0].maxCharactersInBattle = allies.Length;
+            EngineLoop.LoadScene("BattleScene");
+            MasterLevelManager.activeManager.activeLevel.enabled = false;
+            Run("wait 0.1");
+            return MasterLevelManager.activeManager;
+        }
 
-            EngineLoop.Run(1.1f);
-            Assert.Equal("Systems failing...", db.dialogText.text);
+        static string Run(params string[] commands)
+        {
+            string log = TestGame.Run(commands);
+            Assert.DoesNotContain("EXCEPTION", log);
+            return log;
+        }
+
+        // Job 26: a plot conversation raises the pair's progress once it has played; with the plot
+        // done, banter plays and progress stays; the skip setting plays nothing but still raises it.
+        [Fact]
+        public void PlotConversationsPlayInTheLevelAndRaiseProgressThenBanterAndTheSkipSetting()
+        {
+            MasterLevelManager m = Battle(Session.DIFFICULTY_MODE.NORMAL, 0, AllyDescriptor.AType.ALLIGATOR_PRIEST);
+            Session s = Session.getInstance();
+            short[] progress = s.allyProgress[(int)AllyDescriptor.AType.PLAYER];
+            m.eventManager.SchedulePlotConversation(m);
+            string screen = Run("wait 2.5", "show");
+            Assert.Contains("text Canvas/DialogBox/Name: Priest", screen);
+            Assert.Contains("text Canvas/DialogBox/Text: You fly well for a machine. Who taught you?", screen);
+            Assert.Equal(0, progress[1]);
+            screen = Run("wait 4.8", "show");
+            Assert.Contains("text Canvas/DialogBox/Name: Robot", screen);
+            Assert.Contains("text Canvas/DialogBox/Text: Nobody. I was built this way.", screen);
+            Run("wait 4");
+            Assert.False(m.showingDialogs);
+            Assert.Equal(1, progress[1]);
+
+            progress[1] = s.allyProgress[1][0] = 2;
+            m.eventManager.SchedulePlotConversation(m);
+            screen = Run("wait 2", "show");
+            Assert.Matches("DialogBox/Text: (Still with me|Your aim)", screen);
+            Run("wait 10");
+            Assert.Equal(2, progress[1]);
+
+            progress[1] = s.allyProgress[1][0] = 0;
+            s.settings.skipPlotConversations = true;
+            m.eventManager.SchedulePlotConversation(m);
+            Assert.Equal(1, progress[1]);
+            Assert.False(m.eventManager.conversationScheduled());
+
+            // An ally's death line slows time while it shows, as the slowdown setting says.
+            m.allies[0][1].TakeDamage(100);
+            screen = Run("wait 1.5", "show");
+            Assert.Contains("text Canvas/DialogBox/Name: Priest", screen);
             Assert.Equal(0.6f, Time.timeScale, 2);
-            EngineLoop.Run(1.1f);
-            Assert.Equal("Systems failing... I am going down!", db.dialogText.text);
-            Assert.False(closed);
+        }
 
-            EngineLoop.Run(1f + Session.getInstance().settings.dialogueDuration * 2 + 2f);
-            Assert.Equal("Player 2", db.dialogText.text);
-            Assert.Equal(1f, Time.timeScale);
-            EngineLoop.Run(1f + Session.getInstance().settings.dialogueDuration * 2 + 2f);
-            Assert.True(closed);
-            Assert.False(db.gameObject.activeSelf);
+        // Job 27: with every ship down the defeat menu shows the level progress (never below 0);
+        // in easy mode restart banks the score as unlock experience and starts the same level
+        // again; in the other modes quit writes the leaderboard.
+        [Fact]
+        public void DefeatShowsProgressAndRestartOrQuitFollowTheMode()
+        {
+            foreach (var mode in new[] { Session.DIFFICULTY_MODE.EASY, Session.DIFFICULTY_MODE.NORMAL })
+            {
+                MasterLevelManager m = Battle(mode, 2);
+                Session s = Session.getInstance();
+                s.currentScore = 1234;
+                m.activeLevel.levelWaveAmount = 10;
+                // Normal mode's extra wave puts wavesLeft above levelWaveAmount at the start.
+                m.activeLevel.wavesLeft = mode == Session.DIFFICULTY_MODE.EASY ? 5 : 11;
+                m.playerShips[0].GetComponent<Damageable>().TakeDamage(100);
+                string screen = Run("wait 10", "show");
+                Assert.Contains("text Canvas/DefeatMenu/LevelProgress: Level traversed: " + (mode == Session.DIFFICULTY_MODE.EASY ? "50%" : "0%"), screen);
+                Assert.Contains("text Canvas/DefeatMenu/UnlockText: Next unlock: Small laser (1234 / " + UnlockableDescriptor.getNextUnlockableExp(s.currentUnlockableType) + ")", screen);
+
+                if (mode == Session.DIFFICULTY_MODE.EASY)
+                {
+                    Assert.Contains("[scene] loading BattleScene", Run("press Attack", "wait 0.3"));
+                    Assert.Equal(2, s.levelNum);
+                    Assert.Equal(1234ul, s.accumulatedUnlockExp);
+                    Assert.DoesNotContain(s.leaderboard.records, r => r.score == 1234);
+                }
+                else
+                {
+                    Assert.Contains("[scene] loading TitleScreen", Run("axis Move Vertical -1", "wait 0.1", "axis Move Vertical 0", "press Attack", "wait 0.3"));
+                    Assert.False(s.gameInProgress);
+                    Assert.Contains(s.leaderboard.records, r => r.score == 1234 && r.description == "basic_ship_name");
+                }
+            }
+        }
+
+        // Job 28: the ending's call brings up the game-complete menu; its texts fade in, the unlock
+        // progress counts up and quit writes the score to the leaderboard.
+        [Fact]
+        public void GameCompleteFadesInCountsTheUnlockProgressAndWritesTheScore()
+        {
+            MasterLevelManager m = Battle(Session.DIFFICULTY_MODE.NORMAL, 7);
+            Session s = Session.getInstance();
+            s.currentScore = 4321;
+            ((BaseLevel2Manager)m.activeLevel).gameCompleteMenu.Show(TranslationHandler.Translate("mission_complete_survival"));
+            Assert.False(s.gameInProgress);
+            string screen = Run("wait 6", "show");
+            Assert.Contains("text Canvas/GameCompleteMenu/Result: Mission complete: survival", screen);
+            Assert.Contains("text Canvas/GameCompleteMenu/UnlockText: Next unlock: Small laser (4321 / " + UnlockableDescriptor.getNextUnlockableExp(s.currentUnlockableType) + ")", screen);
+            Assert.Contains("[scene] loading TitleScreen", Run("press Attack", "wait 0.3"));
+            Assert.Contains(s.leaderboard.records, r => r.score == 4321 && r.description == "basic_ship_name");
+            Assert.Equal(4321ul, s.accumulatedUnlockExp);
+        }
+
+        // Job 29: a new game on a fresh save (tutorial on by default) plays the tutorial step by
+        // step, then level 1; the next new game goes straight to level 1.
+        [Fact]
+        public void ANewGamePlaysTheTutorialToItsEndThenLevelOneAndTheNextSkipsIt()
+        {
+            TestGame.Start();
+            string log = Run("wait 1", "press Attack", "wait 0.3", "press Attack", "wait 0.3", "press Attack", "wait 0.3", "press Attack", "wait 10", "show");
+            Assert.Contains("[scene] loading BattleScene", log);
+            Assert.Contains("DialogBox/Text: Systems online. Move around to test the engines.", log);
+            Assert.Same(MasterLevelManager.activeManager.tutorialLevel.GetComponent<GenericLevelManager>(), MasterLevelManager.activeManager.activeLevel);
+
+            log = Run("axis Move Vertical 1", "wait 0.27", "axis Move Vertical 0", "hold Attack", "wait 4",
+                "axis Move Vertical -1", "wait 0.27", "axis Move Vertical 0", "wait 3", "axis Move Vertical -1", "wait 0.27", "axis Move Vertical 0", "wait 3", "release Attack", "show");
+            Assert.Contains("DialogBox/Text: Change the formation of your wingmen.", log);
+            Assert.Contains("ally P1 TutorialWingman", log);
+            log = Run("wait 6", "press Formation Change", "wait 2", "show", "wait 4", "press Special", "wait 6", "show");
+            Assert.Contains("The special is charged. Use it!", log);
+            Assert.Contains("BonusTooltip(Clone)/Text: Training complete", log);
+            log = Run("axis Move Vertical 1", "wait 0.28", "axis Move Vertical 0", "axis Move Horizontal 1", "wait 0.67", "axis Move Horizontal 0", "press Pickup", "wait 3", "show");
+            Assert.Contains("[scene] loading BattleScene", log);
+            Assert.False(Session.getInstance().settings.playTutorial);
+            Assert.Same(MasterLevelManager.activeManager.gameLevels[0].GetComponent<GenericLevelManager>(), MasterLevelManager.activeManager.activeLevel);
+
+            TestGame.Start(keepSave: true);
+            log = Run("wait 1", "press Attack", "wait 0.3", "press Attack", "wait 0.3", "press Attack", "wait 2");
+            Assert.Contains("[scene] loading BattleScene", log);
+            Assert.Same(MasterLevelManager.activeManager.gameLevels[0].GetComponent<GenericLevelManager>(), MasterLevelManager.activeManager.activeLevel);
         }
     }
 }

@@ -305,7 +305,7 @@ namespace UnityEngine
                 result = list;
                 return true;
             }
-            if (vt.IsValueType) return true;
+            if (vt.IsValueType && !(vt.IsDefined(typeof(SerializableAttribute)) && vt.Assembly == typeof(Cloner).Assembly)) return true;
             if (engine) return true;
             if (vt.IsDefined(typeof(SerializableAttribute)) && !(value is IDictionary))
             {
