@@ -8,9 +8,6 @@ namespace Host
         // Ground 1 and 2, base 1 and 2, their bosses and the enemies only they send.
         static void GroundBaseLevels(MasterLevelManager master, LevelEvents events)
         {
-            // The ground levels take their first cloud from the pool in Awake, which here comes
-            // before the pool's own Awake (the editor ran the pool's script first).
-            GameObject.Find("IxnenexPoolManager").GetComponent<IxnenexPoolManager>().Reset();
             GameObject bullet = Bullet<DamagingBullet>("BossBullet", Layers.EnemyBullets, 1);
             GroundBaseEnemies(master, bullet);
             GameObject fighter = BossFighter();

@@ -43,6 +43,9 @@ namespace Host
             Layers.Matrix();
             flashMaterial = new Material();
 
+            // The pools wake before the level managers, which take objects from them in Awake.
+            Obj("IxnenexPoolManager").Add<IxnenexPoolManager>();
+            Obj("UbhObjectPool").Add<UbhObjectPool>();
             GameObject eventSystem = Obj("EventSystem");
             MasterLevelManager master = eventSystem.Add<MasterLevelManager>();
             LevelEvents events = eventSystem.Add<LevelEvents>();
@@ -52,8 +55,6 @@ namespace Host
             Camera camera = BattleCamera(events);
             EffectDirector fx = Obj("EffectDirector").Add<EffectDirector>();
             fx.camera = camera.GetComponent<BattleCamera>();
-            Obj("IxnenexPoolManager").Add<IxnenexPoolManager>();
-            Obj("UbhObjectPool").Add<UbhObjectPool>();
             BattleMusic();
 
             GameObject canvas = UI("Canvas", null);

@@ -4,11 +4,15 @@ using Xunit;
 
 namespace Tests
 {
+    // Ground 1 and 2, base 1 and 2 (jobs 21-24), each started as Continue starts a saved run at
+    // that level, with its own manager running. The waves' major timer is shortened to keep the
+    // runs short.
     public class LevelsGroundBaseTests
     {
-        static MasterLevelManager Start(int level, Session.DIFFICULTY_MODE mode, bool started = false)
+        internal static MasterLevelManager Start(int level, Session.DIFFICULTY_MODE mode, bool started = false)
         {
             if (!started) TestGame.Start();
+            SteamStandIn.unlocked.Clear();
             TranslationHandler.getInstance().SetLanguage("en");
             Session s = Session.getInstance();
             s.settings.playTutorial = false;
@@ -21,7 +25,7 @@ namespace Tests
             return MasterLevelManager.activeManager;
         }
 
-        static string Run(params string[] commands)
+        internal static string Run(params string[] commands)
         {
             string log = TestGame.Run(commands);
             Assert.DoesNotContain("EXCEPTION", log);
@@ -30,12 +34,12 @@ namespace Tests
 
         // The ship cannot die; every enemy on the field is shot down, as a player clearing the
         // screen would.
-        static void Invulnerable(MasterLevelManager m)
+        internal static void Invulnerable(MasterLevelManager m)
         {
             m.playerShips[0].GetComponent<Damageable>().AddReplaceBuff(BuffDebuff.TYPE.INVULNERABLE, new BuffDebuff(BuffDebuff.TYPE.INVULNERABLE, "", -1));
         }
 
-        static void ShootAll()
+        internal static void ShootAll()
         {
             foreach (GameObject go in EngineLoop.Objects().ToList())
             {
@@ -47,7 +51,7 @@ namespace Tests
 
         // Clears the field every second until the level warns of its boss, or until the given
         // object shows.
-        static string FightWaves(MasterLevelManager m, float seconds, string until = null)
+        internal static string FightWaves(MasterLevelManager m, float seconds, string until = null)
         {
             var log = new System.Text.StringBuilder();
             for (int i = 0; i < seconds && !m.activeLevel.bossSpawned && (until == null || TestGame.Find(until) == null); i++)
@@ -58,10 +62,30 @@ namespace Tests
             return log.ToString();
         }
 
-        // Flies the ship onto the pickup nearest (x, y) and takes it.
-        static string Take(MasterLevelManager m, float x, float y)
+        // Runs in steps of a tenth of a second until the condition holds, for at most that long.
+        internal static bool Until(System.Func<bool> condition, float seconds)
         {
-            Vector3 ship = m.playerShips[0].transform.position;
+            for (float t = 0; t < seconds && !condition(); t += 0.1f) Run("wait 0.1");
+            return condition();
+        }
+
+        // What the screen showed every half second for that long.
+        internal static string Watch(float seconds)
+        {
+            string log = "";
+            for (float t = 0; t < seconds; t += 0.5f) log += Run("wait 0.5", "show");
+            return log;
+        }
+
+        // After the warning: runs until the boss is there.
+        internal static void WaitForBoss(MasterLevelManager m)
+        {
+            Assert.True(Until(() => m.activeLevel.spawnedBossReference != null, 10));
+        }
+
+        // Flies the ship onto the pickup nearest (x, y) and takes it.
+        internal static string Take(MasterLevelManager m, float x, float y)
+        {
             string log = "";
             for (int i = 0; i < 100 && (new Vector3(x, y) - m.playerShips[0].transform.position).magnitude > 6; i++)
             {
@@ -92,31 +116,27 @@ namespace Tests
             Assert.True(Session.getInstance().isAllyUnlocked(AllyDescriptor.AType.OWL_BRUTE));
             log += FightWaves(m, 60);
             Assert.Contains("text Canvas/DialogBox/Text: Free at last!", log);
-            System.IO.File.WriteAllText("/tmp/gb/g1.txt", log);
 
             // The warning, then the boss slides in, spins and fires; below half hp its second
             // guns grow out and it sways; at death it shrinks away and the awards come.
-            log = Run("wait 2", "show");
-            System.IO.File.WriteAllText("/tmp/gb/g1w.txt", log);
+            log = Watch(2);
             Assert.Contains("text Canvas/DialogBox/Text: A spinning fortress is approaching!", log);
             Assert.Contains("audio sound 0: alarm", log);
-            Run("wait 3");
+            WaitForBoss(m);
             RotatingBoss boss = level.spawnedBossReference.GetComponent<RotatingBoss>();
-            log = Run("wait 5", "show");
+            log = Watch(6);
             Assert.Contains("Spin, my fortress!", log);
             Assert.Contains("enemy RotatingBoss at 165,0: hp 110/110", log);
             Assert.False(boss.stage2weapons.activeSelf);
             boss.damageable.TakeDamage(60);
-            log = Run("wait 2", "show");
+            Run("wait 2");
             Assert.True(boss.stage2weapons.activeSelf);
             Assert.NotEqual(0, boss.transform.position.y);
-            System.IO.File.WriteAllText("/tmp/gb/g1b.txt", log);
             boss.damageable.TakeDamage(50);
-            log = Run("wait 3", "show");
+            log = Watch(3);
             Assert.Contains("achievement_boss_5_dead", SteamStandIn.unlocked);
             Assert.Contains("It stopped spinning...", log);
             Assert.True(level.spawnedBossReference == null);
-            System.IO.File.WriteAllText("/tmp/gb/g1c.txt", log);
             log = Take(m, -160, -75) + Run("wait 2.5");
             Assert.Contains("[scene] loading BattleScene", log);
             Assert.Equal(5, Session.getInstance().levelNum);
@@ -139,25 +159,23 @@ namespace Tests
             Assert.True(Session.getInstance().isAllyUnlocked(AllyDescriptor.AType.UNKILLABLE_GIRL));
             Assert.Contains("text Canvas/DialogBox/Text: You came for me!", log);
 
-            log = Run("wait 2", "show");
+            log = Watch(2);
             Assert.Contains("text Canvas/DialogBox/Text: The shielded ship is approaching!", log);
-            Run("wait 3");
+            WaitForBoss(m);
             ShieldedBoss boss = level.spawnedBossReference.GetComponent<ShieldedBoss>();
-            log = Run("wait 5", "show");
+            log = Watch(6);
             Assert.Contains("Try to get past my shield!", log);
             Assert.Contains("enemy ShieldedBoss at 87.5,0: hp 80/80", log);
             float shieldX = boss.shield.transform.position.x;
-            log = Run("wait 7", "show");
-            Assert.InRange(boss.shield.transform.position.x, -300, shieldX - 200);
-            Assert.Contains("enemy TopEngine", log);
+            Assert.True(Until(() => boss.shield.transform.position.x < shieldX - 200, 10));
+            Assert.Contains("enemy TopEngine", Run("show"));
             boss.damageable.TakeDamage(20);
-            Run("wait 4");
+            Assert.True(Until(() => boss.stage2weapons.activeSelf, 8));
             Assert.False(boss.shield.activeSelf);
-            Assert.True(boss.stage2weapons.activeSelf);
-            log = Run("wait 1", "show");
+            Run("wait 1");
             Assert.NotEqual(0, boss.transform.position.y);
             boss.damageable.TakeDamage(60);
-            log = Run("wait 3", "show");
+            log = Watch(3);
             Assert.Contains("achievement_boss_6_dead", SteamStandIn.unlocked);
             Assert.Contains("My shield... failed...", log);
             log = Take(m, 0, -75) + Run("wait 2.5");
@@ -177,61 +195,82 @@ namespace Tests
             string log = Run("wait 8", "show");
             Assert.Contains("The base will be your grave!", log);
             int progress = Session.getInstance().allyProgress[0][(int)AllyDescriptor.AType.ALLIGATOR_PRIEST];
-            var sw = System.Diagnostics.Stopwatch.StartNew();
             log = FightWaves(m, 150);
-            System.IO.File.WriteAllText("/tmp/gb/b1f.txt", sw.ElapsedMilliseconds + " " + level.bossSpawned + " " + level.wavesLeft + " " + m.bigUnits);
             Assert.Contains("text Canvas/DialogBox/Name: Priest", log);
             Assert.Contains("enemy Transport", log);
             Assert.Equal(progress + 1, Session.getInstance().allyProgress[0][(int)AllyDescriptor.AType.ALLIGATOR_PRIEST]);
 
-            log = Run("wait 2", "show");
+            log = Watch(2);
             Assert.Contains("The spider is approaching!", log);
-            log = Run("wait 4", "show");
+            WaitForBoss(m);
+            log = Watch(2);
             Assert.Contains("text Canvas/DialogBox/Text: My spider", log);
             SpiderBoss boss = level.spawnedBossReference.GetComponent<SpiderBoss>();
-            log = Run("wait 3", "show");
+            log = Watch(6);
             Assert.Contains("enemy SpiderBoss at 200,0: hp 4/4", log);
             Assert.False(boss.pilot.GetComponent<Collider2D>().enabled);
-            log = Run("wait 3", "show");
             Assert.Contains("enemy BossFighter", log);
             foreach (Damageable eye in boss.eyes) eye.TakeDamage(10);
-            log = Run("wait 0.1");
+            Run("wait 0.1");
             Assert.Equal(SpiderBoss.BossState.STAGE2, boss.curState);
             Assert.Equal(0, boss.mainDamageableForStats.getHp());
             Assert.True(boss.pilot.GetComponent<Collider2D>().enabled);
             Assert.True(boss.Stage2Weapons.activeSelf);
             Assert.False(boss.Stage1Weapons.activeSelf);
-            Run("wait 6.5");
-            Assert.InRange(boss.transform.position.x, -100, 150);
+            Assert.True(Until(() => boss.transform.position.x < 100, 10));
             boss.pilot.GetComponent<Damageable>().TakeDamage(30);
-            log = Run("wait 7", "show");
+            log = Watch(2);
             Assert.Contains("achievement_boss_7_dead", SteamStandIn.unlocked);
             Assert.Contains("The spider is dead...", log);
+            Run("wait 5");
             log = Take(m, 160, -75) + Run("wait 2.5");
             Assert.Contains("[scene] loading BattleScene", log);
             Assert.Equal(7, Session.getInstance().levelNum);
         }
 
-        [Theory]
-        [InlineData(4)]
-        [InlineData(5)]
-        [InlineData(6)]
-        [InlineData(7)]
-        public void Explore(int level)
+        [Fact]
+        public void BaseTwoSendsBarricadesAndItsKingFiresLasersAmongGuardshipsThenFlyingPastHimEndsTheGame()
         {
-            MasterLevelManager m = Start(level, Session.DIFFICULTY_MODE.NORMAL);
-            m.playerShips[0].GetComponent<Damageable>().AddReplaceBuff(BuffDebuff.TYPE.INVULNERABLE, new BuffDebuff(BuffDebuff.TYPE.INVULNERABLE, "", -1));
-            var sw = System.Diagnostics.Stopwatch.StartNew();
-            var log = new System.Text.StringBuilder();
-            for (int i = 0; i < 60; i++)
-            {
-                string l = TestGame.Run("wait 5");
-                var lv = m.activeLevel;
-                log.AppendLine("t=" + (i + 1) * 5 + " waves " + lv.wavesLeft + " big " + m.bigUnits + " small " + m.smallUnits + " boss " + lv.bossSpawned + " " + (lv.spawnedBossReference != null ? lv.spawnedBossReference.name + " hp " + lv.spawnedBossReference.GetComponent<Damageable>().getHp() : ""));
-                if (l.Contains("EXCEPTION")) { log.AppendLine(l); break; }
-                if (lv.spawnedBossReference != null) { log.AppendLine(TestGame.Run("show")); break; }
-            }
-            System.IO.File.WriteAllText("/tmp/gb/explore" + level + ".txt", log + "\nTIME " + sw.ElapsedMilliseconds);
+            TestGame.Start();
+            for (int a = 1; a <= 4; a++) Session.getInstance().allyUnlockStatus[a] = AllyDescriptor.AllyUnlockStatus.KNOW_ALL;
+            MasterLevelManager m = Start(7, Session.DIFFICULTY_MODE.NORMAL, true);
+            Invulnerable(m);
+            GenericLevelManager level = m.activeLevel;
+            level.majorSpawnDelay = 3;
+            string log = Run("wait 8", "show");
+            Assert.Contains("You have come far. This is the end.", log);
+            log = FightWaves(m, 150);
+            Assert.Contains("enemy ShootingBarricade", log);
+            Assert.Contains("enemy Transport", log);
+
+            log = Watch(2);
+            Assert.Contains("The king is approaching!", log);
+            WaitForBoss(m);
+            log = Watch(6);
+            Assert.Contains("text Canvas/DialogBox/Text: Kneel", log);
+            FinalBoss boss = level.spawnedBossReference.GetComponent<FinalBoss>();
+            Assert.True(Until(() => boss.leftLaser.turnedOn || boss.rightLaser.turnedOn, 10));
+            log = Run("show");
+            Assert.Contains("enemy KingGuardship at", log);
+            Assert.Contains(",127.5: hp 15/15", log);
+            Assert.Contains(",-127.5: hp 15/15", log);
+            boss.damageable.TakeDamage(60);
+            Assert.True(Until(() => boss.leftLaser.turnedOn && boss.rightLaser.turnedOn, 12));
+            boss.damageable.TakeDamage(40);
+            log = Watch(1.5f);
+            Assert.Contains("achievement_boss_8_dead", SteamStandIn.unlocked);
+            Assert.Contains("This cannot be...", log);
+            Assert.DoesNotContain("enemy KingGuardship", Run("wait 1", "show"));
+            log = Run("wait 1", "show");
+            Assert.Contains("Fly past the king", log);
+            Assert.Contains("Ram the king", log);
+
+            log = Take(m, 0, 85) + Watch(30);
+            Assert.Contains("achievement_happy_ending", SteamStandIn.unlocked);
+            Assert.Contains("Let's go home.", log);
+            Assert.Contains("text Canvas/GameCompleteMenu/Result: Mission complete: survival", log);
+            Assert.Equal(0f, Time.timeScale);
+            Assert.False(Session.getInstance().gameInProgress);
         }
     }
 }
