@@ -185,12 +185,13 @@ namespace Host
             db.textOverlay = Picture("TextOverlay", dialog.transform);
             db.dialogBg = Picture("Background", dialog.transform);
             db.possibleShowSounds = Clips("dialog_show", 2);
-            string[] faces = { "normal", "joy", "sad", "wonder", "angry" };
+            string[] faces = { "normal", "joy", "sad", "wonder", "angry", "dead" };
             string[] who = { "robo", "priest", "snake", "veteran", "samurai", "owl", "girl" };
             var portraits = new System.Collections.Generic.List<DialogBox.CharacterPortrait>();
             foreach (string w in who)
                 foreach (string f in faces)
                     portraits.Add(new DialogBox.CharacterPortrait { portraitName = w + "_" + f, sprite = Blank(w + "_" + f) });
+            portraits.Add(new DialogBox.CharacterPortrait { portraitName = "p2_dead", sprite = Blank("p2_dead") });
             for (int b = 1; b <= 8; b++)
                 portraits.Add(new DialogBox.CharacterPortrait { portraitName = "boss" + b, sprite = Blank("boss" + b) });
             db.portraitList = portraits.ToArray();
