@@ -11,32 +11,13 @@ namespace Tests
     {
         static MasterLevelManager Battle(ShipDescriptor.SHIP_TYPE ship, Session.DIFFICULTY_MODE mode, params AllyDescriptor.AType[] allies)
         {
-            TestGame.Start();
-            TranslationHandler.getInstance().SetLanguage("en");
-            Session s = Session.getInstance();
-            s.settings.playTutorial = false;
-            s.PrepareForGame(1, 0);
-            s.difficultyMode = mode;
-            s.players[0].SelectShip(ship);
-            foreach (var a in allies)
-            {
-                s.allyUnlockStatus[(int)a] = AllyDescriptor.AllyUnlockStatus.UNLOCKED_BASIC;
-                s.players[0].SelectAlly(s.players[0].initiallySelectedAllies.Count, a);
-            }
-            s.players[0].maxCharactersInBattle = allies.Length;
-            EngineLoop.LoadScene("BattleScene");
-            MasterLevelManager.activeManager.activeLevel.enabled = false;
+            MasterLevelManager m = TestGame.Battle(0, mode, ship, allies.Length, true, allies);
+            m.activeLevel.enabled = false;
             Run("wait 0.1");
-            return MasterLevelManager.activeManager;
+            return m;
         }
 
-        // The commands' output; a script that throws fails the test.
-        static string Run(params string[] commands)
-        {
-            string log = TestGame.Run(commands);
-            Assert.DoesNotContain("EXCEPTION", log);
-            return log;
-        }
+        static string Run(params string[] commands) { return TestGame.Play(commands); }
 
         static Damageable Ship(MasterLevelManager m) { return m.playerShips[0].GetComponent<Damageable>(); }
 

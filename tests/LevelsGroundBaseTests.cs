@@ -11,26 +11,13 @@ namespace Tests
     {
         internal static MasterLevelManager Start(int level, Session.DIFFICULTY_MODE mode, bool started = false)
         {
-            if (!started) TestGame.Start();
             SteamStandIn.unlocked.Clear();
-            TranslationHandler.getInstance().SetLanguage("en");
-            Session s = Session.getInstance();
-            s.settings.playTutorial = false;
-            s.PrepareForGame(1, level);
-            s.difficultyMode = mode;
-            s.players[0].SelectShip(ShipDescriptor.SHIP_TYPE.BASIC);
-            s.players[0].maxCharactersInBattle = 1;
-            EngineLoop.LoadScene("BattleScene");
+            MasterLevelManager m = TestGame.Battle(level, mode, ShipDescriptor.SHIP_TYPE.BASIC, 1, !started);
             Run("wait 0.1");
-            return MasterLevelManager.activeManager;
+            return m;
         }
 
-        internal static string Run(params string[] commands)
-        {
-            string log = TestGame.Run(commands);
-            Assert.DoesNotContain("EXCEPTION", log);
-            return log;
-        }
+        internal static string Run(params string[] commands) { return TestGame.Play(commands); }
 
         // The ship cannot die; every enemy on the field is shot down, as a player clearing the
         // screen would.

@@ -11,27 +11,14 @@ namespace Tests
     {
         static MasterLevelManager Battle(int level, Session.DIFFICULTY_MODE mode)
         {
-            TestGame.Start();
             UnityEngine.Random.InitState(level);
-            TranslationHandler.getInstance().SetLanguage("en");
-            Session s = Session.getInstance();
-            s.settings.playTutorial = false;
-            s.PrepareForGame(1, level);
-            s.difficultyMode = mode;
-            s.players[0].SelectShip(ShipDescriptor.SHIP_TYPE.BASIC);
-            EngineLoop.LoadScene("BattleScene");
+            MasterLevelManager m = TestGame.Battle(level, mode);
             Run("wait 0.1");
-            MasterLevelManager m = MasterLevelManager.activeManager;
             m.playerShips[0].GetComponent<Damageable>().AddReplaceBuff(BuffDebuff.TYPE.INVULNERABLE, new BuffDebuff(BuffDebuff.TYPE.INVULNERABLE, "", -1));
             return m;
         }
 
-        static string Run(params string[] commands)
-        {
-            string output = TestGame.Run(commands);
-            Assert.DoesNotContain("EXCEPTION", output);
-            return output;
-        }
+        static string Run(params string[] commands) { return TestGame.Play(commands); }
 
         static Damageable[] Alive(System.Func<Damageable, bool> which)
         {

@@ -21,34 +21,16 @@ namespace Tests
             Assert.Null(ConversationManager.getInstance().getCharacterBanter(AllyDescriptor.AType.PLAYER, AllyDescriptor.AType.OWL_BRUTE));
         }
 
-        // A battle as BattleTests starts one, at the given level, the level's own manager off.
+        // A battle at the given level, the level's own manager off.
         static MasterLevelManager Battle(Session.DIFFICULTY_MODE mode, int level, params AllyDescriptor.AType[] allies)
         {
-            TestGame.Start();
-            TranslationHandler.getInstance().SetLanguage("en");
-            Session s = Session.getInstance();
-            s.settings.playTutorial = false;
-            s.PrepareForGame(1, level);
-            s.difficultyMode = mode;
-            s.players[0].SelectShip(ShipDescriptor.SHIP_TYPE.BASIC);
-            foreach (var a in allies)
-            {
-                s.allyUnlockStatus[(int)a] = AllyDescriptor.AllyUnlockStatus.UNLOCKED_BASIC;
-                s.players[0].SelectAlly(s.players[0].initiallySelectedAllies.Count, a);
-            }
-            s.players[0].maxCharactersInBattle = allies.Length;
-            EngineLoop.LoadScene("BattleScene");
-            MasterLevelManager.activeManager.activeLevel.enabled = false;
+            MasterLevelManager m = TestGame.Battle(level, mode, ShipDescriptor.SHIP_TYPE.BASIC, allies.Length, true, allies);
+            m.activeLevel.enabled = false;
             Run("wait 0.1");
-            return MasterLevelManager.activeManager;
+            return m;
         }
 
-        static string Run(params string[] commands)
-        {
-            string log = TestGame.Run(commands);
-            Assert.DoesNotContain("EXCEPTION", log);
-            return log;
-        }
+        static string Run(params string[] commands) { return TestGame.Play(commands); }
 
         // Job 26: a plot conversation raises the pair's progress once it has played; with the plot
         // done, banter plays and progress stays; the skip setting plays nothing but still raises it.

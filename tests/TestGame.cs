@@ -46,6 +46,37 @@ namespace Tests
             return output.ToString();
         }
 
+        // Runs the commands like Run; a script that throws fails the test.
+        public static string Play(params string[] lines)
+        {
+            string log = Run(lines);
+            Assert.DoesNotContain("EXCEPTION", log);
+            return log;
+        }
+
+        // Straight into BattleScene (after a new start unless newStart is false), with the run
+        // prepared the way TitleScreenMenu prepares it: one player, the level, difficulty, ship,
+        // team size (-1 keeps the session's) and allies, no tutorial.
+        public static MasterLevelManager Battle(int level, Session.DIFFICULTY_MODE mode, ShipDescriptor.SHIP_TYPE ship = ShipDescriptor.SHIP_TYPE.BASIC,
+            int teamSize = -1, bool newStart = true, params AllyDescriptor.AType[] allies)
+        {
+            if (newStart) Start();
+            TranslationHandler.getInstance().SetLanguage("en");
+            Session s = Session.getInstance();
+            s.settings.playTutorial = false;
+            s.PrepareForGame(1, level);
+            s.difficultyMode = mode;
+            s.players[0].SelectShip(ship);
+            foreach (var a in allies)
+            {
+                s.allyUnlockStatus[(int)a] = AllyDescriptor.AllyUnlockStatus.UNLOCKED_BASIC;
+                s.players[0].SelectAlly(s.players[0].initiallySelectedAllies.Count, a);
+            }
+            if (teamSize >= 0) s.players[0].maxCharactersInBattle = teamSize;
+            EngineLoop.LoadScene("BattleScene");
+            return MasterLevelManager.activeManager;
+        }
+
         public static GameObject Find(string name) { return GameObject.Find(name); }
     }
 }
