@@ -295,7 +295,6 @@ namespace UnityEngine
         public static event Action<string> logged;
         public static void Log(object message) { Write(message?.ToString()); }
         public static void LogError(object message) { Write("ERROR: " + message); }
-        public static void LogWarning(object message) { Write("WARNING: " + message); }
         public static void LogException(Exception e) { Write("EXCEPTION: " + e); }
 
         internal static void Write(string line)

@@ -49,12 +49,6 @@ namespace UnityEngine
             Vector3 mn = min, mx = max;
             return p.x >= mn.x && p.x <= mx.x && p.y >= mn.y && p.y <= mx.y && p.z >= mn.z && p.z <= mx.z;
         }
-
-        public bool Intersects(Bounds o)
-        {
-            Vector3 mn = min, mx = max, omn = o.min, omx = o.max;
-            return mn.x <= omx.x && mx.x >= omn.x && mn.y <= omx.y && mx.y >= omn.y && mn.z <= omx.z && mx.z >= omn.z;
-        }
     }
 
     public struct Plane
@@ -102,15 +96,6 @@ namespace UnityEngine
                     layers[layerName] = layer;
                 }
                 return layer;
-            }
-        }
-
-        public static string LayerToName(int layer)
-        {
-            lock (layers)
-            {
-                foreach (var kv in layers) if (kv.Value == layer) return kv.Key;
-                return "";
             }
         }
 

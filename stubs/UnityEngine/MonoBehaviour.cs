@@ -52,8 +52,6 @@ namespace UnityEngine
             invocations.RemoveAll(i => i.name == methodName);
         }
 
-        public bool IsInvoking(string methodName) { return invocations.Exists(i => i.name == methodName); }
-
         internal override void OnHierarchyChanged() { EngineLoop.Refresh(this); }
     }
 

@@ -95,8 +95,6 @@ namespace UnityEngine
             else { ignored.Remove((layer1, layer2)); ignored.Remove((layer2, layer1)); }
         }
 
-        public static bool GetIgnoreLayerCollision(int layer1, int layer2) { return ignored.Contains((layer1, layer2)); }
-
         static List<Collider2D> Live()
         {
             var list = new List<Collider2D>();

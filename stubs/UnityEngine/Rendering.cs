@@ -120,10 +120,8 @@ namespace UnityEngine
 
     public class LineRenderer : Renderer
     {
-        readonly Dictionary<int, Vector3> positions = new Dictionary<int, Vector3>();
         public float widthMultiplier { get; set; } = 1f;
-        public void SetPosition(int index, Vector3 position) { positions[index] = position; }
-        public Vector3 GetPosition(int index) { return positions.TryGetValue(index, out Vector3 p) ? p : Vector3.zero; }
+        public void SetPosition(int index, Vector3 position) { }
     }
 
     public class Canvas : Behaviour { }
@@ -138,10 +136,8 @@ namespace UnityEngine
 
     public class Material : Object
     {
-        readonly Dictionary<string, object> values = new Dictionary<string, object>();
-        public void SetColor(string property, Color color) { values[property] = color; }
-        public void SetFloat(string property, float value) { values[property] = value; }
-        public float GetFloat(string property) { return values.TryGetValue(property, out object v) ? (float)v : 0f; }
+        public void SetColor(string property, Color color) { }
+        public void SetFloat(string property, float value) { }
     }
 
     public class TextAsset : Object

@@ -37,8 +37,8 @@ namespace UnityEngine
     public static class Input
     {
         public static Vector3 mousePosition { get; set; }
-        public static readonly HashSet<KeyCode> keysDown = new HashSet<KeyCode>();
-        public static bool GetKeyDown(KeyCode key) { return keysDown.Contains(key); }
+        // Keys reach the game through Rewired's actions; no other key is ever down.
+        public static bool GetKeyDown(KeyCode key) { return false; }
     }
 
     public enum CursorLockMode { None, Locked, Confined }
@@ -94,7 +94,6 @@ namespace UnityEngine
         public float progress { get; internal set; }
         public bool allowSceneActivation { get; set; } = true;
         internal string scene;
-        public bool isDone { get; internal set; }
     }
 }
 
@@ -120,7 +119,6 @@ namespace UnityEngine.SceneManagement
             if (loading.progress >= 0.9f && loading.allowSceneActivation)
             {
                 loading.progress = 1f;
-                loading.isDone = true;
                 EngineLoop.pendingScene = loading.scene;
                 loading = null;
             }

@@ -8,9 +8,6 @@ public class AmplifyColorBase : MonoBehaviour
     public LayerMask VolumeCollisionMask;
     readonly List<AmplifyColorVolumeBase> enteredVolumes = new List<AmplifyColorVolumeBase>();
 
-    public IList<AmplifyColorVolumeBase> ActiveVolumes => enteredVolumes.AsReadOnly();
-    public AmplifyColorVolumeBase CurrentVolume => enteredVolumes.Count > 0 ? enteredVolumes[enteredVolumes.Count - 1] : null;
-
     public void EnterVolume(AmplifyColorVolumeBase volume)
     {
         if (volume != null && !enteredVolumes.Contains(volume)) enteredVolumes.Add(volume);
@@ -22,8 +19,4 @@ public class AmplifyColorBase : MonoBehaviour
     }
 }
 
-public class AmplifyColorVolumeBase : MonoBehaviour
-{
-    public float EnterBlendTime = 1f;
-    public int Priority = 0;
-}
+public class AmplifyColorVolumeBase : MonoBehaviour { }

@@ -51,14 +51,11 @@ namespace Rewired
 
     public class Mouse : ControllerWithAxes
     {
-        readonly Dictionary<int, ButtonState> buttons = new Dictionary<int, ButtonState>();
         public Mouse() : base(ControllerType.Mouse, 0, "Mouse") { }
+        // The host has no mouse: it stays still and its buttons up.
         public Vector2 screenPosition { get; set; }
-        ButtonState State(int b) { if (!buttons.TryGetValue(b, out var s)) buttons[b] = s = new ButtonState(); return s; }
-        public bool GetButton(int button) => State(button).Held;
-        public bool GetButtonDown(int button) => State(button).Pressed;
-        // Host-facing: 0 left, 1 right, 2 middle.
-        public void SetButton(int button, bool down) => State(button).Set(down);
+        public bool GetButton(int button) => false;
+        public bool GetButtonDown(int button) => false;
     }
 
     public class ActionElementMap
@@ -217,7 +214,6 @@ namespace Rewired
         readonly Dictionary<string, ButtonState> buttons = new Dictionary<string, ButtonState>();
         readonly Dictionary<string, float> axes = new Dictionary<string, float>();
         readonly float[] vibration = new float[2];
-        readonly float[] vibrationDuration = new float[2];
 
         public Player(int id)
         {
@@ -235,16 +231,12 @@ namespace Rewired
         // Host-facing setters.
         public void SetButton(string actionName, bool down) => State(actionName).Set(down);
         public void SetAxis(string actionName, float value) => axes[actionName] = Mathf.Clamp(value, -1f, 1f);
-        public void ResetInput() { buttons.Clear(); axes.Clear(); }
 
         public void SetVibration(int motorIndex, float motorLevel, float duration)
         {
             if (motorIndex < 0 || motorIndex >= vibration.Length) return;
             vibration[motorIndex] = motorLevel;
-            vibrationDuration[motorIndex] = duration;
         }
-        public float GetVibration(int motorIndex) => motorIndex >= 0 && motorIndex < vibration.Length ? vibration[motorIndex] : 0f;
-        public float GetVibrationDuration(int motorIndex) => motorIndex >= 0 && motorIndex < vibration.Length ? vibrationDuration[motorIndex] : 0f;
 
         public PlayerSaveData GetSaveData(bool userAssignableMapsOnly)
         {
@@ -320,18 +312,8 @@ namespace Rewired
                 internal bool IsEnabled(ControllerType t, int cat, int layout) => !enabledFlags.TryGetValue((t, cat, layout), out var e) || e;
                 internal void SetEnabled(ControllerType t, int cat, int layout, bool value) => enabledFlags[(t, cat, layout)] = value;
 
-                public bool GetMapsEnabled(ControllerType controllerType, string categoryName, string layoutName) =>
-                    IsEnabled(controllerType, InputDefinitions.CategoryId(categoryName), InputDefinitions.LayoutId(layoutName));
-
                 public void SetMapsEnabled(bool state, ControllerType controllerType, string categoryName, string layoutName) =>
                     SetEnabled(controllerType, InputDefinitions.CategoryId(categoryName), InputDefinitions.LayoutId(layoutName), state);
-
-                public IEnumerable<ControllerMap> GetMaps(ControllerType controllerType, int controllerId)
-                {
-                    var r = new List<ControllerMap>();
-                    foreach (var m in list) if (m.controllerType == controllerType && m.controllerId == controllerId) r.Add(m);
-                    return r;
-                }
 
                 void Put(ControllerMap map)
                 {
@@ -383,11 +365,6 @@ namespace Rewired
                 public void ClearMaps(ControllerType controllerType, bool userAssignableOnly) =>
                     list.RemoveAll(m => m.controllerType == controllerType);
 
-                internal void Reset()
-                {
-                    list.Clear();
-                    enabledFlags.Clear();
-                }
             }
         }
     }
@@ -420,16 +397,13 @@ namespace Rewired
                 p0.LoadMap(ControllerType.Mouse, 0, 0, 0, true);
                 all[1].controllers.maps.LoadMap(ControllerType.Keyboard, 0, 0, 2, true);
             }
-            public int playerCount => all.Count;
             public IList<Player> AllPlayers => all.AsReadOnly();
-            public IList<Player> Players => all.AsReadOnly();
             public Player GetPlayer(int playerId) => playerId >= 0 && playerId < all.Count ? all[playerId] : null;
         }
 
         public class ControllerHelper
         {
             public Mouse Mouse { get; } = new Mouse();
-            public Keyboard Keyboard { get; } = new Keyboard(0);
         }
     }
 }

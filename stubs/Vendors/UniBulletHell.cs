@@ -47,20 +47,17 @@ public class UbhObjectPool : UbhSingletonMonoBehavior<UbhObjectPool>
 
     // A ready bullet of that prefab at the position: a released copy is reused (its children as in a fresh copy), else a new copy is made.
     // The bullet's GameObject is left INACTIVE so the caller can set it up; UbhBaseShot activates it after setting speed, angle and owner.
-    public UbhBullet GetBullet(GameObject prefab, Vector3 position, bool forceInstantiate = false)
+    public UbhBullet GetBullet(GameObject prefab, Vector3 position)
     {
         if (!turnedOn || prefab == null) return null;
         if (!pools.TryGetValue(prefab, out var list)) pools[prefab] = list = new List<Entry>();
         list.RemoveAll(e => e.bullet == null);
-        if (!forceInstantiate)
+        foreach (var e in list)
         {
-            foreach (var e in list)
-            {
-                if (e.bullet.gameObject.activeSelf || e.bullet.isActive) continue;
-                foreach (var c in e.activeChildren) if (c != null && !c.activeSelf) c.SetActive(true);
-                e.bullet.transform.position = position;
-                return e.bullet;
-            }
+            if (e.bullet.gameObject.activeSelf || e.bullet.isActive) continue;
+            foreach (var c in e.activeChildren) if (c != null && !c.activeSelf) c.SetActive(true);
+            e.bullet.transform.position = position;
+            return e.bullet;
         }
         GameObject go = Instantiate(prefab, position, Quaternion.identity);
         go.transform.SetParent(transform, true);
@@ -86,12 +83,6 @@ public class UbhObjectPool : UbhSingletonMonoBehavior<UbhObjectPool>
         else if (bullet.gameObject.activeSelf) bullet.gameObject.SetActive(false);
     }
 
-    public void ReleaseAllBullets()
-    {
-        foreach (var l in pools.Values)
-            foreach (var e in l) if (e.bullet != null && e.bullet.gameObject.activeSelf) ReleaseBullet(e.bullet);
-    }
-
     public int ActiveBulletCount()
     {
         int n = 0;
@@ -112,16 +103,14 @@ public class UbhBullet : UbhMonoBehaviour
     public float m_waveSpeed;      // degrees of wave phase per second
     public float m_waveRangeSize;  // full width of the wave, in world units
     public float m_lifeTime = 20f; // seconds before it goes back to the pool (0 = no limit)
-    public UbhBaseShot shooter;
 
     float elapsed;
     Vector3 basePos;
 
     public Vector3 direction => Quaternion.Euler(0f, 0f, m_angle) * Vector3.up;
 
-    internal void Fire(UbhBaseShot from, float speed, float angle, bool sinWave, float waveSpeed, float waveRange)
+    internal void Fire(float speed, float angle, bool sinWave, float waveSpeed, float waveRange)
     {
-        shooter = from;
         m_speed = speed;
         m_angle = angle;
         m_sinWave = sinWave;
@@ -175,8 +164,6 @@ public abstract class UbhBaseShot : UbhMonoBehaviour
     public float m_angle = -90f;          // world angle in degrees: -90 shoots right (player), 90 shoots left (enemy)
     public bool m_relativeToRotation;     // true: m_angle is added to this object's own Z rotation
     public float m_betweenDelay;          // seconds between bullets of one shot, where the pattern uses it
-    public float m_bulletLifeTime = 20f;
-    public bool shooting { get; protected set; }
 
     public abstract void Shot();
 
@@ -196,8 +183,7 @@ public abstract class UbhBaseShot : UbhMonoBehaviour
         WeaponRegistrator owner = GetComponentInParent<WeaponRegistrator>();
         b.p_playerNum = owner != null ? owner.playerNum : -1;
         b.p_allyType = owner != null ? owner.ownerType : AllyDescriptor.AType.NONE;
-        b.m_lifeTime = m_bulletLifeTime;
-        b.Fire(this, speed, angle, sinWave, waveSpeed, waveRange);
+        b.Fire(speed, angle, sinWave, waveSpeed, waveRange);
         b.gameObject.SetActive(true);
         return b;
     }
@@ -216,13 +202,11 @@ public abstract class UbhBaseShot : UbhMonoBehaviour
 
     IEnumerator SequenceRoutine(int count, Action<int> fireOne)
     {
-        shooting = true;
         for (int i = 0; i < count; i++)
         {
             fireOne(i);
             if (i < count - 1) yield return new WaitForSeconds(m_betweenDelay);
         }
-        shooting = false;
     }
 
     // Angles of a fan of n bullets centred on 'center', 'spread' degrees from first to last.
@@ -233,10 +217,7 @@ public abstract class UbhBaseShot : UbhMonoBehaviour
 // Lock-on: the target is m_targetTransform, or (when it is missing or inactive) the nearest active object tagged m_targetTagName.
 internal static class UbhLockOn
 {
-    // The host may replace how a tag is looked up (tag, from-position) -> target.
-    public static Func<string, Vector3, Transform> FindTarget = DefaultFind;
-
-    static Transform DefaultFind(string tag, Vector3 from)
+    static Transform FindTarget(string tag, Vector3 from)
     {
         Transform best = null;
         float bestD = float.MaxValue;
@@ -249,15 +230,10 @@ internal static class UbhLockOn
         return best;
     }
 
-    public static Transform Resolve(Transform current, bool fromTag, string tag, Vector3 from)
+    public static Transform Resolve(Transform current, string tag, Vector3 from)
     {
         if (current != null && current.gameObject.activeInHierarchy) return current;
-        if (fromTag && !string.IsNullOrEmpty(tag) && FindTarget != null)
-        {
-            var t = FindTarget(tag, from);
-            if (t != null) return t;
-        }
-        return current;
+        return FindTarget(tag, from) ?? current;
     }
 
     // World angle (0 = up) from 'from' towards 'to': the same angle the game's towers turn to.
@@ -280,20 +256,18 @@ public class UbhLinearShot : UbhBaseShot
 public class UbhLinearLockOnShot : UbhLinearShot
 {
     public Transform m_targetTransform;
-    public bool m_setTargetFromTag = true;
     public string m_targetTagName = "Player";
-    public bool m_aiming;  // re-aim before each bullet of a sequence
 
     public void AimTarget()
     {
-        m_targetTransform = UbhLockOn.Resolve(m_targetTransform, m_setTargetFromTag, m_targetTagName, transform.position);
+        m_targetTransform = UbhLockOn.Resolve(m_targetTransform, m_targetTagName, transform.position);
         if (m_targetTransform != null) m_angle = UbhLockOn.AngleTo(transform.position, m_targetTransform.position);
     }
 
     public override void Shot()
     {
         AimTarget();
-        Sequence(m_bulletNum, i => { if (m_aiming) AimTarget(); FireBullet(m_angle, m_bulletSpeed); });
+        Sequence(m_bulletNum, i => FireBullet(m_angle, m_bulletSpeed));
     }
 }
 
@@ -312,12 +286,11 @@ public class UbhSpreadNwayShot : UbhBaseShot
 public class UbhSpreadNwayLockOnShot : UbhSpreadNwayShot
 {
     public Transform m_targetTransform;
-    public bool m_setTargetFromTag = true;
     public string m_targetTagName = "Player";
 
     public void AimTarget()
     {
-        m_targetTransform = UbhLockOn.Resolve(m_targetTransform, m_setTargetFromTag, m_targetTagName, transform.position);
+        m_targetTransform = UbhLockOn.Resolve(m_targetTransform, m_targetTagName, transform.position);
         if (m_targetTransform != null) m_angle = UbhLockOn.AngleTo(transform.position, m_targetTransform.position);
     }
 
@@ -347,12 +320,11 @@ public class UbhSinWaveBulletNwayShot : UbhBaseShot
 public class UbhSinWaveBulletNwayLockOnShot : UbhSinWaveBulletNwayShot
 {
     public Transform m_targetTransform;
-    public bool m_setTargetFromTag = true;
     public string m_targetTagName = "Player";
 
     public void AimTarget()
     {
-        m_targetTransform = UbhLockOn.Resolve(m_targetTransform, m_setTargetFromTag, m_targetTagName, transform.position);
+        m_targetTransform = UbhLockOn.Resolve(m_targetTransform, m_targetTagName, transform.position);
         if (m_targetTransform != null) m_angle = UbhLockOn.AngleTo(transform.position, m_targetTransform.position);
     }
 
@@ -389,12 +361,11 @@ public class UbhHoleCircleShot : UbhBaseShot
 public class UbhHoleCircleLockOnShot : UbhHoleCircleShot
 {
     public Transform m_targetTransform;
-    public bool m_setTargetFromTag = true;
     public string m_targetTagName = "Player";
 
     public void AimTarget()
     {
-        m_targetTransform = UbhLockOn.Resolve(m_targetTransform, m_setTargetFromTag, m_targetTagName, transform.position);
+        m_targetTransform = UbhLockOn.Resolve(m_targetTransform, m_targetTagName, transform.position);
         if (m_targetTransform != null) m_holeCenterAngle = UbhLockOn.AngleTo(transform.position, m_targetTransform.position);
     }
 
@@ -423,7 +394,6 @@ public class UbhShotCtrl : UbhMonoBehaviour
     public bool m_loop;
     public bool m_startOnEnable;
     public float m_startDelay;
-    public bool shooting { get; private set; }
     Coroutine routine;
 
     protected virtual void OnEnable() { if (m_startOnEnable) StartShotRoutine(m_startDelay); }
@@ -433,7 +403,6 @@ public class UbhShotCtrl : UbhMonoBehaviour
     {
         if (!isActiveAndEnabled) return;
         StopShotRoutine();
-        shooting = true;
         routine = StartCoroutine(ShotRoutine(startDelay));
     }
 
@@ -441,7 +410,6 @@ public class UbhShotCtrl : UbhMonoBehaviour
     {
         if (routine != null) StopCoroutine(routine);
         routine = null;
-        shooting = false;
     }
 
     List<UbhShotInfo> Shots()
@@ -466,7 +434,6 @@ public class UbhShotCtrl : UbhMonoBehaviour
             }
             if (m_loop && !waited) yield return null;
         } while (m_loop);
-        shooting = false;
         routine = null;
     }
 }
