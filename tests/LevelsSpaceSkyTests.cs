@@ -11,7 +11,6 @@ namespace Tests
     {
         static MasterLevelManager Battle(int level, Session.DIFFICULTY_MODE mode)
         {
-            UnityEngine.Random.InitState(level);
             MasterLevelManager m = TestGame.Battle(level, mode);
             Run("wait 0.1");
             m.playerShips[0].GetComponent<Damageable>().AddReplaceBuff(BuffDebuff.TYPE.INVULNERABLE, new BuffDebuff(BuffDebuff.TYPE.INVULNERABLE, "", -1));

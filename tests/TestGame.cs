@@ -56,11 +56,12 @@ namespace Tests
 
         // Straight into BattleScene (after a new start unless newStart is false), with the run
         // prepared the way TitleScreenMenu prepares it: one player, the level, difficulty, ship,
-        // team size (-1 keeps the session's) and allies, no tutorial.
+        // team size (-1 keeps the session's) and allies, no tutorial; Random seeded so runs repeat.
         public static MasterLevelManager Battle(int level, Session.DIFFICULTY_MODE mode, ShipDescriptor.SHIP_TYPE ship = ShipDescriptor.SHIP_TYPE.BASIC,
             int teamSize = -1, bool newStart = true, params AllyDescriptor.AType[] allies)
         {
             if (newStart) Start();
+            UnityEngine.Random.InitState(level);
             TranslationHandler.getInstance().SetLanguage("en");
             Session s = Session.getInstance();
             s.settings.playTutorial = false;
