@@ -6,6 +6,7 @@ namespace Host
     public partial class Commands
     {
         // In a battle: each ship and ally with its hp, each enemy on screen with its hp and place,
+        // each pickup waiting for the Pickup button with its place,
         // then the score, combo and special charges.
         partial void ShowBattle()
         {
@@ -21,6 +22,9 @@ namespace Host
                 SpriteRenderer sr = go.GetComponent<SpriteRenderer>();
                 if (d != null && !d.isPlayer && go.activeInHierarchy && sr != null && sr.isVisible)
                     output.WriteLine("enemy " + Name(d) + At(d) + ": " + Hp(d));
+                WeaponPickup w = go.GetComponent<WeaponPickup>();
+                if (w != null && go.activeInHierarchy && w.enabled)
+                    output.WriteLine("pickup " + Name(w) + At(w));
             }
             Session s = m.session;
             output.WriteLine("score " + s.currentScore + " combo x" + s.comboMeter + " fill " + Num(s.comboFill)
