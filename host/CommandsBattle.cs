@@ -6,7 +6,7 @@ namespace Host
     public partial class Commands
     {
         // In a battle: each ship and ally with its hp, each enemy on screen with its hp and place,
-        // each pickup waiting for the Pickup button with its place,
+        // each pickup waiting for the Pickup button and each medal with its place,
         // then the score, combo and special charges.
         partial void ShowBattle()
         {
@@ -25,6 +25,9 @@ namespace Host
                 WeaponPickup w = go.GetComponent<WeaponPickup>();
                 if (w != null && go.activeInHierarchy && w.enabled)
                     output.WriteLine("pickup " + Name(w) + At(w));
+                MedalPickup medal = go.GetComponent<MedalPickup>();
+                if (medal != null && go.activeInHierarchy)
+                    output.WriteLine("medal " + medal.medalType + At(medal));
             }
             Session s = m.session;
             output.WriteLine("score " + s.currentScore + " combo x" + s.comboMeter + " fill " + Num(s.comboFill)
