@@ -70,6 +70,15 @@ namespace Tests
             screen = Run("wait 1.5", "show");
             Assert.Contains("text Canvas/DialogBox/Name: Priest", screen);
             Assert.Equal(0.6f, Time.timeScale, 2);
+
+            // Every ally's story can be finished by its plot conversations with the robot.
+            for (var ally = AllyDescriptor.AType.ALLIGATOR_PRIEST; ally <= AllyDescriptor.AType.UNKILLABLE_GIRL; ally++)
+            {
+                s.allyProgress[0][(int)ally] = s.allyProgress[(int)ally][0] = 0;
+                for (int i = ConversationManager.getInstance().getMaxConversationLevel(AllyDescriptor.AType.PLAYER, ally); i > 0; i--)
+                    s.advanceAllyRelationships(AllyDescriptor.AType.PLAYER, ally);
+                Assert.Equal(AllyDescriptor.AllyUnlockStatus.KNOW_ALL, s.allyUnlockStatus[(int)ally]);
+            }
         }
 
         // Job 27: with every ship down the defeat menu shows the level progress (never below 0);
