@@ -94,6 +94,9 @@ namespace Host
                 if (text != null && text.enabled && text.text.Length > 0)
                     output.WriteLine("text " + PathOf(go.transform) + ": " + text.text.Replace("\n", "\\n"));
             }
+            // The control the menus last selected, as a selection indicator shows it on screen.
+            if (Selectable.current != null && Selectable.current.gameObject.activeInHierarchy)
+                output.WriteLine("selected " + PathOf(Selectable.current.transform));
             ShowBattle();
             ShowAudio();
         }

@@ -82,7 +82,7 @@ public class DefeatMenu : MonoBehaviour
             Session.getInstance().gameInProgress = false;
         }
         // Menu input stays off until the scale-in finishes and TurnOn runs in its callback.
-        activeMenu.interactable = false;
+        activeMenu.TurnOff();
         // When the boss was reached, the boss ship is shown and the hero marker is hidden.
         // Otherwise the boss marker stays and the hero marker travels along the bar.
         if (reachedBoss)

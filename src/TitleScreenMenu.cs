@@ -1028,15 +1028,6 @@ public class TitleScreenMenu : MonoBehaviour
                 bonusUnlockText.text += "\n" + i + ")" + TranslationHandler.Translate(UnlockableDescriptor.UNLOCKABLE_DATA[(UnlockableDescriptor.UNLOCKABLE_TYPE)(short)i].name);
             }
         }
-        // The progress to the next unlock, worded as the defeat and game-complete menus word it.
-        if (session.currentUnlockableType < UnlockableDescriptor.UNLOCKABLE_TYPE.UNLOCKABLE_AMOUNT)
-        {
-            bonusUnlockText.text += "\n\n" + TranslationHandler.Translate("unlock_status").Replace("{X}", TranslationHandler.Translate(UnlockableDescriptor.UNLOCKABLE_DATA[session.currentUnlockableType + 1].name)).Replace("{Y}", UnlockableDescriptor.getNextUnlockableExp(session.currentUnlockableType).ToString()).Replace("{0}", session.accumulatedUnlockExp.ToString());
-        }
-        else
-        {
-            bonusUnlockText.text += "\n\n" + TranslationHandler.Translate("all_bonuses_unlocked");
-        }
         unlockMenu.TurnOff();
         // The unlock window is driven by the same player who was choosing a ship.
         unlockMenu.pNum = shipSelectionMenu.pNum;

@@ -96,6 +96,12 @@ namespace Tests
                 // Normal mode's extra wave puts wavesLeft above levelWaveAmount at the start.
                 m.activeLevel.wavesLeft = mode == Session.DIFFICULTY_MODE.EASY ? 5 : 11;
                 m.playerShips[0].GetComponent<Damageable>().TakeDamage(100);
+                while (TestGame.Find("DefeatMenu") == null)
+                {
+                    Run("wait 0.02");
+                }
+                // Fire still held as the ship goes down does nothing while the menu scales in.
+                Assert.DoesNotContain("[scene]", Run("wait 0.05", "press Attack", "wait 0.05"));
                 string screen = Run("wait 10", "show");
                 Assert.Contains("text Canvas/DefeatMenu/LevelProgress: Level traversed: " + (mode == Session.DIFFICULTY_MODE.EASY ? "50%" : "0%"), screen);
                 Assert.Contains("text Canvas/DefeatMenu/UnlockText: Next unlock: Small laser (1234 / " + UnlockableDescriptor.getNextUnlockableExp(s.currentUnlockableType) + ")", screen);

@@ -166,19 +166,17 @@ namespace Tests
         }
 
         [Fact]
-        public void UnlockScreenListsTheUnlockedAndTheProgressToTheNext()
+        public void UnlockScreenListsTheUnlockedBonusesAndGoesBack()
         {
             Begin(x =>
             {
                 x.AddToUnlockScore(6000);
-                x.AddToUnlockScore(1000);
             });
             Press();
             Press();
             Move("Horizontal", 1, 2);
             string screen = Press() + TestGame.Run("show");
             Assert.Contains("1)The last technology:Small laser", screen);
-            Assert.Contains("Next unlock: Priest heals more (1000 / " + UnlockableDescriptor.getNextUnlockableExp(UnlockableDescriptor.UNLOCKABLE_TYPE.LASER_SMALL) + ")", screen);
             Press("Special");
             Assert.NotNull(TestGame.Find("ShipMenu"));
             Assert.Null(TestGame.Find("UnlockWindow"));
