@@ -50,7 +50,7 @@ public class BurstGun : WeaponRegistrator
 
 	public void OnDisable()
 	{
-		if (enabled == true && activeShipControls != null)
+		if (activeShipControls != null)
 		{
 			activeShipControls.RemoveFiringWeapon(GunFire);
 		}

@@ -296,7 +296,6 @@ public class Damageable : MonoBehaviour
 			}
 			if (damagedMaterial != null) {
 				sr.material = damagedMaterial;
-				lastDamageTime = DAMAGE_WHILE_FLASH_TIME;
 				lastFlashTime = DAMAGE_WHILE_FLASH_TIME;
 				flashColor = Color.green;
 			}
@@ -310,6 +309,7 @@ public class Damageable : MonoBehaviour
 	public void Init()
 	{
 		accumulatedBackMovement = 0f;
+		tookDamage = false;
         isDead = false;
 
 		activeEffects.Clear();

@@ -134,7 +134,8 @@ public class FollowerGirl : MonoBehaviour
         t = 0;
         do
         {
-            orb.transform.position = Vector3.Lerp(transform.position, targetObject.transform.position, t / ORB_FLY_TIME);
+            if (targetObject != null)
+                orb.transform.position = Vector3.Lerp(transform.position, targetObject.transform.position, t / ORB_FLY_TIME);
             t += Time.deltaTime;
             yield return null;
         } while (t < ORB_FLY_TIME);
@@ -152,6 +153,13 @@ public class FollowerGirl : MonoBehaviour
             targetObject.shield = shield;
         }
         orb.gameObject.SetActive(false);
+    }
+
+    private void OnEnable()
+    {
+        // Start sets the delegate first; after OnDisable has cleared it, it is set again here.
+        if (owner != null)
+            Session.getInstance().bulletProgresses[owner.playerNum].girlSpecialCharged = new BulletProgressHolder.SpecialCharged(GirlSpecial);
     }
 
     private void OnDisable()

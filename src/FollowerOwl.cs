@@ -138,6 +138,13 @@ public class FollowerOwl : MonoBehaviour
 
     }
 
+    private void OnEnable()
+    {
+        // Start sets the delegate first; after OnDisable has cleared it, it is set again here.
+        if (owner != null)
+            Session.getInstance().bulletProgresses[owner.playerNum].owlSpecialCharged = new BulletProgressHolder.SpecialCharged(OwlSpecial);
+    }
+
     private void OnDisable()
     {
         Session.getInstance().bulletProgresses[owner.playerNum].owlSpecialCharged = null;

@@ -124,7 +124,8 @@ public class FollowerPriest : MonoBehaviour
         do
         {
             // Lerp start is re-read each frame, so the path bends if the priest or target moves.
-            orb.transform.position = Vector3.Lerp(transform.position, targetObject.transform.position, t / ORB_FLY_TIME);
+            if (targetObject != null)
+                orb.transform.position = Vector3.Lerp(transform.position, targetObject.transform.position, t / ORB_FLY_TIME);
             t += Time.deltaTime;
             yield return null;
         }
@@ -147,6 +148,13 @@ public class FollowerPriest : MonoBehaviour
         
 
         orb.gameObject.SetActive(false);
+    }
+
+    void OnEnable()
+    {
+        // Start sets the delegate first; after OnDisable has cleared it, it is set again here.
+        if (owner != null)
+            Session.getInstance().bulletProgresses[owner.playerNum].priestSpecialChaged = new BulletProgressHolder.SpecialCharged(PriestSpecial);
     }
 
     void OnDisable()

@@ -56,7 +56,7 @@ public class HitscanGun : WeaponRegistrator
 
 	public void OnDisable()
 	{
-		if (enabled == true && activeShipControls != null)
+		if (activeShipControls != null)
 		{
 			activeShipControls.RemoveFiringWeapon(GunFire);
 		}

@@ -45,7 +45,8 @@ public class IxnenexPoolManager : MonoBehaviour
         // Reading gameObject on a destroyed prefab throws instead of returning null.
         if (prefab.gameObject != null)
         {
-            return Create(prefab.gameObject, position, rotation).GetComponent<T>();
+            // Null after TurnOff, like the non-generic Create.
+            return Create(prefab.gameObject, position, rotation)?.GetComponent<T>();
         }
         return null;
     }
@@ -139,7 +140,9 @@ public class IxnenexPoolManager : MonoBehaviour
 
     private void OnDestroy()
     {
-        // Clears the static reference so later calls throw instead of using a destroyed pool.
-        activePool = null;
+        // Clears the static reference so later calls throw instead of using a destroyed pool; a
+        // newer pool that has already awoken stays active.
+        if (activePool == this)
+            activePool = null;
     }
 }

@@ -159,6 +159,8 @@ public class LaserRay : MonoBehaviour
 		lastObjectHit = null;
 
 		turnedOn = true;
+		// A hide still running from a turn-off would collapse and deactivate the beam.
+		StopAllCoroutines();
 		StartCoroutine(ExpandLaser());
 	}
 

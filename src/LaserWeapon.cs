@@ -59,7 +59,7 @@ public class LaserWeapon : WeaponRegistrator
 
 	public void OnDisable()
 	{
-		if (enabled == true && activeShipControls != null)
+		if (activeShipControls != null)
 		{
 			activeShipControls.RemoveFiringWeapon(GunFire);
 		}

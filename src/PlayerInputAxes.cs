@@ -223,8 +223,13 @@ public class PlayerInputAxes
         }
         else
         {
-            // This branch has no fallback when no controller was active.
             Rewired.Controller c = playerInputs[0].controllers.GetLastActiveController();
+            if (c == null)
+            {
+                // With no active controller the keyboard is picked, as for the first of several
+                // players.
+                c = playerInputs[0].controllers.GetController<Rewired.Keyboard>(1);
+            }
 
             switch (c.type)
             {

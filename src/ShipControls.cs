@@ -206,6 +206,8 @@ public class ShipControls : MonoBehaviour
 
         if (mainShipComponent.isDead || !canControl)
         {
+            // No wobble was added this frame, so OnRenderObject must take none back.
+            artisticShiftVector = Vector3.zero;
             return;
         }
 
@@ -230,6 +232,9 @@ public class ShipControls : MonoBehaviour
             {
                 // Mouse mode flies straight toward the cursor at the current capped speed.
                 Vector3 newpos = Vector3.MoveTowards(transform.position, targetPos, getMaxSpeed() * Time.deltaTime);
+                // Full speed while the cursor is farther than one frame's flight.
+                if (Vector3.Distance(transform.position, targetPos) > getMaxSpeed() * Time.deltaTime)
+                    speedSum = 1;
                 transform.position = newpos;
             }
 
@@ -239,8 +244,8 @@ public class ShipControls : MonoBehaviour
 
 
 
-            // speedSum adds the acceleration ramps of both axes, from 0 to 2. It is clamped to
-            // 0.3–1 for the engine flame size.
+            // speedSum adds the acceleration ramps (or, without acceleration, the tilts) of both
+            // axes, from 0 to 2. It is clamped to 0.3–1 for the engine flame size.
             float targetEngineScale = Mathf.Max(MIN_ENGINE_SCALE, Mathf.Min(1, speedSum));
             engineScale = new Vector3(targetEngineScale, targetEngineScale);
 
@@ -392,6 +397,8 @@ public class ShipControls : MonoBehaviour
                 {
                     ax = Mathf.Sign(ax);
                 }
+                // Without the ramp the flame follows the tilt at once.
+                speedSum += Mathf.Abs(ax);
                 transform.position += new Vector3(getMaxSpeed() * ax * movementVector.x * delta, 0);
             }
         }
@@ -467,6 +474,7 @@ public class ShipControls : MonoBehaviour
                     ay = Mathf.Sign(ay);
                 }
 
+                speedSum += Mathf.Abs(ay);
                 transform.position += new Vector3(0, getMaxSpeed() * movementVector.y * ay * delta);
             }
         }

@@ -73,7 +73,10 @@ public class WeaponPickup : MonoBehaviour
 
             if (lifeTime > TOTAL_LIFETIME_FOR_FINITE_PICKUPS)
             {
-                // Return reports whether the pool owned the object; otherwise it is destroyed.
+                // The tooltip goes with the pickup. Return reports whether the pool owned the
+                // object; otherwise it is destroyed.
+                if (pickupUI != null)
+                    Destroy(pickupUI.gameObject);
                 if (!IxnenexPoolManager.Return(this.gameObject))
                     Destroy(this.gameObject);
             }

@@ -45,11 +45,10 @@ public class PickupTooltipUI : MonoBehaviour
     {
         if (this.attachedObject != null)
         {
-            // pos is computed, but the anchored position uses the object's world position
-            // directly.
+            // The tooltip is placed at the object's screen point.
             Vector3 pos = Camera.main.WorldToScreenPoint(this.attachedObject.position);
 
-            mTransform.anchoredPosition = attachedObject.position;
+            mTransform.position = pos;
         }
     }
 

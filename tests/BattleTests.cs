@@ -68,6 +68,102 @@ namespace Tests
         }
 
         [Fact]
+        public void ADisabledWeaponStopsFiringAndALaserTurnedBackOnWhileHidingStaysOn()
+        {
+            foreach (var ship in new[] { ShipDescriptor.SHIP_TYPE.BASIC, ShipDescriptor.SHIP_TYPE.BASIC_ALTERNATIVE })
+            {
+                MasterLevelManager m = Battle(ship, Session.DIFFICULTY_MODE.NORMAL);
+                Damageable target = Enemy(m, m.tortoiseEnemyPrefab, 100, m.playerShips[0].transform.position.y);
+                WeaponRegistrator gun = m.playerShips[0].GetComponentInChildren<WeaponRegistrator>();
+                gun.enabled = false;
+                Run("hold Attack", "wait 1", "release Attack");
+                Assert.Equal(target.maxhp, target.getHp());
+                gun.enabled = true;
+                Run("hold Attack", "wait 1", "release Attack");
+                Assert.True(target.getHp() < target.maxhp, ship + " does not fire once enabled again");
+            }
+
+            LaserWeapon laser = Battle(ShipDescriptor.SHIP_TYPE.SHIP_SIX, Session.DIFFICULTY_MODE.NORMAL).playerShips[0].GetComponentInChildren<LaserWeapon>();
+            laser.enabled = false;
+            laser.laserRay.TurnOn();
+            Run("wait 0.5");
+            laser.laserRay.TurnOff();
+            Run("wait 0.1");
+            laser.laserRay.TurnOn();
+            Run("wait 0.5");
+            Assert.True(laser.laserRay.gameObject.activeSelf);
+            Assert.Equal(1f, laser.laserRay.transform.localScale.y, 3);
+        }
+
+        [Fact]
+        public void TooltipsStandOnTheirPickupAndLeaveWithItAndBonusesKeepTheirType()
+        {
+            MasterLevelManager m = Battle(ShipDescriptor.SHIP_TYPE.BASIC, Session.DIFFICULTY_MODE.NORMAL);
+            GameObject pickup = m.bonusHandler.CreateRandomWeaponPickup(100, 100);
+            PickupTooltipUI tooltip = pickup.GetComponent<WeaponPickup>().pickupUI;
+            Assert.True((Camera.main.WorldToScreenPoint(pickup.transform.position) - tooltip.transform.position).magnitude < 0.01f);
+            Run("wait 18");
+            Assert.False(pickup.activeInHierarchy);
+            Assert.True(tooltip == null);
+
+            // A snake or priest reload bonus is taken as that bonus, not as the player's.
+            Vector3 at = m.playerShips[0].transform.position;
+            foreach (var bonus in new[] { PickupDescriptor.PICKUP_TYPE.RELOAD_TIME_SNAKE, PickupDescriptor.PICKUP_TYPE.RELOAD_TIME_PRIEST })
+            {
+                var offered = new System.Collections.Generic.List<PickupDescriptor.PICKUP_TYPE> { bonus };
+                m.pickupCollected[0] = false;
+                m.bonusHandler.CreateLevelAwardPrefab(at.x, at.y, ref offered);
+                Run("wait 0.1", "press Pickup", "wait 0.1");
+                Assert.Contains(bonus, Session.getInstance().players[0].selectedPickups);
+            }
+            Assert.DoesNotContain(PickupDescriptor.PICKUP_TYPE.RELOAD_TIME_PLAYER, Session.getInstance().players[0].selectedPickups);
+        }
+
+        [Fact]
+        public void AHealOrbFlyingToADestroyedAllyIsHidden()
+        {
+            foreach (var healer in new[] { AllyDescriptor.AType.ALLIGATOR_PRIEST, AllyDescriptor.AType.UNKILLABLE_GIRL })
+            {
+                MasterLevelManager m = Battle(ShipDescriptor.SHIP_TYPE.BASIC, Session.DIFFICULTY_MODE.NORMAL, healer, AllyDescriptor.AType.OWL_BRUTE);
+                Damageable owl = m.allies[0][2];
+                owl.TakeDamage(1);
+                FollowerPriest priest = m.allies[0][1].GetComponent<FollowerPriest>();
+                FollowerGirl girl = m.allies[0][1].GetComponent<FollowerGirl>();
+                if (priest != null) priest.PriestSpecial(); else girl.GirlSpecial();
+                GameObject orb = priest != null ? priest.orb : girl.orb;
+                Run("wait 0.6");
+                Assert.True(orb.activeSelf);
+                m.RemoveFriendly(0, owl);
+                Object.Destroy(owl.gameObject);
+                Run("wait 0.6");
+                Assert.False(orb.activeSelf, healer + "'s orb stays");
+            }
+        }
+
+        [Fact]
+        public void ThePoolServesAfterAnOlderPoolIsDestroyedAndGivesNothingWhenTurnedOff()
+        {
+            MasterLevelManager m = Battle(ShipDescriptor.SHIP_TYPE.BASIC, Session.DIFFICULTY_MODE.NORMAL);
+            GameObject old = TestGame.Find("IxnenexPoolManager");
+            new GameObject("NewPool").AddComponent<IxnenexPoolManager>();
+            Object.Destroy(old);
+            Run("wait 0.1");
+            Assert.NotNull(IxnenexPoolManager.Create(m.coinPrefab, Vector3.zero, Quaternion.identity));
+            IxnenexPoolManager.TurnOff();
+            Assert.Null(IxnenexPoolManager.Create(m.coinPrefab.GetComponent<CoinPickup>(), Vector3.zero, Quaternion.identity));
+        }
+
+        [Fact]
+        public void APromptNamesTheKeyboardKeyBeforeAnyControllerIsUsed()
+        {
+            TestGame.Start();
+            Rewired.Player p = Rewired.ReInput.players.GetPlayer(0);
+            string key = PlayerInputAxes.GetButtonIconName("Attack", new[] { p });
+            p.controllers.lastActiveController = null;
+            Assert.Equal(key, PlayerInputAxes.GetButtonIconName("Attack", new[] { p }));
+        }
+
+        [Fact]
         public void EachShipsSpecialNeedsItsChargeAndTheBarRefills()
         {
             var ships = new[] { ShipDescriptor.SHIP_TYPE.BASIC, ShipDescriptor.SHIP_TYPE.BASIC_ALTERNATIVE, ShipDescriptor.SHIP_TYPE.SHIP_THREE,

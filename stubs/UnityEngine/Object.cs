@@ -67,7 +67,8 @@ namespace UnityEngine
     {
         internal GameObject go;
         public GameObject gameObject { get { return go; } }
-        public Transform transform { get { return go.transform; } }
+        // As in Unity, a destroyed component's transform can no longer be read.
+        public Transform transform { get { if (destroyed) throw new MissingReferenceException("The object of type '" + GetType().Name + "' has been destroyed but you are still trying to access it."); return go.transform; } }
         public string tag { get { return go.tag; } set { go.tag = value; } }
         public T GetComponent<T>() { return go.GetComponent<T>(); }
         public T GetComponentInChildren<T>() { return go.GetComponentInChildren<T>(); }
@@ -76,6 +77,8 @@ namespace UnityEngine
         public T GetComponentInParent<T>() { return go.GetComponentInParent<T>(); }
         internal virtual void OnHierarchyChanged() { }
     }
+
+    public class MissingReferenceException : Exception { public MissingReferenceException(string message) : base(message) { } }
 
     public class Behaviour : Component
     {
