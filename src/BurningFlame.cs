@@ -12,7 +12,7 @@ public class BurningFlame : MonoBehaviour
 		// Parented to the burning sprite so it follows it; it matches the parent's scale and draws
 		// one step in front.
 		transform.parent = parentRenderer.transform;
-		transform.localScale = transform.parent.localScale;
+		transform.localScale = Vector3.one;
 
 		sr.sortingLayerID = parentRenderer.sortingLayerID;
 		sr.sortingOrder = parentRenderer.sortingOrder + 1;

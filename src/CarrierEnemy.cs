@@ -15,7 +15,8 @@ public class CarrierEnemy : MonoBehaviour
 
 
     /// <summary>
-    /// OnEnable resets the timer so a pooled instance starts a fresh cycle on reuse.
+    /// OnEnable resets the timer and the broadsiders so a pooled instance starts a fresh cycle on
+    /// reuse; a volley cut short by the pool leaves its broadsider on.
     /// </summary>
     void OnEnable()
     {
@@ -24,6 +25,10 @@ public class CarrierEnemy : MonoBehaviour
             damageable = GetComponent<Damageable>();
         }
         lifeTime = 0;
+        for (int i = 0; i < broadSiders.Length; i++)
+        {
+            broadSiders[i].gameObject.SetActive(false);
+        }
     }
 
     void Start()

@@ -88,7 +88,9 @@ public class EnemyArrowWarning : MonoBehaviour
                 return;
             }
                 
-            if (isVisible){
+            // Checked every frame, also while the arrow hides, so it shows again once the target
+            // leaves the view.
+            {
                 screenPos = cam.WorldToViewportPoint(target.position);
                 // Viewport coordinates run from 0 to 1 across the camera. Inside that range the
                 // target is on screen and the arrow hides.
@@ -131,13 +133,12 @@ public class EnemyArrowWarning : MonoBehaviour
                     destWorld.x = screenPos.x;
                 }
 
-                // Within cornerView (2% of the screen) of the top-right or bottom-left corner, the
-                // arrow turns 45 degrees to the diagonal and moves 1% inward. For example, 90
-                // becomes 45.
+                // Within cornerView (2% of the screen) of a corner, the arrow points along that
+                // corner's diagonal and moves 1% inward. For example, the top-right corner gives 45.
                 if ((destWorld.x > 1- cornerView && destWorld.y > 1 - cornerView)||
                     (destWorld.x < cornerView && destWorld.y < cornerView))
                 {
-                    angle -= 45;
+                    angle = destWorld.x < cornerView ? -135 : 45;
                     if(destWorld.x < cornerView)
                     {
                         destWorld.x += cornerView*0.5f;
@@ -149,7 +150,7 @@ public class EnemyArrowWarning : MonoBehaviour
                     }
                 } else if ((destWorld.x > 1 - cornerView && destWorld.y < cornerView) ||
                     (destWorld.x < cornerView && destWorld.y > 1 - cornerView)) {
-                    angle += 45;
+                    angle = destWorld.x < cornerView ? 135 : -45;
                     if (destWorld.x < cornerView)
                     {
                         destWorld.x += cornerView * 0.5f;
@@ -188,6 +189,7 @@ public class EnemyArrowWarning : MonoBehaviour
                     return;
                 }
                 isVisible = true;
+                arrowRenderer.enabled = true;
                 return;
             }
         }  else

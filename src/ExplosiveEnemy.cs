@@ -22,12 +22,13 @@ public class ExplosiveEnemy : MonoBehaviour
 
 
     /// <summary>
-    /// The death callback is added each time the enemy becomes visible, so repeated visibility adds
-    /// it again.
+    /// The death callback is added when the enemy becomes visible; it is removed first, so
+    /// becoming visible again does not add it twice.
     /// </summary>
     void OnBecameVisible()
     {
         damageable = GetComponent<Damageable>();
+        damageable.deathCallbacks.Remove(OnDeath);
         damageable.deathCallbacks.Add(OnDeath);
     }
 

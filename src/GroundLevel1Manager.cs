@@ -78,7 +78,7 @@ public class GroundLevel1Manager : GenericLevelManager
 						masterLevelManager.SpawnTransport(delegate(GameObject transport)
 						{
 							GameObject[] objects = { masterLevelManager.bonusHandler.CreateAllyPickup(4,
-								transport.transform.position.x, transform.position.y, (GameObject obj, ShipControls owner) => {
+								transport.transform.position.x, transport.transform.position.y, (GameObject obj, ShipControls owner) => {
 									// Collecting the pickup unlocks the ally at index 5 and queues
 									// the rescue dialogue; the true return value is passed back to
 									// CreateAllyPickup.

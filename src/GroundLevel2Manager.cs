@@ -71,7 +71,7 @@ public class GroundLevel2Manager : GenericLevelManager
 						masterLevelManager.SpawnTransport(delegate(GameObject transport)
 						{
 							GameObject[] objects = { masterLevelManager.bonusHandler.CreateAllyPickup(5,
-								transport.transform.position.x, transform.position.y, (GameObject obj, ShipControls owner) => {
+								transport.transform.position.x, transport.transform.position.y, (GameObject obj, ShipControls owner) => {
 									// Pickup index 5 unlocks the ally at status index 6; the true
 									// return value is passed back to CreateAllyPickup.
 									Session.getInstance().allyUnlockStatus[6] = AllyDescriptor.AllyUnlockStatus.UNLOCKED_BASIC;

@@ -1233,7 +1233,7 @@ public class MasterLevelManager : MonoBehaviour
                 SpawnStraightEnemyMovingShip(carrierEnemyPrefab, side == 0 ? -410 : 410, side == 0 ? -127.5f : 127.5f, side == 0 ? -90 : 90, 30);
                 break;
             case 2:
-                SpawnStraightEnemyMovingShip(carrierEnemyPrefab, 410, 127.5f, side == 0 ? -90 : 90, 30);
+                SpawnStraightEnemyMovingShip(carrierEnemyPrefab, 410, 127.5f, 90, 30);
                 SpawnStraightEnemyMovingShip(carrierEnemyPrefab, -410, -127.5f, -90, 30);
                 break;
         }

@@ -145,15 +145,16 @@ public class PlatformBaseBehavior : MonoBehaviour
         // Turning the collider off also stops the burn damage in Update during the death
         // animation.
         platformCollider.enabled = false;
+        float baseScale = transform.localScale.x;
         float t = 0f;
         float lastExpl = 0f;
         while (t < 2f)
         {
             t += Time.deltaTime;
             lastExpl -= Time.deltaTime;
-            // Shrinks to 70% over 2 seconds, with an explosion every 0.25 s.
+            // Shrinks to 70% of its given scale over 2 seconds, with an explosion every 0.25 s.
             float scale = 1 - (t / 2) * 0.3f;
-            transform.localScale = new Vector3(scale, scale);
+            transform.localScale = new Vector3(baseScale * scale, baseScale * scale);
             if (lastExpl < 0.01f)
             {
                 lastExpl = 0.25f;

@@ -177,8 +177,8 @@ public class ShieldedBoss : MonoBehaviour
         }
 
         // Only checked at the end of a bash, so stage two can start late by up to one full bash
-        // cycle.
-        if (damageable.getHpPercentage() < 0.8f)
+        // cycle; a boss killed meanwhile stays dead.
+        if (damageable.getHpPercentage() < 0.8f && !damageable.isDead)
         {
             leftShieldPart.gameObject.SetActive(false);
             rightShieldPart.gameObject.SetActive(false);

@@ -29,23 +29,23 @@ public class SinEnemyMovement : MonoBehaviour
 
         haltPos = _haltPos;
 
-        // Shot setup runs only on the first Init of a pooled object, so later reuses keep whatever
-        // routine state they had.
+        // The shot controller is looked up on the first Init of a pooled object; the routine is set
+        // on every reuse.
         if (shotCtrl == null)
         {
             shotCtrl = GetComponent<UbhShotCtrl>();
-            if (shotCtrl != null)
+        }
+        if (shotCtrl != null)
+        {
+            // A halt position left of -350 is never reached on screen, so such enemies fire
+            // from the start.
+            if (_haltPos < -350)
             {
-                // A halt position left of -350 is never reached on screen, so such enemies fire
-                // from the start.
-                if (_haltPos < -350)
-                {
-                    shotCtrl.StartShotRoutine();
-                }
-                else
-                {
-                    shotCtrl.StopShotRoutine();
-                }
+                shotCtrl.StartShotRoutine();
+            }
+            else
+            {
+                shotCtrl.StopShotRoutine();
             }
         }
 

@@ -60,7 +60,7 @@ public class SkyLevel1Manager : GenericLevelManager
 						masterLevelManager.SpawnTransport(delegate(GameObject transport)
 						{
 							GameObject[] objects = { masterLevelManager.bonusHandler.CreateAllyPickup(2,
-								transport.transform.position.x, transform.position.y, (GameObject obj, ShipControls owner) => {
+								transport.transform.position.x, transport.transform.position.y, (GameObject obj, ShipControls owner) => {
 									// Pickup index 2 unlocks the ally at status index 3; the true
 									// return value is passed back to CreateAllyPickup.
 									Session.getInstance().allyUnlockStatus[3] = AllyDescriptor.AllyUnlockStatus.UNLOCKED_BASIC;

@@ -65,10 +65,9 @@ public class SkyLevel2Manager : GenericLevelManager
                     {
                         masterLevelManager.SpawnTransport(delegate (GameObject transport)
                         {
-                            // The pickup takes its x from the destroyed transport and its y from
-                            // this manager's transform.
+                            // The pickup appears where the transport was destroyed.
                             GameObject[] bonuses = new GameObject[] { masterLevelManager.bonusHandler.CreateAllyPickup(3, transport.transform.position.x, 
-                                this.transform.position.y, delegate (GameObject obj, ShipControls owner){
+                                transport.transform.position.y, delegate (GameObject obj, ShipControls owner){
                                    Session.getInstance().allyUnlockStatus[(int) AllyDescriptor.AType.OXELG_SAMURAI] = AllyDescriptor.AllyUnlockStatus.UNLOCKED_BASIC;
                                    eventManager.ScheduleConversation(new ConversationManager.Converastion(new ConversationManager.ConversationLine[] {
                                     new ConversationManager.ConversationLine("samurai_name", "samurai_joy",

@@ -56,7 +56,7 @@ public class SpaceLevel1Manager : GenericLevelManager
                         {
                             var rewardBonuses = new GameObject[]
                             {
-                                masterLevelManager.bonusHandler.CreateAllyPickup(0, transport.transform.position.x, transform.position.y, (GameObject obj, ShipControls owner) =>
+                                masterLevelManager.bonusHandler.CreateAllyPickup(0, transport.transform.position.x, transport.transform.position.y, (GameObject obj, ShipControls owner) =>
                                 {
                                     Session.getInstance().allyUnlockStatus[(int)AllyDescriptor.AType.ALLIGATOR_PRIEST] = AllyDescriptor.AllyUnlockStatus.UNLOCKED_BASIC;
 

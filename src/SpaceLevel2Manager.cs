@@ -142,7 +142,7 @@ public class SpaceLevel2Manager : GenericLevelManager
                         {
                             var rewardBonuses = new GameObject[]
                             {
-                                masterLevelManager.bonusHandler.CreateAllyPickup(1, transport.transform.position.x, transform.position.y, (GameObject obj, ShipControls owner) =>
+                                masterLevelManager.bonusHandler.CreateAllyPickup(1, transport.transform.position.x, transport.transform.position.y, (GameObject obj, ShipControls owner) =>
                                 {
                                     Session.getInstance().allyUnlockStatus[(int)AllyDescriptor.AType.GENTLEMAN_SNAKE] = AllyDescriptor.AllyUnlockStatus.UNLOCKED_BASIC;
 

@@ -126,6 +126,8 @@ public class SpiderBoss : MonoBehaviour
         // InvokeRepeating by name, so the method name strings must match exactly.
         CancelInvoke("SpawnFighers");
         CancelInvoke("Charge");
+        // A charge already under way stops too, so the dying boss stays where it is.
+        StopAllCoroutines();
 
         lEvents.StartConversation(new ConversationManager.Converastion(new ConversationManager.ConversationLine[]
                                                                        {

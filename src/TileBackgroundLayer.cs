@@ -46,8 +46,10 @@ public class TileBackgroundLayer : BackgroundLayerBase {
 		{
 			tiles[i].transform.Translate(new Vector3(speed * deltaTime, 0,0));
 			//Has the tile left the view? Wrap it around to the other side
-			if((speed < 0 && tiles[i].transform.position.x + cameraBoundsAdjust + tileEntities[currentTile].tileExtent.x < cameraBounds.min.x)
-				|| (speed > 0  && (tiles[i].transform.position.x - tileEntities[currentTile].tileExtent.x) > cameraBounds.max.x))
+			// Tile i was made from entry (i + 1) % Length, as InitLayer advances the index before
+			// each placement.
+			if((speed < 0 && tiles[i].transform.position.x + cameraBoundsAdjust + tileEntities[(i + 1) % tileEntities.Length].tileExtent.x < cameraBounds.min.x)
+				|| (speed > 0  && (tiles[i].transform.position.x - tileEntities[(i + 1) % tileEntities.Length].tileExtent.x) > cameraBounds.max.x))
 			{
 				// Sign(-speed) is +1 when moving left, so the tile jumps right by the full strip
 				// width. A speed of 0 never wraps.

@@ -325,6 +325,10 @@ public class TortoiseBoss : MonoBehaviour
             t += Time.deltaTime;
             yield return null;
         }
+        // The boss can be killed during the move, so the last stand starts only if it is still
+        // alive.
+        if (damageable.isDead)
+            yield break;
         stage = Stage.LastStand;
         if (stage3Cannons != null)
         {

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -53,6 +54,65 @@ namespace Tests
             Assert.Contains("Goodbye, friends.", log);
             Assert.Contains("text Canvas/GameCompleteMenu/Result: Mission complete: destruction", log);
             Assert.True(level.spawnedBossReference == null);
+        }
+
+        static int Active(string name) { return EngineLoop.Objects().Count(o => o.name == name && o.activeInHierarchy); }
+
+        // Enemies taken again from the pool start afresh: a rhino fires only once halted, a carrier
+        // comes back with its broadsides off, and two carriers both fly in; an explosive ship
+        // that the shaking view loses and finds again leaves one dispenser.
+        [Fact]
+        public void PooledEnemiesStartAfreshAndCarriersFlyInFromBothSides()
+        {
+            MasterLevelManager m = LevelsGroundBaseTests.Start(6, Session.DIFFICULTY_MODE.NORMAL);
+            LevelsGroundBaseTests.Invulnerable(m);
+            m.activeLevel.enabled = false;
+
+            m.SpawnRhinos(1);
+            GameObject rhino = EngineLoop.Objects().First(o => o.name == "Rhino(Clone)" && o.activeInHierarchy);
+            LevelsGroundBaseTests.Run("wait 6");
+            Assert.True(Active("EnemyBullet(Clone)") > 0);
+            rhino.GetComponent<Damageable>().TakeDamage(100);
+            LevelsGroundBaseTests.Run("wait 6");
+            Assert.Equal(0, Active("EnemyBullet(Clone)"));
+            m.SpawnRhinos(1);
+            Assert.True(rhino.activeInHierarchy);
+            LevelsGroundBaseTests.Run("wait 2");
+            Assert.True(rhino.transform.position.x > 233.4f);
+            Assert.Equal(0, Active("EnemyBullet(Clone)"));
+            rhino.GetComponent<Damageable>().TakeDamage(100);
+
+            int seed = 0;
+            for (; ; seed++)
+            {
+                UnityEngine.Random.InitState(seed);
+                if (UnityEngine.Random.Range(1, 3) == 2 && UnityEngine.Random.Range(0, 2) == 0) break;
+            }
+            UnityEngine.Random.InitState(seed);
+            m.SpawnCarriers();
+            Assert.Equal(2, System.Text.RegularExpressions.Regex.Matches(LevelsGroundBaseTests.Run("wait 5", "show"), "enemy Carrier").Count);
+            CarrierEnemy carrier = EngineLoop.Objects().First(o => o.name == "Carrier(Clone)" && o.activeInHierarchy).GetComponent<CarrierEnemy>();
+            Assert.True(LevelsGroundBaseTests.Until(() => carrier.broadSiders.Any(b => b.activeSelf), 8));
+            // It flies off the screen in the middle of its volley.
+            carrier.transform.position = new Vector3(-500, carrier.transform.position.y);
+            LevelsGroundBaseTests.Run("wait 0.1");
+            Assert.False(carrier.gameObject.activeInHierarchy);
+            m.SpawnCarriers();
+            Assert.True(carrier.gameObject.activeInHierarchy);
+            Assert.DoesNotContain(carrier.broadSiders, b => b.activeSelf);
+
+            m.SpawnStraightMovingShip(m.explosiveShipPrefab, 410, 0, 120, Quaternion.Euler(0, 0, 90));
+            GameObject ship = EngineLoop.Objects().Last(o => o.name == "ExplosiveShip(Clone)" && o.activeInHierarchy);
+            SpriteRenderer sr = ship.GetComponent<SpriteRenderer>();
+            Assert.True(LevelsGroundBaseTests.Until(() => sr.isVisible, 3));
+            Vector3 rest = Camera.main.transform.position;
+            EffectDirector.activeDirector.camera.ChangeOriginalPosition(rest - new Vector3(40, 0));
+            LevelsGroundBaseTests.Run("wait 0.1");
+            Assert.False(sr.isVisible);
+            EffectDirector.activeDirector.camera.ChangeOriginalPosition(rest);
+            LevelsGroundBaseTests.Run("wait 0.1");
+            ship.GetComponent<Damageable>().TakeDamage(100);
+            Assert.Equal(1, Active("BulletDispenser(Clone)"));
         }
     }
 }

@@ -170,6 +170,28 @@ namespace Tests
             Assert.Equal(6, Session.getInstance().levelNum);
         }
 
+        // Killed near the end of a shield bash, the boss dies without starting its second stage.
+        [Fact]
+        public void TheShieldedBossKilledDuringABashStaysDead()
+        {
+            MasterLevelManager m = Start(5, Session.DIFFICULTY_MODE.EASY);
+            Invulnerable(m);
+            GenericLevelManager level = m.activeLevel;
+            level.wavesLeft = 1;
+            level.majorSpawnDelay = 1;
+            FightWaves(m, 30);
+            WaitForBoss(m);
+            ShieldedBoss boss = level.spawnedBossReference.GetComponent<ShieldedBoss>();
+            Run("wait 5");
+            float shieldX = boss.shield.transform.position.x;
+            Assert.True(Until(() => boss.shield.transform.position.x < shieldX - 200, 20));
+            Run("wait 2");
+            boss.damageable.TakeDamage(80);
+            Run("wait 1.9");
+            Assert.False(boss.stage2weapons.activeSelf);
+            Assert.Equal(0, boss.transform.position.y);
+        }
+
         [Fact]
         public void BaseOneBringsTheTransportAndAPlotTalkAndItsSpiderLosesItsEyesChargesAndDiesWithItsPilot()
         {
@@ -205,8 +227,11 @@ namespace Tests
             Assert.True(boss.Stage2Weapons.activeSelf);
             Assert.False(boss.Stage1Weapons.activeSelf);
             Assert.True(Until(() => boss.transform.position.x < 100, 10));
+            // Killed in the middle of a charge, the dying boss stays where it is.
             boss.pilot.GetComponent<Damageable>().TakeDamage(30);
+            float x = boss.transform.position.x;
             log = Watch(2);
+            Assert.Equal(x, boss.transform.position.x);
             Assert.Contains("achievement_boss_7_dead", SteamStandIn.unlocked);
             Assert.Contains("The spider is dead...", log);
             Run("wait 5");

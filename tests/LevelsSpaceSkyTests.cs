@@ -112,6 +112,32 @@ namespace Tests
             AwardAndNextLevel(m, 1);
         }
 
+        // Killed on its way to the centre, the tortoise stays dead: no last stand, no stage-3
+        // cannons.
+        [Fact]
+        public void TheTortoiseKilledOnItsWayToTheCentreStaysDead()
+        {
+            MasterLevelManager m = Battle(0, Session.DIFFICULTY_MODE.NORMAL);
+            m.activeLevel.wavesLeft = 1;
+            m.activeLevel.majorSpawnDelay = 1;
+            UntilBoss(m);
+            TortoiseBoss boss = m.activeLevel.spawnedBossReference.GetComponent<TortoiseBoss>();
+            Run("wait 5");
+            foreach (Damageable turret in boss.stage1turrets) Kill(turret);
+            Assert.True(Within(12, () => boss.stage2Shields.gameObject.activeSelf));
+            foreach (Damageable guard in Alive(d => d.GetComponent<CannonShip>() != null))
+            {
+                Kill(guard.transform.Find("PlatformTurret1").GetComponent<Damageable>());
+                Kill(guard.transform.Find("PlatformTurret2").GetComponent<Damageable>());
+                Kill(guard);
+            }
+            Run("wait 0.5");
+            Kill(boss.damageable);
+            Run("wait 1.9");
+            Assert.False(boss.stage3Cannons.activeSelf);
+            Assert.True(Mathf.Abs(boss.transform.position.y) < 1);
+        }
+
         // Waits up to the given game time until the condition holds.
         static bool Within(float seconds, System.Func<bool> condition)
         {
