@@ -56,6 +56,19 @@ namespace Tests
             Assert.True(level.spawnedBossReference == null);
         }
 
+        // The third ship's special heals the team by one: the ship, first in its team, once.
+        [Fact]
+        public void TheThirdShipsSpecialHealsTheShipOnce()
+        {
+            MasterLevelManager m = TestGame.Battle(0, Session.DIFFICULTY_MODE.NORMAL, ShipDescriptor.SHIP_TYPE.SHIP_THREE);
+            LevelsGroundBaseTests.Run("wait 0.1");
+            Damageable ship = m.playerShips[0].GetComponent<Damageable>();
+            ship.TakeDamage(3);
+            float hp = ship.getHp();
+            LevelsGroundBaseTests.Run("wait 1", "press Special", "wait 0.1");
+            Assert.Equal(hp + 1, ship.getHp());
+        }
+
         static int Active(string name) { return EngineLoop.Objects().Count(o => o.name == name && o.activeInHierarchy); }
 
         // Enemies taken again from the pool start afresh: a rhino fires only once halted, a carrier
