@@ -36,7 +36,7 @@ public class CharacterRelationButton : MonoBehaviour {
             charImage.color = Color.white;
             float heartFillStep = 1f / heartFills.Length;
             for (int i = 0; i < heartFills.Length; i++) {
-
+                heartFills[i].gameObject.SetActive(true);
                 if (heartFillPercentage > (i + 1) / (float)heartFills.Length) {
                     heartFills[i].fillAmount = 1;
                 } else if (heartFillPercentage > heartFillStep * i) {

@@ -43,9 +43,9 @@ public class ComboNumber : MonoBehaviour
                 for (int k = 0; k < t; k++)
                 {
                     MusicHandler.currentHandler.PlayAudio(comboFollowUpClip);
-                    // Effects sit on a circle of radius EXPL_DISTANCE. 360 / t is integer
-                    // division; for example, t = 4 places them at 0, 90, 180 and 270 degrees.
-                    IxnenexPoolManager.Create(EffectDirector.activeDirector.comboEffect, new Vector3(EXPL_DISTANCE * Mathf.Sin(360 / t * k * Mathf.PI / 180), EXPL_DISTANCE * Mathf.Cos(360 / t * k * Mathf.PI / 180)), Quaternion.identity);
+                    // Effects sit on a circle of radius EXPL_DISTANCE around the combo text. 360 / t is
+                    // integer division; for example, t = 4 places them at 0, 90, 180 and 270 degrees.
+                    IxnenexPoolManager.Create(EffectDirector.activeDirector.comboEffect, transform.position + new Vector3(EXPL_DISTANCE * Mathf.Sin(360 / t * k * Mathf.PI / 180), EXPL_DISTANCE * Mathf.Cos(360 / t * k * Mathf.PI / 180)), Quaternion.identity);
                 }
             }
         }

@@ -26,6 +26,8 @@ public class LoadingIndicator : MonoBehaviour
         {
             // The canvas is switched off while contents change and switched back on at the end.
             instance.parentCanvas.enabled = false;
+            // A new show cancels a hide still deferred from the previous one.
+            instance.shouldHide = false;
             instance.loadingIcon.gameObject.SetActive(true);
             instance.loadingText.gameObject.SetActive(true);
 

@@ -9,10 +9,10 @@ public class MainMenuButton : Button {
     /// <summary>
     /// Selected entries use font size 100 and deselected ones 72.
     /// </summary>
-    public override void Select()
+    public override void OnSelect(BaseEventData eventData)
     {
         targetText.fontSize = 100;
-        base.Select();
+        base.OnSelect(eventData);
     }
 
     public override void OnDeselect(BaseEventData eventData)

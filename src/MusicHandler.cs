@@ -88,6 +88,9 @@ public class MusicHandler : MonoBehaviour
             musicSource.Play();
         }
         ReadjustMusicSounds();
+        // The given volume scales the music setting, as PlayAudio's volume scales the sound setting.
+        if (session.settings.musicOn)
+            musicSource.volume *= sound;
     }
 
     /// <summary>

@@ -592,10 +592,12 @@ public class Session
 		{
 			if (hasSaveFile())
 			{
-				BinaryReader reader = new BinaryReader(new FileStream(GetFileSavePath(), FileMode.Open));
 				// Any read error, including a truncated file, lands in the catch, returns false
-				// and triggers the backup and reset.
-				return LoadData(reader);
+				// and triggers the backup and reset; the file is closed before either.
+				using (BinaryReader reader = new BinaryReader(new FileStream(GetFileSavePath(), FileMode.Open)))
+				{
+					return LoadData(reader);
+				}
 			}
 		}
 		catch (Exception ex)

@@ -102,11 +102,12 @@ public class TitleScreenMenu : MonoBehaviour
                     {
                         MemoryStream mStream = new MemoryStream();
                         XmlDocument doc = new XmlDocument();
-                        StreamReader reader = new StreamReader(Application.persistentDataPath + "/" + getMapName(saveData.map));
-
-                        var text = reader.ReadToEnd();
-                        mapXmls.Add(text);
-                        loadAny = true;
+                        using (StreamReader reader = new StreamReader(Application.persistentDataPath + "/" + getMapName(saveData.map)))
+                        {
+                            var text = reader.ReadToEnd();
+                            mapXmls.Add(text);
+                            loadAny = true;
+                        }
                     }
                     catch (XmlException ex)
                     {
@@ -153,6 +154,10 @@ public class TitleScreenMenu : MonoBehaviour
                 }
                 catch (XmlException ex)
                 {
+                }
+                finally
+                {
+                    xtWriter.Close();
                 }
             }
         }

@@ -123,7 +123,7 @@ public class TranslationHandler
 			string st = getInstance().dictionary[key].Replace("\\n", "\n");
 			// For example "[cff0000]Hi[/c]" becomes "<color=#ff0000>Hi</color>"; the lazy match
 			// handles several tagged spans in one line.
-			st = Regex.Replace(st, @"\[c([0-9a-fA-F]+)\](.*?)\[\/c]", "<color=#$1>$2</color>", RegexOptions.IgnoreCase);
+			st = Regex.Replace(st, @"\[c([0-9a-fA-F]+)\](.*?)\[\/c]", "<color=#$1>$2</color>", RegexOptions.IgnoreCase | RegexOptions.Singleline);
 			return st;
 		}
 		return key;

@@ -68,6 +68,7 @@ public class DialogBox : MonoBehaviour
     Color DEFAULT_DIALOG_COLOR = new Color(1f, 1f, 1f, 0.25f); 
 
     bool hasSlowDown = false;
+    Coroutine slowDownRoutine;
 
     bool expanding = false;
 
@@ -222,7 +223,7 @@ public class DialogBox : MonoBehaviour
 
         if (slowDown)
         {
-            StartCoroutine(SlowDown());
+            slowDownRoutine = StartCoroutine(SlowDown());
         }
         else
         {
@@ -313,10 +314,11 @@ public class DialogBox : MonoBehaviour
     }
 
     /// <summary>
-    /// Raises time scale smoothly from 0.6 to 1 over 0.5 real seconds, then closes.
+    /// Ends the slow-down, raises time scale smoothly from 0.6 to 1 over 0.5 real seconds, then closes.
     /// </summary>
     public IEnumerator SpeedUp()
     {
+        StopCoroutine(slowDownRoutine);
         float t = 0f;
         while (t < 0.5)
         {
@@ -330,7 +332,7 @@ public class DialogBox : MonoBehaviour
 
     /// <summary>
     /// The ramp reaches 0.6 after 0.5 seconds because t is divided by 0.5, and it holds there until
-    /// SLOW_DOWN_TIME ends.
+    /// SLOW_DOWN_TIME ends or SpeedUp stops it.
     /// </summary>
     public IEnumerator SlowDown()
     {

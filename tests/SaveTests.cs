@@ -64,8 +64,19 @@ namespace Tests
             TestGame.Start(keepSave: true);
             TestGame.Run("wait 1");
             Assert.Equal(broken, File.ReadAllBytes(Sav + "2.bak"));
+            // The failed read left the file closed.
+            using (new FileStream(Sav, FileMode.Open, FileAccess.Read, FileShare.None)) { }
             Assert.Equal(Session.DIFFICULTY_MODE.EASY, Session.getInstance().difficultyMode);
             Assert.NotNull(TestGame.Find("LanguageMenu"));
+        }
+
+        [Fact]
+        public void TheLoadingIndicatorShownAgainAfterASaveStaysUp()
+        {
+            FirstStart();
+            Session.getInstance().Save();
+            LoadingIndicator.Show("Loading");
+            Assert.Contains("text PermanentCanvas/LoadingText: Loading", TestGame.Run("wait 1.5", "show"));
         }
 
         [Fact]

@@ -1,5 +1,7 @@
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 namespace Tests
@@ -79,6 +81,31 @@ namespace Tests
                     s.advanceAllyRelationships(AllyDescriptor.AType.PLAYER, ally);
                 Assert.Equal(AllyDescriptor.AllyUnlockStatus.KNOW_ALL, s.allyUnlockStatus[(int)ally]);
             }
+
+            // A slowed line that closes before its slow-down's two seconds end leaves time at full speed.
+            Run("wait 8");
+            s.settings.dialogueDuration = 0;
+            m.eventManager.db.Show("robo_normal", "robo_name", "Go!", null, true, 0.75f);
+            Run("wait 3");
+            Assert.Equal(1f, Time.timeScale);
+        }
+
+        // The combo number shown at x3 shrinks, bursts its effects around itself, then fades out.
+        [Fact]
+        public void TheComboNumberBurstsAroundItselfThenFadesOut()
+        {
+            MasterLevelManager m = Battle(Session.DIFFICULTY_MODE.EASY, 0);
+            m.comboText.transform.position = new Vector3(300, 400);
+            m.IncreaseScore(100);
+            m.IncreaseScore(100);
+            Run("wait 1.05");
+            var bursts = EngineLoop.Objects().Where(o => o.name == "ComboEffect(Clone)" && o.activeInHierarchy).ToList();
+            Assert.Equal(3, bursts.Count);
+            Assert.All(bursts, o => Assert.Equal(85f, (o.transform.position - new Vector3(300, 400)).magnitude, 1));
+            Run("wait 0.2");
+            Assert.InRange(m.comboText.GetComponent<Text>().color.a, 0.1f, 0.9f);
+            Run("wait 0.5");
+            Assert.Null(TestGame.Find("ComboNumber"));
         }
 
         // Job 27: with every ship down the defeat menu shows the level progress (never below 0);
@@ -130,9 +157,12 @@ namespace Tests
             MasterLevelManager m = Battle(Session.DIFFICULTY_MODE.NORMAL, 7);
             Session s = Session.getInstance();
             s.currentScore = 4321;
-            ((BaseLevel2Manager)m.activeLevel).gameCompleteMenu.Show(TranslationHandler.Translate("mission_complete_survival"));
+            GameCompleteMenu menu = ((BaseLevel2Manager)m.activeLevel).gameCompleteMenu;
+            menu.Show(TranslationHandler.Translate("mission_complete_survival"));
             Assert.False(s.gameInProgress);
-            string screen = Run("wait 6", "show");
+            Run("wait 4");
+            Assert.All(menu.fadeComponents, g => Assert.InRange(g.color.r, 0.2f, 0.8f));
+            string screen = Run("wait 2", "show");
             Assert.Contains("text Canvas/GameCompleteMenu/Result: Mission complete: survival", screen);
             Assert.Contains("text Canvas/GameCompleteMenu/UnlockText: Next unlock: Small laser (4321 / " + UnlockableDescriptor.getNextUnlockableExp(s.currentUnlockableType) + ")", screen);
             Assert.Contains("[scene] loading TitleScreen", Run("press Attack", "wait 0.3"));
