@@ -315,6 +315,7 @@ public class DialogBox : MonoBehaviour
 
     /// <summary>
     /// Ends the slow-down, raises time scale smoothly from 0.6 to 1 over 0.5 real seconds, then closes.
+    /// Like SlowDown, it leaves a pause (a time scale of 0.1 or below) in place and waits it out.
     /// </summary>
     public IEnumerator SpeedUp()
     {
@@ -322,28 +323,32 @@ public class DialogBox : MonoBehaviour
         float t = 0f;
         while (t < 0.5)
         {
-            Time.timeScale = Mathf.SmoothStep(SLOWDOWN_DURING_DIALOG, 1f, t / 0.5f);
+            if (Time.timeScale > 0.1f)
+                Time.timeScale = Mathf.SmoothStep(SLOWDOWN_DURING_DIALOG, 1f, t / 0.5f);
             t += getRealDeltaTime();
             yield return null;
         }
-        Time.timeScale = 1f;
+        if (Time.timeScale > 0.1f)
+            Time.timeScale = 1f;
         CloseWindow();
     }
 
     /// <summary>
     /// The ramp reaches 0.6 after 0.5 seconds because t is divided by 0.5, and it holds there until
-    /// SLOW_DOWN_TIME ends or SpeedUp stops it.
+    /// SLOW_DOWN_TIME ends or SpeedUp stops it. A pause is left in place; the ramp waits it out.
     /// </summary>
     public IEnumerator SlowDown()
     {
         float t = 0f;
         while (t < SLOW_DOWN_TIME)
         {
-            Time.timeScale = Mathf.SmoothStep(1f, SLOWDOWN_DURING_DIALOG, t / 0.5f);
+            if (Time.timeScale > 0.1f)
+                Time.timeScale = Mathf.SmoothStep(1f, SLOWDOWN_DURING_DIALOG, t / 0.5f);
             t += getRealDeltaTime();
             yield return null;
         }
-        Time.timeScale = SLOWDOWN_DURING_DIALOG;
+        if (Time.timeScale > 0.1f)
+            Time.timeScale = SLOWDOWN_DURING_DIALOG;
     }
 
     public void CloseWindow()

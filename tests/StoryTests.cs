@@ -72,6 +72,11 @@ namespace Tests
             screen = Run("wait 1.5", "show");
             Assert.Contains("text Canvas/DialogBox/Name: Priest", screen);
             Assert.Equal(0.6f, Time.timeScale, 2);
+            // A pause meanwhile holds, and the slow-down goes on after it.
+            Run("press Pause", "wait 0.5");
+            Assert.Equal(0f, Time.timeScale);
+            Run("press Pause", "wait 0.3");
+            Assert.Equal(0.6f, Time.timeScale, 2);
 
             // Every ally's story can be finished by its plot conversations with the robot.
             for (var ally = AllyDescriptor.AType.ALLIGATOR_PRIEST; ally <= AllyDescriptor.AType.UNKILLABLE_GIRL; ally++)
