@@ -134,8 +134,8 @@ public class ConversationManager{
 
     public Converastion getCharacterBanter(AllyDescriptor.AType a1, AllyDescriptor.AType a2) {
         if (banterConversations[(int)a1][(int)a2] != null) {
-            int randomConversationIndex = banterConversations[(int)a1][(int)a2].conversations.Count;
-            return banterConversations[(int)a1][(int)a2].conversations[UnityEngine.Random.Range(0, randomConversationIndex)];
+            int conversationCount = banterConversations[(int)a1][(int)a2].conversations.Count;
+            return banterConversations[(int)a1][(int)a2].conversations[UnityEngine.Random.Range(0, conversationCount)];
         }
         return null;
     }

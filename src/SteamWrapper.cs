@@ -66,8 +66,7 @@ public class SteamWrapper
 	{
 		if (UNLOCKABLE_STEAM_ACHIEVEMENTS.ContainsKey(unlockedAchievement))
 		{
-			string text = UNLOCKABLE_STEAM_ACHIEVEMENTS[unlockedAchievement];
-			SteamStandIn.SetAchievement(text);
+			SteamStandIn.SetAchievement(UNLOCKABLE_STEAM_ACHIEVEMENTS[unlockedAchievement]);
 		}
 	}
 }
