@@ -37,15 +37,15 @@ public class ComboNumber : MonoBehaviour
             comboText.fontSize = (int)Mathf.SmoothStep(boostedSize, finalSize, lifeTime / shrinkTime);
             if (lifeTime > shrinkTime)
             {
-                // Caps the bursts and sounds at 10. With comboVal 0 the loop never runs, so t is
+                // Caps the bursts and sounds at 10. With comboVal 0 the loop never runs, so burstCount is
                 // never used as a divisor.
-                int t = System.Math.Min(10, (int)comboVal);
-                for (int k = 0; k < t; k++)
+                int burstCount = System.Math.Min(10, (int)comboVal);
+                for (int k = 0; k < burstCount; k++)
                 {
                     MusicHandler.currentHandler.PlayAudio(comboFollowUpClip);
-                    // Effects sit on a circle of radius EXPL_DISTANCE around the combo text. 360 / t is
-                    // integer division; for example, t = 4 places them at 0, 90, 180 and 270 degrees.
-                    IxnenexPoolManager.Create(EffectDirector.activeDirector.comboEffect, transform.position + new Vector3(EXPL_DISTANCE * Mathf.Sin(360 / t * k * Mathf.PI / 180), EXPL_DISTANCE * Mathf.Cos(360 / t * k * Mathf.PI / 180)), Quaternion.identity);
+                    // Effects sit on a circle of radius EXPL_DISTANCE around the combo text. 360 / burstCount is
+                    // integer division; for example, burstCount = 4 places them at 0, 90, 180 and 270 degrees.
+                    IxnenexPoolManager.Create(EffectDirector.activeDirector.comboEffect, transform.position + new Vector3(EXPL_DISTANCE * Mathf.Sin(360 / burstCount * k * Mathf.PI / 180), EXPL_DISTANCE * Mathf.Cos(360 / burstCount * k * Mathf.PI / 180)), Quaternion.identity);
                 }
             }
         }

@@ -8,24 +8,24 @@ using UnityEngine.UI;
 	public class TextAlphaInherit : MonoBehaviour
 	{
         Text text;
-        Graphic g;
+        Graphic parentGraphic;
 
         void Awake()
         {
             text = this.GetComponent<Text>();
-            g = text.transform.parent.GetComponent<Image>();
+            parentGraphic = text.transform.parent.GetComponent<Image>();
 
-            if (g == null)
+            if (parentGraphic == null)
             {
-                g = text.transform.parent.GetComponent<Text>();
+                parentGraphic = text.transform.parent.GetComponent<Text>();
             }
         }
 
         void Update()
         {
-            if (g != null && text != null)
+            if (parentGraphic != null && text != null)
             {
-                text.color = new Color(text.color.r, text.color.g, text.color.b, g.color.a);
+                text.color = new Color(text.color.r, text.color.g, text.color.b, parentGraphic.color.a);
             }
         }
     }
