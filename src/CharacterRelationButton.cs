@@ -27,7 +27,7 @@ public class CharacterRelationButton : MonoBehaviour {
         charIndex = (int)aType;
 
         // An unlock status of zero means the ally is locked.
-        if ((short)Session.getInstance().allyUnlockStatus[(int)aType] == 0) {
+        if (Session.getInstance().allyUnlockStatus[(int)aType] == AllyDescriptor.AllyUnlockStatus.LOCKED) {
             charImage.color = Color.black;
             for (int i = 0; i < heartFills.Length; i++) {
                 heartFills[i].gameObject.SetActive(false);

@@ -24,7 +24,7 @@ public class MainScreenCharacterStatusButton : MonoBehaviour {
             progressBar.fillAmount = Session.getInstance().getCharacterUnlockPercentage(currentAlly);
 
             // Statuses not listed here leave whatever sprite was set in the editor.
-            switch((AllyDescriptor.AllyUnlockStatus)Session.getInstance().allyUnlockStatus[(int)currentAlly]) {
+            switch(Session.getInstance().allyUnlockStatus[(int)currentAlly]) {
                 case AllyDescriptor.AllyUnlockStatus.UNLOCKED_BASIC:
                     statusImage.sprite = charBasicUnlocked;
                     break;

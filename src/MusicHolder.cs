@@ -27,7 +27,7 @@ public class MusicHolder : MonoBehaviour
     /// </summary>
     public void PlayRandomSoundtrack(float fadeInSpeed = 4.0f)
     {
-        MusicHandler.currentHandler.PlayMusic(battleThemes[Random.Range(0, battleThemes.Length - 0)]);
+        MusicHandler.currentHandler.PlayMusic(battleThemes[Random.Range(0, battleThemes.Length)]);
         StartCoroutine(MusicHandler.FadeIn(MusicHandler.currentHandler.musicSource, fadeInSpeed, false));
     }
 

@@ -69,7 +69,7 @@ public class RecordingWindow : MonoBehaviour {
     /// Fills the partner buttons with every ally except the first one, in AType order.
     /// </summary>
     public void ChooseFirstAlly(int idx) {
-        if ((short)Session.getInstance().allyUnlockStatus[idx] == 0) {
+        if (Session.getInstance().allyUnlockStatus[idx] == AllyDescriptor.AllyUnlockStatus.LOCKED) {
             ToastPanel.activeToastPanel.Show(TranslationHandler.Translate("character_unavailable"), false, false);
             return;
         }

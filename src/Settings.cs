@@ -76,7 +76,7 @@ public class Settings
 		}
 
 		this.screenshakeEnabled = reader.ReadBoolean();
-		this.screenshakeAmount = (float)reader.ReadSingle();
+		this.screenshakeAmount = reader.ReadSingle();
 		this.playTutorial = reader.ReadBoolean();
 
 		for (int i = 0; i < 2; i++)

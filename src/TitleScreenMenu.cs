@@ -1026,11 +1026,11 @@ public class TitleScreenMenu : MonoBehaviour
         {
             if (i == (short)session.currentUnlockableType)
             {
-                bonusUnlockText.text += "\n<color=#EFAB68FF>" + i + ")" + TranslationHandler.Translate("last_technology") + ":" + TranslationHandler.Translate(UnlockableDescriptor.UNLOCKABLE_DATA[(UnlockableDescriptor.UNLOCKABLE_TYPE)(short)i].name) + "</color>";
+                bonusUnlockText.text += "\n<color=#EFAB68FF>" + i + ")" + TranslationHandler.Translate("last_technology") + ":" + TranslationHandler.Translate(UnlockableDescriptor.UNLOCKABLE_DATA[(UnlockableDescriptor.UNLOCKABLE_TYPE)i].name) + "</color>";
             }
             else
             {
-                bonusUnlockText.text += "\n" + i + ")" + TranslationHandler.Translate(UnlockableDescriptor.UNLOCKABLE_DATA[(UnlockableDescriptor.UNLOCKABLE_TYPE)(short)i].name);
+                bonusUnlockText.text += "\n" + i + ")" + TranslationHandler.Translate(UnlockableDescriptor.UNLOCKABLE_DATA[(UnlockableDescriptor.UNLOCKABLE_TYPE)i].name);
             }
         }
         unlockMenu.TurnOff();
