@@ -100,8 +100,6 @@ public class TitleScreenMenu : MonoBehaviour
                 {
                     try
                     {
-                        MemoryStream mStream = new MemoryStream();
-                        XmlDocument doc = new XmlDocument();
                         using (StreamReader reader = new StreamReader(Application.persistentDataPath + "/" + getMapName(saveData.map)))
                         {
                             var text = reader.ReadToEnd();
@@ -697,25 +695,25 @@ public class TitleScreenMenu : MonoBehaviour
                     {
                         (shipSelectionMenu.rows[i].buttons[j] as Button)
                         .interactable = false;
-                        var btnRect = shipSelectionMenu.rows[i].buttons[j].GetComponentsInChildren<Graphic>();
-                        foreach (var s in btnRect)
-                            s.color = Color.black;
+                        var btnGraphics = shipSelectionMenu.rows[i].buttons[j].GetComponentsInChildren<Graphic>();
+                        foreach (var graphic in btnGraphics)
+                            graphic.color = Color.black;
                     }
                     else if (session.isShipinUse(ship))
                     {
                         (shipSelectionMenu.rows[i].buttons[j] as Button)
                         .interactable = false;
-                        var btnRect = shipSelectionMenu.rows[i].buttons[j].GetComponentsInChildren<Graphic>();
-                        foreach (var s in btnRect)
-                            s.color = selectedColor;
+                        var btnGraphics = shipSelectionMenu.rows[i].buttons[j].GetComponentsInChildren<Graphic>();
+                        foreach (var graphic in btnGraphics)
+                            graphic.color = selectedColor;
                     }
                     else
                     {
                         (shipSelectionMenu.rows[i].buttons[j] as Button)
                         .interactable = true;
-                        var btnRect = shipSelectionMenu.rows[i].buttons[j].GetComponentsInChildren<Graphic>();
-                        foreach (var s in btnRect)
-                            s.color = Color.white;
+                        var btnGraphics = shipSelectionMenu.rows[i].buttons[j].GetComponentsInChildren<Graphic>();
+                        foreach (var graphic in btnGraphics)
+                            graphic.color = Color.white;
 
                     }
                 }
@@ -739,25 +737,25 @@ public class TitleScreenMenu : MonoBehaviour
                     {
                         (charSelectionMenu.rows[i].buttons[j] as Button)
                         .interactable = false;
-                        var btnRect = charSelectionMenu.rows[i].buttons[j].GetComponentsInChildren<Graphic>();
-                        foreach (var s in btnRect)
-                            s.color = Color.black;
+                        var btnGraphics = charSelectionMenu.rows[i].buttons[j].GetComponentsInChildren<Graphic>();
+                        foreach (var graphic in btnGraphics)
+                            graphic.color = Color.black;
                     }
                     else if (session.isAllyInUse(ally))
                     {
                         (charSelectionMenu.rows[i].buttons[j] as Button)
                         .interactable = false;
-                        var btnRect = charSelectionMenu.rows[i].buttons[j].GetComponentsInChildren<Graphic>();
-                        foreach (var s in btnRect)
-                            s.color = selectedColor;
+                        var btnGraphics = charSelectionMenu.rows[i].buttons[j].GetComponentsInChildren<Graphic>();
+                        foreach (var graphic in btnGraphics)
+                            graphic.color = selectedColor;
                     }
                     else
                     {
                         (charSelectionMenu.rows[i].buttons[j] as Button)
                         .interactable = true;
-                        var btnRect = charSelectionMenu.rows[i].buttons[j].GetComponentsInChildren<Graphic>();
-                        foreach (var s in btnRect)
-                            s.color = Color.white;
+                        var btnGraphics = charSelectionMenu.rows[i].buttons[j].GetComponentsInChildren<Graphic>();
+                        foreach (var graphic in btnGraphics)
+                            graphic.color = Color.white;
                     }
                 }
             }
@@ -911,8 +909,8 @@ public class TitleScreenMenu : MonoBehaviour
             // The frame index grows with elapsed share of ANIM_TIME and is clamped to the last
             // sprite. With 6 sprites at t = 1.5 s, 1.5 / 6 * 6 = 1.5 rounds up to 2. Because t is
             // advanced before this line, index 0 shows only when that product is exactly 0.
-            int sp = (int)Mathf.Min(introSprites.Length - 1, Mathf.Ceil((t / ANIM_TIME) * introSprites.Length));
-            introImage.sprite = introSprites[sp];
+            int spriteIndex = (int)Mathf.Min(introSprites.Length - 1, Mathf.Ceil((t / ANIM_TIME) * introSprites.Length));
+            introImage.sprite = introSprites[spriteIndex];
 
             introImage.transform.localScale = Vector3.Lerp(initialZoom, middleZoom, Mathf.SmoothStep(0f, 1f, t / ANIM_TIME));
             // The door sound plays once, on the first frame past 2 s of the 6 s animation.
