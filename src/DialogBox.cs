@@ -152,7 +152,7 @@ public class DialogBox : MonoBehaviour
         }
     }
 
-    public void Show(string _portraitIndex, string _name, string _plannedText, OnDialogClose _closeAction = null, bool slowDown = false, 
+    public void Show(string _portraitName, string _name, string _plannedText, OnDialogClose _closeAction = null, bool slowDown = false, 
         float post_dialog_delay = 1f, ActiveBgType aBgType = ActiveBgType.None, bool semiTransparent = true)
     {
         MusicHandler.currentHandler.PlayRandomizedAudio(possibleShowSounds, 1f, 1f, 0.5f);
@@ -215,7 +215,7 @@ public class DialogBox : MonoBehaviour
         // When no portrait name matches, the previous sprite stays in place.
         for (int i = 0; i < this.portraitList.Length; i++)
         {
-            if (string.Compare(_portraitIndex, portraitList[i].portraitName)==0)
+            if (string.Compare(_portraitName, portraitList[i].portraitName)==0)
             {
                 this.mascotImage.sprite = portraitList[i].sprite;
             }

@@ -19,8 +19,8 @@ public class ModalQuestionPanel : MonoBehaviour
     public Button noButton;
 
     public Text questionText;
-    Text yesTextGO;
-    Text noTextGO;
+    Text yesText;
+    Text noText;
 
     public bool isOpen = false;
 
@@ -33,8 +33,8 @@ public class ModalQuestionPanel : MonoBehaviour
     /// </summary>
     void Awake()
     {
-        yesTextGO = this.yesButton.GetComponentInChildren<Text>();
-        noTextGO = this.noButton.GetComponentInChildren<Text>();
+        yesText = this.yesButton.GetComponentInChildren<Text>();
+        noText = this.noButton.GetComponentInChildren<Text>();
         currentBox = this;
         this.gameObject.SetActive(false);
     }
@@ -65,8 +65,8 @@ public class ModalQuestionPanel : MonoBehaviour
         yesAction = _yesAction;
         noAction = _noAction;
         questionText.text = _desc;
-        yesTextGO.text = _yestext;
-        noTextGO.text = _notext;
+        yesText.text = _yestext;
+        noText.text = _notext;
         important = _important;
     }
 

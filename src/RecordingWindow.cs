@@ -81,17 +81,17 @@ public class RecordingWindow : MonoBehaviour {
         descriptionText.text = "";
         firstAlly = idx;
 
-        // offset skips the value idx. With idx 2, buttons 0 to 3 get allies 0, 1, 3 and 4; the
+        // partnerIdx skips the value idx. With idx 2, buttons 0 to 3 get allies 0, 1, 3 and 4; the
         // array must hold exactly one fewer button than there are allies.
-        for (int i = 0,  offset = 0; i < characterButtons.Length; i++) {
-            if(offset == idx) {
-                offset++;
+        for (int i = 0,  partnerIdx = 0; i < characterButtons.Length; i++) {
+            if(partnerIdx == idx) {
+                partnerIdx++;
             }
-            int maxlevel = ConversationManager.getInstance().getMaxConversationLevel((AllyDescriptor.AType)firstAlly, (AllyDescriptor.AType)offset);
+            int maxlevel = ConversationManager.getInstance().getMaxConversationLevel((AllyDescriptor.AType)firstAlly, (AllyDescriptor.AType)partnerIdx);
             // Heart fill is unlocked conversations divided by the maximum, e.g. 3 out of 6 gives
             // 0.5; a maximum of 0 would make this NaN or infinite.
-            characterButtons[i].SetAlly((AllyDescriptor.AType)offset, db, DEFAULT_PORTRAITS[(AllyDescriptor.AType)offset], ChooseSecondAlly, (float)Session.getInstance().allyProgress[idx][offset]/maxlevel);
-            offset++;
+            characterButtons[i].SetAlly((AllyDescriptor.AType)partnerIdx, db, DEFAULT_PORTRAITS[(AllyDescriptor.AType)partnerIdx], ChooseSecondAlly, (float)Session.getInstance().allyProgress[idx][partnerIdx]/maxlevel);
+            partnerIdx++;
         }
     }
 
@@ -119,8 +119,8 @@ public class RecordingWindow : MonoBehaviour {
                 build += "<color=red>" + (page * LINES_PER_PAGE + i + 1) +"/"+ (maxConv == Session.getInstance().allyProgress[firstAlly][secondAlly] ? (maxConv + "") : "?") + ":</color>\n";
 
                 ConversationManager.Converastion conv = ConversationManager.getInstance().getCharProgressionConversation((AllyDescriptor.AType)firstAlly, (AllyDescriptor.AType)secondAlly, page * LINES_PER_PAGE + i);
-                foreach(ConversationManager.ConversationLine CL in conv.lines) {
-                    build += TranslationHandler.Translate(AllyDescriptor.getNameFromPortrait(CL.portrait_name)) + ":" + TranslationHandler.Translate(CL.language_key).Replace("$", "") + "\n";
+                foreach(ConversationManager.ConversationLine line in conv.lines) {
+                    build += TranslationHandler.Translate(AllyDescriptor.getNameFromPortrait(line.portrait_name)) + ":" + TranslationHandler.Translate(line.language_key).Replace("$", "") + "\n";
                 }
             } else {
                 // An empty first slot replaces the whole text, so any earlier slot text is
