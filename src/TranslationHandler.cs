@@ -44,7 +44,7 @@ public class TranslationHandler
 				try
 				{
 					// Duplicate keys throw here and are logged; the first value for a key wins.
-					dictionary.Add(line.Attribute("key").Value, line.Value.ToString());
+					dictionary.Add(line.Attribute("key").Value, line.Value);
 				}
 				catch (System.Exception ex)
 				{
@@ -85,12 +85,12 @@ public class TranslationHandler
 				{
 					if (replaceExisting)
 					{
-						dictionary[line.Attribute("key").Value] = line.Value.ToString();
+						dictionary[line.Attribute("key").Value] = line.Value;
 					}
 				}
 				else
 				{
-					dictionary.Add(line.Attribute("key").Value, line.Value.ToString());
+					dictionary.Add(line.Attribute("key").Value, line.Value);
 				}
 			}
 		}
