@@ -320,7 +320,7 @@ public class TitleScreenMenu : MonoBehaviour
         // the leaderboard has changed since.
         if (!leaderboardPopulated)
         {
-            const int ROWS = 10;
+            const int ROWS = Leaderboard.MAX_RECORDS;
             for (int i = 0; i < ROWS; i++)
             {
                 var t = Object.Instantiate(lbTextPrefab, leaderboardMenu.transform).GetComponent<Text>();
@@ -648,8 +648,6 @@ public class TitleScreenMenu : MonoBehaviour
         // callers reject.
         if (idx < 7)
         {
-            selected = AllyDescriptor.AType.PLAYER;
-
             selected = (AllyDescriptor.AType)(idx + 1);
         }
         return selected;
