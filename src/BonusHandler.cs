@@ -43,13 +43,13 @@ public class BonusHandler : MonoBehaviour
         // Dictionary.Add throws if two prefabs share a WEAPON_TYPE, including one already listed
         // in normalWeapons.
         allWeapons.Add(wt, obj);
-        bool logicResult = true;
+        bool droppable = true;
         // Weapons with no WEAPON_DATA entry have no unlock requirement.
         if (WeaponDescriptor.WEAPON_DATA.ContainsKey(wt))
         {
             if (WeaponDescriptor.WEAPON_DATA[wt].requiredUnlockable > Session.getInstance().currentUnlockableType)
             {
-                logicResult = false;
+                droppable = false;
             }
         }
         Session s = Session.getInstance();
@@ -57,7 +57,7 @@ public class BonusHandler : MonoBehaviour
         {
             if (Session.getInstance().players[0].selectedWeapon == wt)
             {
-                logicResult = false;
+                droppable = false;
             }
         }
         else
@@ -65,11 +65,11 @@ public class BonusHandler : MonoBehaviour
             // With two players, a weapon stays droppable unless both players start with it.
             if (s.players[0].selectedWeapon == wt && s.players[1].selectedWeapon == wt)
             {
-                logicResult = false;
+                droppable = false;
             }
         }
 
-        if (logicResult)
+        if (droppable)
         {
             droppableWeapons.Add(obj);
         }
@@ -200,9 +200,9 @@ public class BonusHandler : MonoBehaviour
             // Old weapons are cleared before the new one is attached to the ship.
             bonusOwner.ClearWeapons();
             Instantiate(weaponPrefab, bonusOwner.gameObject.transform).GetComponent<WeaponRegistrator>().Init(bonusOwner, bonusOwner.GetComponent<Damageable>(), AllyDescriptor.AType.PLAYER);
-            // Picked-up weapons heal everyone when GENTLEMAN_SNAKE's unlock status is at least 2.
+            // Picked-up weapons heal everyone when GENTLEMAN_SNAKE's unlock status is at least KNOW_MORE.
             // The flag stays set if that condition is false.
-            if (!skipSpecialEquip && (short)Session.getInstance().allyUnlockStatus[(int)AllyDescriptor.AType.GENTLEMAN_SNAKE] >= 2)
+            if (!skipSpecialEquip && Session.getInstance().allyUnlockStatus[(int)AllyDescriptor.AType.GENTLEMAN_SNAKE] >= AllyDescriptor.AllyUnlockStatus.KNOW_MORE)
             {
                 MasterLevelManager.activeManager.HealAll(1f);
             } else { skipSpecialEquip = false; }
