@@ -32,9 +32,8 @@ public class FollowerGirl : MonoBehaviour
                      .Contains(PickupDescriptor.PICKUP_TYPE.GIRL_RELOAD_TIME);
 
         manager = GameObject.Find("EventSystem").GetComponent<MasterLevelManager>();
-        // Index 6 is the unlock slot checked for this companion; only at KNOW_ALL does the
-        // advanced gun turn on.
-        if (manager.session.allyUnlockStatus[6] == AllyDescriptor.AllyUnlockStatus.KNOW_ALL)
+        // Only at KNOW_ALL does the advanced gun turn on.
+        if (manager.session.allyUnlockStatus[(int)AllyDescriptor.AType.UNKILLABLE_GIRL] == AllyDescriptor.AllyUnlockStatus.KNOW_ALL)
         {
             advancedGun.gameObject.SetActive(true);
             advancedGun.GetComponentInChildren<WeaponRegistrator>().Init(owner, GetComponent<Damageable>(), AllyDescriptor.AType.UNKILLABLE_GIRL);
@@ -64,19 +63,19 @@ public class FollowerGirl : MonoBehaviour
         if (!isActiveAndEnabled)
             return;
 
-        List<Damageable> players = manager.allies[(int)owner.playerNum];
-        Damageable lowestState = null;
-        foreach (Damageable d in players)
+        List<Damageable> allies = manager.allies[owner.playerNum];
+        Damageable weakestAlly = null;
+        foreach (Damageable d in allies)
         {
             if (!d.isDead)
             {
                 // The hp test runs before the eligibility test, so when the lowest-hp ally is
                 // excluded, a later, higher-hp ally can still be chosen.
-                if (lowestState == null || d.getHp() < lowestState.getHp())
+                if (weakestAlly == null || d.getHp() < weakestAlly.getHp())
                 {
                     if (!d.hasBuff(BuffDebuff.TYPE.SHIELDED) &&
                         !d.hasBuff(BuffDebuff.TYPE.INVULNERABLE) && d.getHpPercentage() < 0.99f)
-                        lowestState = d;
+                        weakestAlly = d;
                 }
             }
         }
@@ -96,19 +95,19 @@ public class FollowerGirl : MonoBehaviour
                 {
                     if (!d.isDead)
                     {
-                        if (lowestState == null || d.getHp() < lowestState.getHp())
+                        if (weakestAlly == null || d.getHp() < weakestAlly.getHp())
                         {
                             if (!d.hasBuff(BuffDebuff.TYPE.SHIELDED) &&
                                 !d.hasBuff(BuffDebuff.TYPE.INVULNERABLE) && d.getHpPercentage() < 0.99f)
-                                lowestState = d;
+                                weakestAlly = d;
                         }
                     }
                 }
             }
         }
-        if (lowestState != null)
+        if (weakestAlly != null)
         {
-            StartCoroutine(HealRoutine(lowestState));
+            StartCoroutine(HealRoutine(weakestAlly));
         }
     }
 

@@ -26,7 +26,7 @@ public class FollowerOwl : MonoBehaviour
         owl = GetComponent<Damageable>();
 
 
-        if (manager.session.allyUnlockStatus[5] == AllyDescriptor.AllyUnlockStatus.KNOW_ALL)
+        if (manager.session.allyUnlockStatus[(int)AllyDescriptor.AType.OWL_BRUTE] == AllyDescriptor.AllyUnlockStatus.KNOW_ALL)
         {
             advancedGun.gameObject.SetActive(true);
             advancedGun.GetComponentInChildren<WeaponRegistrator>().Init(owner, GetComponent<Damageable>(), AllyDescriptor.AType.OWL_BRUTE);
@@ -38,18 +38,18 @@ public class FollowerOwl : MonoBehaviour
     {
         if (!isActiveAndEnabled)
             return;
-        List<Damageable> players = manager.allies[(int)owner.playerNum];
-        Damageable lowestState = null;
-        foreach (Damageable d in players)
+        List<Damageable> allies = manager.allies[owner.playerNum];
+        Damageable weakestAlly = null;
+        foreach (Damageable d in allies)
         {
             if (!d.isDead)
             {
-                if (lowestState == null || d.getHp() < lowestState.getHp())
+                if (weakestAlly == null || d.getHp() < weakestAlly.getHp())
                 {
                     // The owl skips only itself here; allies of the other player are not checked
                     // against it.
                     if (d.gameObject != this.gameObject && d.getHpPercentage() < 0.99f)
-                        lowestState = d;
+                        weakestAlly = d;
                 }
             }
         }
@@ -63,14 +63,14 @@ public class FollowerOwl : MonoBehaviour
 
             if (!manager.eventManager.playerDied[otherPlayer])
             {
-                foreach (Damageable d in manager.allies[(owner.playerNum != 0 ? 0 : 1)])
+                foreach (Damageable d in manager.allies[otherPlayer])
                 {
                     if (!d.isDead)
                     {
-                        if (lowestState == null || d.getHp() < lowestState.getHp())
+                        if (weakestAlly == null || d.getHp() < weakestAlly.getHp())
                         {
                             if (d.getHpPercentage() < 0.99f)
-                                lowestState = d;
+                                weakestAlly = d;
                         }
                     }
                 }
@@ -79,9 +79,9 @@ public class FollowerOwl : MonoBehaviour
 
         // A dead owl cannot heal; the routine also checks every frame and returns the projectile
         // to the pool if the owl dies in flight.
-        if (lowestState != null && !owl.isDead)
+        if (weakestAlly != null && !owl.isDead)
         {
-            StartCoroutine(HealRoutine(lowestState));
+            StartCoroutine(HealRoutine(weakestAlly));
         }
     }
     private IEnumerator HealRoutine(Damageable targetObject)

@@ -52,18 +52,18 @@ public class FollowerPriest : MonoBehaviour
         // health.
         List<Damageable> allies = manager.allies[owner.playerNum];
 
-        Damageable closestTarget = null;
+        Damageable weakestAlly = null;
         foreach (Damageable ally in allies)
         {
             if (!ally.isDead)
             {
                 // Because the hp test comes before the 99% test, an ally with lower hp but full
                 // health never replaces the current pick.
-                if (closestTarget == null || ally.getHp() < closestTarget.getHp())
+                if (weakestAlly == null || ally.getHp() < weakestAlly.getHp())
                 {
                     if (ally.getHpPercentage() < 0.99f)
                     {
-                        closestTarget = ally;
+                        weakestAlly = ally;
                     }
                 }
             }
@@ -81,11 +81,11 @@ public class FollowerPriest : MonoBehaviour
                 {
                     if (!ally.isDead)
                     {
-                        if (closestTarget == null || ally.getHp() < closestTarget.getHp())
+                        if (weakestAlly == null || ally.getHp() < weakestAlly.getHp())
                         {
                             if (ally.getHpPercentage() < 0.99f)
                             {
-                                closestTarget = ally;
+                                weakestAlly = ally;
                             }
                         }
                     }
@@ -94,9 +94,9 @@ public class FollowerPriest : MonoBehaviour
         }
 
         // When nobody is hurt the charge is spent without effect.
-        if (closestTarget != null)
+        if (weakestAlly != null)
         {
-            StartCoroutine(HealRoutine(closestTarget));
+            StartCoroutine(HealRoutine(weakestAlly));
         }
     }
 
