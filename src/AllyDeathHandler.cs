@@ -50,7 +50,7 @@ public class AllyDeathHandler : MonoBehaviour
             deathTime += Time.deltaTime;
             // Shrinks linearly over DEATH_TIME_GOING_DOWN seconds and holds at 0.1; after 2 s the
             // scale is 0.5, and from 3.6 s on it stays 0.1.
-            float scale = Mathf.Max(0.1f, (1.0f - deathTime / DEATH_TIME_GOING_DOWN));
+            float scale = Mathf.Max(MIN_SCALE, (1.0f - deathTime / DEATH_TIME_GOING_DOWN));
 
             this.transform.localScale = new Vector3(scale, scale);
             // Random vertical jitter of up to 5 units per second while dying.

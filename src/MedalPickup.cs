@@ -79,9 +79,9 @@ public class MedalPickup : MonoBehaviour
         MasterLevelManager.activeManager.IncreaseScore(this.scoreValue);
         // Medal types map to ship-part counters starting at index 3, so type 1 decrements index 4.
         // The count never goes below zero.
-        if (Session.getInstance().partsToUnlockShip[3 + this.medalType] > 0)
+        if (Session.getInstance().partsToUnlockShip[(int)ShipDescriptor.SHIP_TYPE.SHIP_THREE + this.medalType] > 0)
         {
-            Session.getInstance().partsToUnlockShip[3 + this.medalType]--;
+            Session.getInstance().partsToUnlockShip[(int)ShipDescriptor.SHIP_TYPE.SHIP_THREE + this.medalType]--;
         }
         IxnenexPoolManager.Create(EffectDirector.activeDirector.pickupEffectPrefab, this.transform.position, Quaternion.identity);
         IxnenexPoolManager.Return(this.gameObject);

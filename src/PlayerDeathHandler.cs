@@ -104,7 +104,7 @@ public class PlayerDeathHandler : MonoBehaviour
             deathTime += Time.deltaTime;
 
             // Scale falls linearly from 1 to the 0.1 floor over 4 s; at 2 s it is 0.5.
-            float newScale = Mathf.Max(.1f, 1 - deathTime / DEATH_TIME_GOING_DOWN);
+            float newScale = Mathf.Max(MIN_SCALE, 1 - deathTime / DEATH_TIME_GOING_DOWN);
 
             transform.localScale = new Vector3(newScale, newScale);
             // Only x and y are set, so z becomes 0 each frame.

@@ -149,7 +149,7 @@ public class ShipControls : MonoBehaviour
     {
         float ax = inputHandler.GetAxis(PlayerInputAxes.GetHMovementAxis(playerNum));
         // A dead zone of 0.1. With stick limiting off, any tilt past it counts as full speed 1.
-        if (Mathf.Abs(ax) > 0.1f)
+        if (Mathf.Abs(ax) > PlayerInputAxes.DEAD_ZONE)
         {
             if (!session.settings.gamepadStickLimitsMovement[playerNum])
             {
@@ -168,7 +168,7 @@ public class ShipControls : MonoBehaviour
         }
 
         float ay = inputHandler.GetAxis(PlayerInputAxes.GetVMovementAxis(playerNum));
-        if (Mathf.Abs(ay) > 0.1f)
+        if (Mathf.Abs(ay) > PlayerInputAxes.DEAD_ZONE)
         {
             if (!session.settings.gamepadStickLimitsMovement[playerNum])
             {

@@ -32,15 +32,15 @@ public class SpecialsBar : MonoBehaviour
     // Update is called once per frame
     void Update()
     {
-        frontFill.fillAmount = levelManager.specialCharges[pnum] / 10f;
+        frontFill.fillAmount = levelManager.specialCharges[pnum] / MasterLevelManager.MAX_CHARGE;
 
         // The flag only re-arms after charge drops below 10, so the pulse plays once per refill.
-        if (!hadMaxCharge && levelManager.specialCharges[pnum] >= 10f)
+        if (!hadMaxCharge && levelManager.specialCharges[pnum] >= MasterLevelManager.MAX_CHARGE)
         {
             hadMaxCharge = true;
             StartCoroutine(Blimp());
         }
-        else if (hadMaxCharge && levelManager.specialCharges[pnum] < 10f)
+        else if (hadMaxCharge && levelManager.specialCharges[pnum] < MasterLevelManager.MAX_CHARGE)
         {
             hadMaxCharge = false;
         }
