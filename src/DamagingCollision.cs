@@ -11,11 +11,11 @@ public class DamagingCollision : MonoBehaviour
 
     public void OnTriggerEnter2D(Collider2D collision)
     {
-        Damageable props = collision.GetComponent<Damageable>();
+        Damageable damageable = collision.GetComponent<Damageable>();
 
-        if ((props != null) && (collision.tag != "missile"))
+        if ((damageable != null) && (collision.tag != "missile"))
         {
-            props.TakeDamage(damage);
+            damageable.TakeDamage(damage);
             EffectDirector.activeDirector.CreateExplosion(transform.position, UIUtil.RandomAngle());
             // When set, the object goes back to the pool after a single hit.
             if (returnOnCollision)

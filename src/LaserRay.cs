@@ -92,12 +92,12 @@ public class LaserRay : MonoBehaviour
 			if(laserWhite != null && laserWhite.Length > 0)
 			{
 				// Alpha pulses between 0.8 and 1.0, and the width pulses at a different rate.
-				float scaleChange = 0.9f + 0.1f * Mathf.Sin(lifeTime * 10f);
+				float alpha = 0.9f + 0.1f * Mathf.Sin(lifeTime * 10f);
 				Vector3 scaleChanger = new Vector3(1f, 0.9f + 0.1f * Mathf.Sin(lifeTime * 16f));
 				for (int i = 0; i < laserWhite.Length; i++)
 				{
 					laserWhite[i].transform.localScale = scaleChanger;
-					laserWhite[i].color = new Color(laserWhite[i].color.r, laserWhite[i].color.g, laserWhite[i].color.b, scaleChange);
+					laserWhite[i].color = new Color(laserWhite[i].color.r, laserWhite[i].color.g, laserWhite[i].color.b, alpha);
 				}
 			}
 
