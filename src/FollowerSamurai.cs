@@ -8,7 +8,7 @@ public class FollowerSamurai : MonoBehaviour
     ShipControls owner;
     MasterLevelManager manager;
 
-    Damageable d;
+    Damageable damageable;
 
     public AudioClip specialCharged;
 
@@ -19,7 +19,7 @@ public class FollowerSamurai : MonoBehaviour
     void Start()
     {
         owner = GetComponent<ShipVisuals>().sc;
-        d = GetComponent<Damageable>();
+        damageable = GetComponent<Damageable>();
         // The callback stays registered for the whole lifetime; there is no OnDisable clearing it.
         Session.getInstance().bulletProgresses[owner.playerNum].xelgSpecialCharged = new BulletProgressHolder.SpecialCharged(OxelgSpecial);
 
@@ -35,7 +35,7 @@ public class FollowerSamurai : MonoBehaviour
     public void OxelgSpecial()
     {
         // Dead or disabled ships skip the salvo even when the special charges.
-        if (!(isActiveAndEnabled) || d.isDead)
+        if (!(isActiveAndEnabled) || damageable.isDead)
         {
             return;
         }

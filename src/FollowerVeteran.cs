@@ -8,7 +8,7 @@ public class FollowerVeteran : MonoBehaviour
     ShipControls owner;
     MasterLevelManager manager;
 
-    Damageable d;
+    Damageable damageable;
 
     public AudioClip specialCharged;
 
@@ -20,7 +20,7 @@ public class FollowerVeteran : MonoBehaviour
     void Start()
     {
         owner = GetComponent<ShipVisuals>().sc;
-        d = GetComponent<Damageable>();
+        damageable = GetComponent<Damageable>();
         Session.getInstance().bulletProgresses[owner.playerNum].veteranSpecialCharged = new BulletProgressHolder.SpecialCharged(VeteranSpecial);
 
         manager = GameObject.Find("EventSystem").GetComponent<MasterLevelManager>();
@@ -35,7 +35,7 @@ public class FollowerVeteran : MonoBehaviour
     public void VeteranSpecial()
     {
         // Dead or disabled ships skip the salvo even when the special charges.
-        if (!(isActiveAndEnabled) || d.isDead)
+        if (!(isActiveAndEnabled) || damageable.isDead)
         {
             return;
         }

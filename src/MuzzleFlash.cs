@@ -36,8 +36,8 @@ public class MuzzleFlash : MonoBehaviour
             lastShot -= Time.deltaTime;
             // Example: with the default 0.15, 0.075 seconds after a shot the ratio is 0.5 and
             // SmoothStep gives a scale of 0.5.
-            float val = Mathf.SmoothStep(0, 1f, lastShot / muzzleDisappearTime);
-            transform.localScale = new Vector3(val, val);
+            float scale = Mathf.SmoothStep(0, 1f, lastShot / muzzleDisappearTime);
+            transform.localScale = new Vector3(scale, scale);
         }
     }
 

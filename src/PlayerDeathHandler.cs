@@ -88,12 +88,12 @@ public class PlayerDeathHandler : MonoBehaviour
 
             if (lastExplosion < 0.01f)
             {
-                GameObject g = IxnenexPoolManager.Create(
+                GameObject explosion = IxnenexPoolManager.Create(
                     EffectDirector.activeDirector.silentExplosionPrefab,
                     new Vector3(transform.position.x + UnityEngine.Random.Range(-12, 12), transform.position.y + UnityEngine.Random.Range(-12, 12), transform.position.z),
                     UIUtil.RandomAngle());
                 float scale = transform.localScale.x * UnityEngine.Random.Range(.1f, .15f);
-                g.transform.localScale = new Vector3(scale, scale);
+                explosion.transform.localScale = new Vector3(scale, scale);
 
                 lastExplosion = .25f;
             }
