@@ -25,7 +25,7 @@ public class FinalBoss : MonoBehaviour
     public SpriteRenderer sr;
     private Stage stage;
     private const float TURN_SPEED = 30f;
-    private const float MOVEMENT_SPEED = 50f;
+    private const float INSANE_HP_BONUS = 50f;
 
     public GameObject eyeAnimation;
     public AudioClip laserWarn;
@@ -73,9 +73,8 @@ public class FinalBoss : MonoBehaviour
 
         if (Session.getInstance().difficultyMode == Session.DIFFICULTY_MODE.INSANE)
         {
-            // On INSANE the hp is raised by MOVEMENT_SPEED (50); the two values only share a
-            // number.
-            damageable.AdjustHp(MOVEMENT_SPEED);
+            // On INSANE the hp is raised by INSANE_HP_BONUS (50).
+            damageable.AdjustHp(INSANE_HP_BONUS);
         }
 
         if (Session.getInstance().currentPlayerAmount > 1)

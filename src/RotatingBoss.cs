@@ -19,7 +19,7 @@ public class RotatingBoss : MonoBehaviour
 
     public float ROTATION_SPEED = 45f;
 
-    private const float MOVEMENT_SPEED = 50f;
+    private const float INSANE_HP_BONUS = 50f;
     private const float APPEAR_TIME = 4f;
 
     [HideInInspector]
@@ -39,7 +39,7 @@ public class RotatingBoss : MonoBehaviour
         damageable = GetComponent<Damageable>();
         damageable.Init();
         if (Session.getInstance().difficultyMode == Session.DIFFICULTY_MODE.INSANE)
-            damageable.AdjustHp(MOVEMENT_SPEED);
+            damageable.AdjustHp(INSANE_HP_BONUS);
         if (Session.getInstance().currentPlayerAmount > 1)
             damageable.AdjustHp(damageable.getHp() / 2f);
 

@@ -48,7 +48,7 @@ public class ShieldedBoss : MonoBehaviour
     private Stage stage = Stage.Appearance;
 
     private const float TURN_SPEED = 30f;
-    private const float MOVEMENT_SPEED = 50f;
+    private const float INSANE_HP_BONUS = 50f;
 
     [HideInInspector]
     public Damageable damageable;
@@ -101,9 +101,8 @@ public class ShieldedBoss : MonoBehaviour
 
         if (Session.getInstance().difficultyMode == Session.DIFFICULTY_MODE.INSANE)
         {
-            // Adds the MOVEMENT_SPEED constant (50) as extra HP in insane mode; changing the speed
-            // constant also changes this bonus.
-            damageable.AdjustHp(MOVEMENT_SPEED);
+            // Adds the INSANE_HP_BONUS constant (50) as extra HP in insane mode.
+            damageable.AdjustHp(INSANE_HP_BONUS);
         }
 
         if (Session.getInstance().currentPlayerAmount > 1)

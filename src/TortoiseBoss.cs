@@ -58,11 +58,11 @@ public class TortoiseBoss : MonoBehaviour
         StartCoroutine(Appear());
         damageable = GetComponent<Damageable>();
         damageable.Init();
-        const float INSANE_HP_MULTIPLIER = 50f;
-        // This applies INSANE_HP_MULTIPLIER through AdjustHp before the multiplayer adjustment, so
+        const float INSANE_HP_BONUS = 50f;
+        // This applies INSANE_HP_BONUS through AdjustHp before the multiplayer adjustment, so
         // the two-player change works on the already-adjusted value.
         if (Session.getInstance().difficultyMode == Session.DIFFICULTY_MODE.INSANE)
-            damageable.AdjustHp(INSANE_HP_MULTIPLIER);
+            damageable.AdjustHp(INSANE_HP_BONUS);
         if (Session.getInstance().currentPlayerAmount > 1)
             damageable.AdjustHp(damageable.getHp() / 2f);
         sr = GetComponent<SpriteRenderer>();
