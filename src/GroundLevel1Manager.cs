@@ -211,7 +211,7 @@ public class GroundLevel1Manager : GenericLevelManager
 			
 			case 1:
 				masterLevelManager.SpawnTargetingEnemy(4, 60, false);
-;			break;
+				break;
 			
 			case 2:
 				masterLevelManager.SpawnTurningFighters(false);
@@ -221,14 +221,14 @@ public class GroundLevel1Manager : GenericLevelManager
 	
 	private void SpawnGreaterRow(bool upper)
 	{
-		int x = UnityEngine.Random.Range(0, 2);
-		switch (x)
+		int spawnType = UnityEngine.Random.Range(0, 2);
+		switch (spawnType)
 		{
 			case 0: // targeting fighters
-				int y = 4 + (session.difficultyMode == Session.DIFFICULTY_MODE.INSANE ? 4 : 0);
-				// The lower row is placed so the group of y ships ends near the bottom edge.
-				// Example: y = 4 gives -(110 - 120) = 10; y = 8 gives 130.
-				masterLevelManager.SpawnTargetingEnemy(y, upper ? 110 : -(110 - (y * 30)));
+				int amount = 4 + (session.difficultyMode == Session.DIFFICULTY_MODE.INSANE ? 4 : 0);
+				// The lower row is placed so the group of amount ships ends near the bottom edge.
+				// Example: amount = 4 gives -(110 - 120) = 10; amount = 8 gives 130.
+				masterLevelManager.SpawnTargetingEnemy(amount, upper ? 110 : -(110 - (amount * 30)));
 				break;
 			
 			case 1: // spawns a line of double gun platforms
@@ -239,8 +239,8 @@ public class GroundLevel1Manager : GenericLevelManager
 	
 	private void SpawnMinorRowSides(bool upper)
 	{
-		int x = UnityEngine.Random.Range(0, 3);
-		if (x == 0)
+		int spawnType = UnityEngine.Random.Range(0, 3);
+		if (spawnType == 0)
 		{
 			for (int i = 0; i < 4; i++)
 			{
@@ -255,9 +255,9 @@ public class GroundLevel1Manager : GenericLevelManager
 		} else
 		{
 			// Half the group size used by SpawnGreaterRow; the same offset formula then gives -50
-			// for y = 2 and -30 for y = 4.
-			int y = 2 + (session.difficultyMode == Session.DIFFICULTY_MODE.INSANE ? 2 : 0);
-			masterLevelManager.SpawnTargetingEnemy(y, upper ? 110 : -(110 - (y * 30)));
+			// for amount = 2 and 10 for amount = 4.
+			int amount = 2 + (session.difficultyMode == Session.DIFFICULTY_MODE.INSANE ? 2 : 0);
+			masterLevelManager.SpawnTargetingEnemy(amount, upper ? 110 : -(110 - (amount * 30)));
 		}
 	}
 	

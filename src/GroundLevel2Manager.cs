@@ -215,12 +215,12 @@ public class GroundLevel2Manager : GenericLevelManager
 
 	private void SpawnGreaterRow(bool upper)
 	{
-		int x = UnityEngine.Random.Range(0, 2);
-		switch (x)
+		int spawnType = UnityEngine.Random.Range(0, 2);
+		switch (spawnType)
 		{
 			case 0: // targeting fighters
-                int y = 4 + (session.difficultyMode == Session.DIFFICULTY_MODE.INSANE ? 4 : 0);
-				masterLevelManager.SpawnTargetingEnemy(y, upper ? 110 : -(110 - (y * 30)));
+                int amount = 4 + (session.difficultyMode == Session.DIFFICULTY_MODE.INSANE ? 4 : 0);
+				masterLevelManager.SpawnTargetingEnemy(amount, upper ? 110 : -(110 - (amount * 30)));
 				break;
 
 			case 1: // spawns a line of double gun platforms
@@ -232,9 +232,9 @@ public class GroundLevel2Manager : GenericLevelManager
 	private void SpawnMinorRowSides(bool upper)
 	{
 		// Even split between a box and the two staggered fighter columns.
-		int x = UnityEngine.Random.Range(0, 2);
+		int spawnType = UnityEngine.Random.Range(0, 2);
 
-		if (x == 0)
+		if (spawnType == 0)
 		{
 			SpawnBox(upper);
 		}

@@ -148,8 +148,8 @@ public class SkyLevel1Manager : GenericLevelManager
 	
 	private void SpawnAds()
 	{
-		int x = UnityEngine.Random.Range(0, 2);
-		switch (x)
+		int spawnType = UnityEngine.Random.Range(0, 2);
+		switch (spawnType)
 		{
 			case 0:
 				masterLevelManager.SpawnMines(8);
@@ -200,7 +200,7 @@ public class SkyLevel1Manager : GenericLevelManager
 			
 			case 1:
 				masterLevelManager.SpawnTargetingEnemy(4, 60, false);
-;			break;
+				break;
 			
 			case 2:
 				masterLevelManager.SpawnTurningFighters(false);
@@ -211,12 +211,12 @@ public class SkyLevel1Manager : GenericLevelManager
 	private void SpawnGreaterRow(bool upper)
 	{
 		// Range(0, 1) only returns 0, so only the targeting fighter case runs here.
-		int x = UnityEngine.Random.Range(0, 1);
-		switch (x)
+		int spawnType = UnityEngine.Random.Range(0, 1);
+		switch (spawnType)
 		{
 			case 0: // targeting fighters
-				int y = 4 + (session.difficultyMode == Session.DIFFICULTY_MODE.INSANE ? 4 : 0);
-				masterLevelManager.SpawnTargetingEnemy(y, upper ? 110 : -(110 - (y * 30)));
+				int amount = 4 + (session.difficultyMode == Session.DIFFICULTY_MODE.INSANE ? 4 : 0);
+				masterLevelManager.SpawnTargetingEnemy(amount, upper ? 110 : -(110 - (amount * 30)));
 				break;
 			
 			case 1: // spawns a line of double gun platforms
@@ -227,8 +227,8 @@ public class SkyLevel1Manager : GenericLevelManager
 	
 	private void SpawnMinorRowSides(bool upper)
 	{
-		int x = UnityEngine.Random.Range(0, 3);
-		switch (x)
+		int spawnType = UnityEngine.Random.Range(0, 3);
+		switch (spawnType)
 		{
 			case 0: // slow hp shooting enemy
 				// Spawned from the pool at x 400, on the upper or lower edge, turned 90 degrees.
@@ -245,9 +245,9 @@ public class SkyLevel1Manager : GenericLevelManager
 				break;
 			
 			case 2:
-				int y = 2 + (session.difficultyMode == Session.DIFFICULTY_MODE.INSANE ? 2 : 0);
-				// The lower row offset gives -50 for y = 2 and -30 for y = 4.
-				masterLevelManager.SpawnTargetingEnemy(y, upper ? 110 : -(110 - (y * 30)));
+				int amount = 2 + (session.difficultyMode == Session.DIFFICULTY_MODE.INSANE ? 2 : 0);
+				// The lower row offset gives -50 for amount = 2 and 10 for amount = 4.
+				masterLevelManager.SpawnTargetingEnemy(amount, upper ? 110 : -(110 - (amount * 30)));
 				break;
 		}
 	}
