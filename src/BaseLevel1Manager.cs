@@ -50,7 +50,7 @@ public class BaseLevel1Manager : GenericLevelManager
                 lastMinorSpawn -= 1;
                 // The extra transport comes once, two waves in, and only when the owl ally is
                 // unlocked to level 2 or more and is in the team.
-                if(wavesLeft == levelWaveAmount-2 && (short)session.allyUnlockStatus[(int)AllyDescriptor.AType.OWL_BRUTE] >= 2 && session.isAllyInTeam(AllyDescriptor.AType.OWL_BRUTE))
+                if(wavesLeft == levelWaveAmount-2 && session.allyUnlockStatus[(int)AllyDescriptor.AType.OWL_BRUTE] >= AllyDescriptor.AllyUnlockStatus.KNOW_MORE && session.isAllyInTeam(AllyDescriptor.AType.OWL_BRUTE))
                 {
                     masterLevelManager.SpawnTransport(masterLevelManager.DefaultTransportDeathCallback, false);
                     wavesLeft--;

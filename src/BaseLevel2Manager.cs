@@ -68,7 +68,7 @@ public class BaseLevel2Manager : GenericLevelManager {
 				lastMinorSpawn--;
 				// Init added one extra wave for this ally, and this branch uses it up on the
 				// second major wave with a transport instead of barricades.
-				if (wavesLeft == levelWaveAmount - 2 && session.allyUnlockStatus[5] >= AllyDescriptor.AllyUnlockStatus.UNLOCKED_BASIC &&
+				if (wavesLeft == levelWaveAmount - 2 && session.allyUnlockStatus[(int)AllyDescriptor.AType.OWL_BRUTE] >= AllyDescriptor.AllyUnlockStatus.UNLOCKED_BASIC &&
 					session.isAllyInTeam(AllyDescriptor.AType.OWL_BRUTE)) {
 					masterLevelManager.SpawnTransport(masterLevelManager.DefaultTransportDeathCallback, false);
 					wavesLeft--;

@@ -51,7 +51,7 @@ public class GenericLevelManager : MonoBehaviour {
 			wavesLeft++;
 		if (session.difficultyMode == Session.DIFFICULTY_MODE.INSANE)
 			wavesLeft++;
-		if (session.allyUnlockStatus[5] >= AllyDescriptor.AllyUnlockStatus.UNLOCKED_BASIC &&
+		if (session.allyUnlockStatus[(int)AllyDescriptor.AType.OWL_BRUTE] >= AllyDescriptor.AllyUnlockStatus.UNLOCKED_BASIC &&
 			Session.getInstance().isAllyInTeam(AllyDescriptor.AType.OWL_BRUTE))
 			wavesLeft++;
 	}

@@ -61,7 +61,7 @@ public class GroundLevel1Manager : GenericLevelManager
 				// On the second wave (wavesLeft is levelWaveAmount - 2 after the decrement), an
 				// already rescued ally in the team gets its transport. Example: levelWaveAmount 10
 				// gives wavesLeft 8.
-				if (wavesLeft == levelWaveAmount - 2 && (short) session.allyUnlockStatus[5]
+				if (wavesLeft == levelWaveAmount - 2 && (short) session.allyUnlockStatus[(int)AllyDescriptor.AType.OWL_BRUTE]
                          >= (short) AllyDescriptor.AllyUnlockStatus.UNLOCKED_BASIC && session.isAllyInTeam(AllyDescriptor.AType.OWL_BRUTE))
 				{
 					masterLevelManager.SpawnTransport(masterLevelManager.DefaultTransportDeathCallback);
@@ -79,10 +79,10 @@ public class GroundLevel1Manager : GenericLevelManager
 						{
 							GameObject[] objects = { masterLevelManager.bonusHandler.CreateAllyPickup(4,
 								transport.transform.position.x, transport.transform.position.y, (GameObject obj, ShipControls owner) => {
-									// Collecting the pickup unlocks the ally at index 5 and queues
+									// Collecting the pickup unlocks OWL_BRUTE and queues
 									// the rescue dialogue; the true return value is passed back to
 									// CreateAllyPickup.
-									Session.getInstance().allyUnlockStatus[5] = AllyDescriptor.AllyUnlockStatus.UNLOCKED_BASIC;
+									Session.getInstance().allyUnlockStatus[(int)AllyDescriptor.AType.OWL_BRUTE] = AllyDescriptor.AllyUnlockStatus.UNLOCKED_BASIC;
 
 									eventManager.ScheduleConversation(new ConversationManager.Converastion(new ConversationManager.ConversationLine[]{
 										new ConversationManager.ConversationLine("owl_name", "owl_joy", "owl_rescued_1"),

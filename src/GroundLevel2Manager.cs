@@ -55,9 +55,9 @@ public class GroundLevel2Manager : GenericLevelManager
 				lastMinorSpawn--;
 
 				wavesLeft--;
-				// On the second wave, a transport appears if the ally at index 5 is unlocked and
-				// in the team.
-				if (wavesLeft == levelWaveAmount - 2 && (short) session.allyUnlockStatus[5]
+				// On the second wave, a transport appears if OWL_BRUTE is unlocked and in the
+				// team.
+				if (wavesLeft == levelWaveAmount - 2 && (short) session.allyUnlockStatus[(int)AllyDescriptor.AType.OWL_BRUTE]
 				         >= (short) AllyDescriptor.AllyUnlockStatus.UNLOCKED_BASIC && session.isAllyInTeam(AllyDescriptor.AType.OWL_BRUTE))
 				{
 					masterLevelManager.SpawnTransport(masterLevelManager.DefaultTransportDeathCallback);
@@ -72,9 +72,9 @@ public class GroundLevel2Manager : GenericLevelManager
 						{
 							GameObject[] objects = { masterLevelManager.bonusHandler.CreateAllyPickup(5,
 								transport.transform.position.x, transport.transform.position.y, (GameObject obj, ShipControls owner) => {
-									// Pickup index 5 unlocks the ally at status index 6; the true
+									// Pickup index 5 unlocks UNKILLABLE_GIRL; the true
 									// return value is passed back to CreateAllyPickup.
-									Session.getInstance().allyUnlockStatus[6] = AllyDescriptor.AllyUnlockStatus.UNLOCKED_BASIC;
+									Session.getInstance().allyUnlockStatus[(int)AllyDescriptor.AType.UNKILLABLE_GIRL] = AllyDescriptor.AllyUnlockStatus.UNLOCKED_BASIC;
 
 									eventManager.ScheduleConversation(new ConversationManager.Converastion(new ConversationManager.ConversationLine[]{
 										new ConversationManager.ConversationLine("girl_name", "girl_joy", "girl_rescued_1"),

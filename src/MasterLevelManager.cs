@@ -589,9 +589,9 @@ public class MasterLevelManager : MonoBehaviour
             }
         }
 
-        // The third ally slot's unlock status is read as a number; a value of 2 or more grants a
-        // further 1.2 factor on top of difficulty and pickups.
-        if ((short)session.allyUnlockStatus[2] >= 2)
+        // GENTLEMAN_SNAKE at KNOW_MORE or above grants a further 1.2 factor on top of difficulty
+        // and pickups.
+        if (session.allyUnlockStatus[(int)AllyDescriptor.AType.GENTLEMAN_SNAKE] >= AllyDescriptor.AllyUnlockStatus.KNOW_MORE)
         {
             score = (ulong)(score*1.2f);
         }

@@ -44,9 +44,9 @@ public class SkyLevel1Manager : GenericLevelManager
 				lastMinorSpawn--;
 				
 				wavesLeft--;
-				// On the second wave, a transport appears if the ally at index 5 is unlocked and
-				// in the team.
-				if (wavesLeft == levelWaveAmount - 2 && (short) session.allyUnlockStatus[5]
+				// On the second wave, a transport appears if OWL_BRUTE is unlocked and in the
+				// team.
+				if (wavesLeft == levelWaveAmount - 2 && (short) session.allyUnlockStatus[(int)AllyDescriptor.AType.OWL_BRUTE]
 				         >= (short) AllyDescriptor.AllyUnlockStatus.UNLOCKED_BASIC && session.isAllyInTeam(AllyDescriptor.AType.OWL_BRUTE))
 				{
 					masterLevelManager.SpawnTransport(masterLevelManager.DefaultTransportDeathCallback);
@@ -61,9 +61,9 @@ public class SkyLevel1Manager : GenericLevelManager
 						{
 							GameObject[] objects = { masterLevelManager.bonusHandler.CreateAllyPickup(2,
 								transport.transform.position.x, transport.transform.position.y, (GameObject obj, ShipControls owner) => {
-									// Pickup index 2 unlocks the ally at status index 3; the true
+									// Pickup index 2 unlocks HUMAN_VETERAN; the true
 									// return value is passed back to CreateAllyPickup.
-									Session.getInstance().allyUnlockStatus[3] = AllyDescriptor.AllyUnlockStatus.UNLOCKED_BASIC;
+									Session.getInstance().allyUnlockStatus[(int)AllyDescriptor.AType.HUMAN_VETERAN] = AllyDescriptor.AllyUnlockStatus.UNLOCKED_BASIC;
 
 									eventManager.ScheduleConversation(new ConversationManager.Converastion(new ConversationManager.ConversationLine[]{
 										new ConversationManager.ConversationLine("veteran_name", "veteran_normal", "veteran_rescued_1"),

@@ -53,8 +53,8 @@ public class SkyLevel2Manager : GenericLevelManager
                 this.lastMinorSpawn--;
                 this.wavesLeft--;
                 // wavesLeft counts down from levelWaveAmount, so this fires on the second wave. It
-                // only happens when ally slot 5 is unlocked and OWL_BRUTE is in the team.
-                if (this.wavesLeft == this.levelWaveAmount - 2 && session.allyUnlockStatus[5] >= AllyDescriptor.AllyUnlockStatus.UNLOCKED_BASIC 
+                // only happens when OWL_BRUTE is unlocked and in the team.
+                if (this.wavesLeft == this.levelWaveAmount - 2 && session.allyUnlockStatus[(int)AllyDescriptor.AType.OWL_BRUTE] >= AllyDescriptor.AllyUnlockStatus.UNLOCKED_BASIC 
                     && session.isAllyInTeam(AllyDescriptor.AType.OWL_BRUTE))
                 {
                     masterLevelManager.SpawnTransport(masterLevelManager.DefaultTransportDeathCallback, false);
