@@ -43,8 +43,7 @@ public class LargeLevelParallaxHolder : MonoBehaviour {
         this.largeSpawn += Time.deltaTime;
         if (this.largePrefabsEnabled && this.largeSpawn >= this.largeSpawnInterval && this.bgPrefabsLarge.Length > 0) {
             this.largeSpawn = 0f;
-            int num = UnityEngine.Random.Range(0, this.bgPrefabsLarge.Length);
-            IxnenexPoolManager.Create(this.bgPrefabsLarge[num], new Vector3(base.transform.position.x, UnityEngine.Random.Range(170f, -170f), 0f), Quaternion.identity);
+            IxnenexPoolManager.Create(this.bgPrefabsLarge[UnityEngine.Random.Range(0, this.bgPrefabsLarge.Length)], new Vector3(base.transform.position.x, UnityEngine.Random.Range(170f, -170f), 0f), Quaternion.identity);
         }
         if (this.cloudsEnabled) {
             this.cloudSpawn += Time.deltaTime;
@@ -63,10 +62,10 @@ public class LargeLevelParallaxHolder : MonoBehaviour {
     /// </summary>
     public GameObject SpawnCloud(bool manual = false) {
         this.cloudSpawn = 0f;
-        float x = this.cloudPrefab.GetComponent<SpriteRenderer>().bounds.size.x;
-        GameObject result = IxnenexPoolManager.Create(this.cloudPrefab, new Vector3(base.transform.position.x + x / 2f, 0), Quaternion.identity);
+        float cloudWidth = this.cloudPrefab.GetComponent<SpriteRenderer>().bounds.size.x;
+        GameObject result = IxnenexPoolManager.Create(this.cloudPrefab, new Vector3(base.transform.position.x + cloudWidth / 2f, 0), Quaternion.identity);
         if (!manual) {
-            this.cloudSpawnInterval = x / result.GetComponent<MovableBgObject>().possibleVariations[0].xSpeed;
+            this.cloudSpawnInterval = cloudWidth / result.GetComponent<MovableBgObject>().possibleVariations[0].xSpeed;
         }
         return result;
     }
