@@ -294,14 +294,14 @@ public class FinalBoss : MonoBehaviour
         // Kill both guardships.
         if (hasTopGuardship)
         {
-            Damageable props = topGuardship.GetComponent<Damageable>();
-            props.TakeDamage(props.maxhp, true, true);
+            Damageable guardship = topGuardship.GetComponent<Damageable>();
+            guardship.TakeDamage(guardship.maxhp, true, true);
         }
 
         if (hasBottomGuardship)
         {
-            Damageable props = bottomGuardship.GetComponent<Damageable>();
-            props.TakeDamage(props.maxhp, true, true);
+            Damageable guardship = bottomGuardship.GetComponent<Damageable>();
+            guardship.TakeDamage(guardship.maxhp, true, true);
         }
 
         foreach (UbhShotCtrl bt in GetComponentsInChildren<UbhShotCtrl>())
@@ -389,7 +389,7 @@ public class FinalBoss : MonoBehaviour
             for (int i = 0; i < laserParts.Length; i++)
             {
                 // Part i starts i * partExtensionDelay seconds after the first.
-                float partTime = t - (((float)(i)) * partExtensionDelay);
+                float partTime = t - (i * partExtensionDelay);
                 if ((partTime >= 0f) && (partTime <= partExtensionTime))
                 {
                     laserParts[i].transform.localScale = Vector3.Lerp(baseLaserScale, Vector3.one, Mathf.SmoothStep(0f, 1f , partTime / partExtensionTime));
@@ -412,7 +412,7 @@ public class FinalBoss : MonoBehaviour
 
             for (int i = 0; i < laserParts.Length; i++)
             {
-                float partTime = t - (((float)(i)) * partExtensionDelay);
+                float partTime = t - (i * partExtensionDelay);
                 if ((partTime >= 0f) && (partTime <= partExtensionTime))
                 {
                     laserParts[i].transform.localScale = Vector3.Lerp(Vector3.one, baseLaserScale, Mathf.SmoothStep(0f, 1f, partTime / partExtensionTime));

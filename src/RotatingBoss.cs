@@ -85,8 +85,8 @@ public class RotatingBoss : MonoBehaviour
         }
         if (damageable.getHpPercentage() < 0.5f)
         {
-            float cgen = damageable.getHpPercentage() / 0.5f;
-            sr.color = new Color(1f, cgen, cgen, 1f);
+            float tint = damageable.getHpPercentage() / 0.5f;
+            sr.color = new Color(1f, tint, tint, 1f);
         }
     }
 

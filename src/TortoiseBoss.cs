@@ -177,9 +177,9 @@ public class TortoiseBoss : MonoBehaviour
         }
         if (damageable.getHpPercentage() < 0.5f)
         {
-            // Below half HP the sprite fades toward red: at 25% HP, cgen is 0.5.
-            float cgen = (damageable.getHpPercentage() / 0.5f);
-            sr.color = new Color(1f, cgen, cgen, 1f);
+            // Below half HP the sprite fades toward red: at 25% HP, tint is 0.5.
+            float tint = (damageable.getHpPercentage() / 0.5f);
+            sr.color = new Color(1f, tint, tint, 1f);
         }
     }
 
