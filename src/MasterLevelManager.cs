@@ -1664,8 +1664,8 @@ public class MasterLevelManager : MonoBehaviour
                 SpawnRazorShip(430, -250, 116.666664f, -56.666668f);
                 break;
             default:
-                int rndm = Random.Range(0, 3);
-                switch (rndm)
+                int pattern = Random.Range(0, 3);
+                switch (pattern)
                 {
                     case 0:
                         SpawnRazorShip(-430, 250, -116.666664f, 56.666668f);

@@ -199,8 +199,8 @@ public class SkyLevel2Manager : GenericLevelManager
 
     private void SpawnGreaterRow(bool upper)
     {
-        int i = Random.Range(0, 1);
-        switch (i)
+        int spawnType = Random.Range(0, 1);
+        switch (spawnType)
         {
             case 0:
                 int amount = 4 + (session.difficultyMode == Session.DIFFICULTY_MODE.INSANE ? 4 : 0);
@@ -216,8 +216,8 @@ public class SkyLevel2Manager : GenericLevelManager
 
     private void SpawnMinorRowSides(bool upper)
     {
-        int i = Random.Range(0, 3);
-        switch (i)
+        int spawnType = Random.Range(0, 3);
+        switch (spawnType)
         {
             case 0:
                 GameObject rhino = IxnenexPoolManager.Create(masterLevelManager.rhinoPrefab, new Vector3(400, upper ? 113.333336f : -113.333336f), Quaternion.Euler(0, 0, 90));
