@@ -203,7 +203,7 @@ public class SpaceLevel2Manager : GenericLevelManager
                     // Cover boxes start growing at the same time the boss warning begins.
                     StartCoroutine(CoverboxesAppear());
 
-                    // Big Enemy if wavesvector left is zero
+                    // Big Enemy if waves left is zero
                     bossSpawned = true;
                     masterLevelManager.bigUnits++;
 
