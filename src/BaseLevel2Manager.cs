@@ -218,7 +218,7 @@ public class BaseLevel2Manager : GenericLevelManager {
 		eventManager.WarnAboutBoss("base_level_2_boss_warn");
 		// Uses real time, so the warning lasts 5 seconds even when timeScale has been changed.
 		yield return new WaitForSecondsRealtime(5);
-		spawnedBossReference = (GameObject)Instantiate(bossPrefab, new Vector3(-200, -200), Quaternion.identity);
+		spawnedBossReference = Instantiate(bossPrefab, new Vector3(-200, -200), Quaternion.identity);
 		spawnedBossReference.GetComponent<FinalBoss>().Init(eventManager, FinalBossDied);
 	}
 
