@@ -21,7 +21,7 @@ public class SinWayTower : MonoBehaviour
             var rotation = Quaternion.AngleAxis(Mathf.Atan2(relativePosition.y, relativePosition.x) * Mathf.Rad2Deg - 90, Vector3.forward);
             // Slerp factor is 360·deltaTime, which reaches 1 at about 1/360s frames, so the turn
             // is effectively immediate at normal frame rates.
-            transform.rotation = Quaternion.Slerp(transform.rotation, rotation, Time.deltaTime * 1080f / 3f);
+            transform.rotation = Quaternion.Slerp(transform.rotation, rotation, Time.deltaTime * 360f);
         }
     }
 }
