@@ -62,7 +62,7 @@ public class StraightEnemyMovement : MonoBehaviour
         unitHandler.deathCallbacks.Add(HandleDeath);
         // -1 means never seen; OnBecameVisible sets -0.5 and FixedUpdate counts it up, so leaving
         // the screen returns the unit to the pool only after about 0.5s visible.
-        wasVisible = -1;
+        visibleTime = -1;
 
         if (unitHandler != null && unitHandler.bigUnit)
         {
@@ -70,11 +70,11 @@ public class StraightEnemyMovement : MonoBehaviour
         }
     }
 
-    private float wasVisible = -1f;
+    private float visibleTime = -1f;
 
     private void OnBecameInvisible()
     {
-        if (wasVisible > 0 && unitHandler != null && !unitHandler.isDead)
+        if (visibleTime > 0 && unitHandler != null && !unitHandler.isDead)
         {
             IxnenexPoolManager.Return(gameObject);
         }
@@ -82,14 +82,14 @@ public class StraightEnemyMovement : MonoBehaviour
 
     private void OnBecameVisible()
     {
-        wasVisible = -0.5f;
+        visibleTime = -0.5f;
     }
 
     private void FixedUpdate()
     {
-        if (wasVisible > -0.9f)
+        if (visibleTime > -0.9f)
         {
-            wasVisible += Time.fixedDeltaTime;
+            visibleTime += Time.fixedDeltaTime;
         }
         lifeTime += Time.fixedDeltaTime;
 

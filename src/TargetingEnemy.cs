@@ -22,7 +22,7 @@ public class TargetingEnemy : MonoBehaviour
 
     private bool checkOutOfScreen;
 
-    private float wasVisible = -1f;
+    private float visibleTime = -1f;
 
     private enum State { TAKING_POSITION, TURNING, FIRING_AWAY}
     State currentState;
@@ -63,30 +63,30 @@ public class TargetingEnemy : MonoBehaviour
         // Each Init adds HandleDeath again, so this relies on Damageable.Init clearing
         // deathCallbacks when the object is reused from the pool.
         unitHandler.deathCallbacks.Add(HandleDeath);
-        wasVisible = -1f;
+        visibleTime = -1f;
     }
 
     /// <summary>
-    /// wasVisible is positive only after the object has been on screen for more than half a second,
+    /// visibleTime is positive only after the object has been on screen for more than half a second,
     /// so leaving the screen right after spawning does not return it to the pool.
     /// </summary>
     void OnBecameInvisible()
     {
-        if (wasVisible > 0f && !unitHandler.isDead)
+        if (visibleTime > 0f && !unitHandler.isDead)
             IxnenexPoolManager.Return(this.gameObject);
     }
 
     void OnBecameVisible()
     {
-        wasVisible = -0.5f;
+        visibleTime = -0.5f;
     }
 
     void FixedUpdate()
     {
         // -1 means never seen. OnBecameVisible sets -0.5, and the timer counts up from there,
         // reaching 0 after 0.5 s.
-        if (wasVisible > -0.9f)
-            wasVisible += Time.fixedDeltaTime;
+        if (visibleTime > -0.9f)
+            visibleTime += Time.fixedDeltaTime;
         if (currentState == State.TAKING_POSITION)
         {
             transform.Translate(direction * speed * Time.fixedDeltaTime);
