@@ -11,7 +11,7 @@ public class BossGuardship : MonoBehaviour
 	private Damageable damageable;
 
 	private float lifeTime;
-	private bool enhanced;
+	private bool swaying;
 
 	private Vector3 targetPos;
 
@@ -24,7 +24,7 @@ public class BossGuardship : MonoBehaviour
 		damageable.deathCallbacks.Add(HandleDeath);
 		transform.localScale = Vector3.zero;
 		lifeTime = 0;
-		enhanced = false;
+		swaying = false;
 		StartCoroutine(UIUtil.Rescale(gameObject, Vector3.one, 1f));
 	}
 
@@ -43,7 +43,7 @@ public class BossGuardship : MonoBehaviour
 	void Update()
 	{
 		lifeTime += Time.deltaTime;
-		if (enhanced) {
+		if (swaying) {
 			// Ships above y = 0 sway one way and those below the other, by up to 300 units over a
 			// period of about 25 seconds.
 			transform.position = targetPos + new Vector3(-300f * Mathf.Sin(lifeTime / 4f) * (transform.position.y > 0 ? 1 : -1), 0);
@@ -51,7 +51,7 @@ public class BossGuardship : MonoBehaviour
 		}
 		if (lifeTime > 1.5f) {
 			targetPos = transform.position;
-			enhanced = true;
+			swaying = true;
 			lifeTime = 0;
 		}
 	}
