@@ -25,7 +25,7 @@ public class FinalBoss : MonoBehaviour
     public SpriteRenderer sr;
     private Stage stage;
     private const float TURN_SPEED = 30f;
-    private const float MOVEMENT_SPEED = 50f;
+    private const float INSANE_HP_BONUS = 50f;
 
     public GameObject eyeAnimation;
     public AudioClip laserWarn;
@@ -73,9 +73,8 @@ public class FinalBoss : MonoBehaviour
 
         if (Session.getInstance().difficultyMode == Session.DIFFICULTY_MODE.INSANE)
         {
-            // On INSANE the hp is raised by MOVEMENT_SPEED (50); the two values only share a
-            // number.
-            damageable.AdjustHp(MOVEMENT_SPEED);
+            // On INSANE the hp is raised by INSANE_HP_BONUS (50).
+            damageable.AdjustHp(INSANE_HP_BONUS);
         }
 
         if (Session.getInstance().currentPlayerAmount > 1)
@@ -295,14 +294,14 @@ public class FinalBoss : MonoBehaviour
         // Kill both guardships.
         if (hasTopGuardship)
         {
-            Damageable props = topGuardship.GetComponent<Damageable>();
-            props.TakeDamage(props.maxhp, true, true);
+            Damageable guardship = topGuardship.GetComponent<Damageable>();
+            guardship.TakeDamage(guardship.maxhp, true, true);
         }
 
         if (hasBottomGuardship)
         {
-            Damageable props = bottomGuardship.GetComponent<Damageable>();
-            props.TakeDamage(props.maxhp, true, true);
+            Damageable guardship = bottomGuardship.GetComponent<Damageable>();
+            guardship.TakeDamage(guardship.maxhp, true, true);
         }
 
         foreach (UbhShotCtrl bt in GetComponentsInChildren<UbhShotCtrl>())
@@ -390,7 +389,7 @@ public class FinalBoss : MonoBehaviour
             for (int i = 0; i < laserParts.Length; i++)
             {
                 // Part i starts i * partExtensionDelay seconds after the first.
-                float partTime = t - (((float)(i)) * partExtensionDelay);
+                float partTime = t - (i * partExtensionDelay);
                 if ((partTime >= 0f) && (partTime <= partExtensionTime))
                 {
                     laserParts[i].transform.localScale = Vector3.Lerp(baseLaserScale, Vector3.one, Mathf.SmoothStep(0f, 1f , partTime / partExtensionTime));
@@ -413,7 +412,7 @@ public class FinalBoss : MonoBehaviour
 
             for (int i = 0; i < laserParts.Length; i++)
             {
-                float partTime = t - (((float)(i)) * partExtensionDelay);
+                float partTime = t - (i * partExtensionDelay);
                 if ((partTime >= 0f) && (partTime <= partExtensionTime))
                 {
                     laserParts[i].transform.localScale = Vector3.Lerp(Vector3.one, baseLaserScale, Mathf.SmoothStep(0f, 1f, partTime / partExtensionTime));

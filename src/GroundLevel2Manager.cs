@@ -55,9 +55,9 @@ public class GroundLevel2Manager : GenericLevelManager
 				lastMinorSpawn--;
 
 				wavesLeft--;
-				// On the second wave, a transport appears if the ally at index 5 is unlocked and
-				// in the team.
-				if (wavesLeft == levelWaveAmount - 2 && (short) session.allyUnlockStatus[5]
+				// On the second wave, a transport appears if OWL_BRUTE is unlocked and in the
+				// team.
+				if (wavesLeft == levelWaveAmount - 2 && (short) session.allyUnlockStatus[(int)AllyDescriptor.AType.OWL_BRUTE]
 				         >= (short) AllyDescriptor.AllyUnlockStatus.UNLOCKED_BASIC && session.isAllyInTeam(AllyDescriptor.AType.OWL_BRUTE))
 				{
 					masterLevelManager.SpawnTransport(masterLevelManager.DefaultTransportDeathCallback);
@@ -72,9 +72,9 @@ public class GroundLevel2Manager : GenericLevelManager
 						{
 							GameObject[] objects = { masterLevelManager.bonusHandler.CreateAllyPickup(5,
 								transport.transform.position.x, transport.transform.position.y, (GameObject obj, ShipControls owner) => {
-									// Pickup index 5 unlocks the ally at status index 6; the true
+									// Pickup index 5 unlocks UNKILLABLE_GIRL; the true
 									// return value is passed back to CreateAllyPickup.
-									Session.getInstance().allyUnlockStatus[6] = AllyDescriptor.AllyUnlockStatus.UNLOCKED_BASIC;
+									Session.getInstance().allyUnlockStatus[(int)AllyDescriptor.AType.UNKILLABLE_GIRL] = AllyDescriptor.AllyUnlockStatus.UNLOCKED_BASIC;
 
 									eventManager.ScheduleConversation(new ConversationManager.Converastion(new ConversationManager.ConversationLine[]{
 										new ConversationManager.ConversationLine("girl_name", "girl_joy", "girl_rescued_1"),
@@ -215,12 +215,12 @@ public class GroundLevel2Manager : GenericLevelManager
 
 	private void SpawnGreaterRow(bool upper)
 	{
-		int x = UnityEngine.Random.Range(0, 2);
-		switch (x)
+		int spawnType = UnityEngine.Random.Range(0, 2);
+		switch (spawnType)
 		{
 			case 0: // targeting fighters
-                int y = 4 + (session.difficultyMode == Session.DIFFICULTY_MODE.INSANE ? 4 : 0);
-				masterLevelManager.SpawnTargetingEnemy(y, upper ? 110 : -(110 - (y * 30)));
+                int amount = 4 + (session.difficultyMode == Session.DIFFICULTY_MODE.INSANE ? 4 : 0);
+				masterLevelManager.SpawnTargetingEnemy(amount, upper ? 110 : -(110 - (amount * 30)));
 				break;
 
 			case 1: // spawns a line of double gun platforms
@@ -232,9 +232,9 @@ public class GroundLevel2Manager : GenericLevelManager
 	private void SpawnMinorRowSides(bool upper)
 	{
 		// Even split between a box and the two staggered fighter columns.
-		int x = UnityEngine.Random.Range(0, 2);
+		int spawnType = UnityEngine.Random.Range(0, 2);
 
-		if (x == 0)
+		if (spawnType == 0)
 		{
 			SpawnBox(upper);
 		}

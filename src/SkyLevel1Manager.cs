@@ -44,9 +44,9 @@ public class SkyLevel1Manager : GenericLevelManager
 				lastMinorSpawn--;
 				
 				wavesLeft--;
-				// On the second wave, a transport appears if the ally at index 5 is unlocked and
-				// in the team.
-				if (wavesLeft == levelWaveAmount - 2 && (short) session.allyUnlockStatus[5]
+				// On the second wave, a transport appears if OWL_BRUTE is unlocked and in the
+				// team.
+				if (wavesLeft == levelWaveAmount - 2 && (short) session.allyUnlockStatus[(int)AllyDescriptor.AType.OWL_BRUTE]
 				         >= (short) AllyDescriptor.AllyUnlockStatus.UNLOCKED_BASIC && session.isAllyInTeam(AllyDescriptor.AType.OWL_BRUTE))
 				{
 					masterLevelManager.SpawnTransport(masterLevelManager.DefaultTransportDeathCallback);
@@ -61,9 +61,9 @@ public class SkyLevel1Manager : GenericLevelManager
 						{
 							GameObject[] objects = { masterLevelManager.bonusHandler.CreateAllyPickup(2,
 								transport.transform.position.x, transport.transform.position.y, (GameObject obj, ShipControls owner) => {
-									// Pickup index 2 unlocks the ally at status index 3; the true
+									// Pickup index 2 unlocks HUMAN_VETERAN; the true
 									// return value is passed back to CreateAllyPickup.
-									Session.getInstance().allyUnlockStatus[3] = AllyDescriptor.AllyUnlockStatus.UNLOCKED_BASIC;
+									Session.getInstance().allyUnlockStatus[(int)AllyDescriptor.AType.HUMAN_VETERAN] = AllyDescriptor.AllyUnlockStatus.UNLOCKED_BASIC;
 
 									eventManager.ScheduleConversation(new ConversationManager.Converastion(new ConversationManager.ConversationLine[]{
 										new ConversationManager.ConversationLine("veteran_name", "veteran_normal", "veteran_rescued_1"),
@@ -148,8 +148,8 @@ public class SkyLevel1Manager : GenericLevelManager
 	
 	private void SpawnAds()
 	{
-		int x = UnityEngine.Random.Range(0, 2);
-		switch (x)
+		int spawnType = UnityEngine.Random.Range(0, 2);
+		switch (spawnType)
 		{
 			case 0:
 				masterLevelManager.SpawnMines(8);
@@ -200,7 +200,7 @@ public class SkyLevel1Manager : GenericLevelManager
 			
 			case 1:
 				masterLevelManager.SpawnTargetingEnemy(4, 60, false);
-;			break;
+				break;
 			
 			case 2:
 				masterLevelManager.SpawnTurningFighters(false);
@@ -211,12 +211,12 @@ public class SkyLevel1Manager : GenericLevelManager
 	private void SpawnGreaterRow(bool upper)
 	{
 		// Range(0, 1) only returns 0, so only the targeting fighter case runs here.
-		int x = UnityEngine.Random.Range(0, 1);
-		switch (x)
+		int spawnType = UnityEngine.Random.Range(0, 1);
+		switch (spawnType)
 		{
 			case 0: // targeting fighters
-				int y = 4 + (session.difficultyMode == Session.DIFFICULTY_MODE.INSANE ? 4 : 0);
-				masterLevelManager.SpawnTargetingEnemy(y, upper ? 110 : -(110 - (y * 30)));
+				int amount = 4 + (session.difficultyMode == Session.DIFFICULTY_MODE.INSANE ? 4 : 0);
+				masterLevelManager.SpawnTargetingEnemy(amount, upper ? 110 : -(110 - (amount * 30)));
 				break;
 			
 			case 1: // spawns a line of double gun platforms
@@ -227,8 +227,8 @@ public class SkyLevel1Manager : GenericLevelManager
 	
 	private void SpawnMinorRowSides(bool upper)
 	{
-		int x = UnityEngine.Random.Range(0, 3);
-		switch (x)
+		int spawnType = UnityEngine.Random.Range(0, 3);
+		switch (spawnType)
 		{
 			case 0: // slow hp shooting enemy
 				// Spawned from the pool at x 400, on the upper or lower edge, turned 90 degrees.
@@ -245,9 +245,9 @@ public class SkyLevel1Manager : GenericLevelManager
 				break;
 			
 			case 2:
-				int y = 2 + (session.difficultyMode == Session.DIFFICULTY_MODE.INSANE ? 2 : 0);
-				// The lower row offset gives -50 for y = 2 and -30 for y = 4.
-				masterLevelManager.SpawnTargetingEnemy(y, upper ? 110 : -(110 - (y * 30)));
+				int amount = 2 + (session.difficultyMode == Session.DIFFICULTY_MODE.INSANE ? 2 : 0);
+				// The lower row offset gives -50 for amount = 2 and 10 for amount = 4.
+				masterLevelManager.SpawnTargetingEnemy(amount, upper ? 110 : -(110 - (amount * 30)));
 				break;
 		}
 	}

@@ -53,8 +53,8 @@ public class SkyLevel2Manager : GenericLevelManager
                 this.lastMinorSpawn--;
                 this.wavesLeft--;
                 // wavesLeft counts down from levelWaveAmount, so this fires on the second wave. It
-                // only happens when ally slot 5 is unlocked and OWL_BRUTE is in the team.
-                if (this.wavesLeft == this.levelWaveAmount - 2 && session.allyUnlockStatus[5] >= AllyDescriptor.AllyUnlockStatus.UNLOCKED_BASIC 
+                // only happens when OWL_BRUTE is unlocked and in the team.
+                if (this.wavesLeft == this.levelWaveAmount - 2 && session.allyUnlockStatus[(int)AllyDescriptor.AType.OWL_BRUTE] >= AllyDescriptor.AllyUnlockStatus.UNLOCKED_BASIC 
                     && session.isAllyInTeam(AllyDescriptor.AType.OWL_BRUTE))
                 {
                     masterLevelManager.SpawnTransport(masterLevelManager.DefaultTransportDeathCallback, false);
@@ -199,8 +199,8 @@ public class SkyLevel2Manager : GenericLevelManager
 
     private void SpawnGreaterRow(bool upper)
     {
-        int i = Random.Range(0, 1);
-        switch (i)
+        int spawnType = Random.Range(0, 1);
+        switch (spawnType)
         {
             case 0:
                 int amount = 4 + (session.difficultyMode == Session.DIFFICULTY_MODE.INSANE ? 4 : 0);
@@ -216,8 +216,8 @@ public class SkyLevel2Manager : GenericLevelManager
 
     private void SpawnMinorRowSides(bool upper)
     {
-        int i = Random.Range(0, 3);
-        switch (i)
+        int spawnType = Random.Range(0, 3);
+        switch (spawnType)
         {
             case 0:
                 GameObject rhino = IxnenexPoolManager.Create(masterLevelManager.rhinoPrefab, new Vector3(400, upper ? 113.333336f : -113.333336f), Quaternion.Euler(0, 0, 90));
